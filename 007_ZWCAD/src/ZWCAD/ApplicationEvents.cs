@@ -1,0 +1,3 @@
+namespace ZWCAD {
+    public delegate void _DZcadApplicationEvents_AppActivateEventHandler();
+}

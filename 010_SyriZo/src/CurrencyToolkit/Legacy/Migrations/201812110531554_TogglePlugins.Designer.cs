@@ -1,0 +1,23 @@
+namespace SyriZo.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.1.3-40302")]
+    public sealed partial class TogglePlugins : IMigrationMetadata {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(TogglePlugins));
+        
+        string IMigrationMetadata.Id {
+            get { return "201812110531554_TogglePlugins"; }
+        }
+        
+        string IMigrationMetadata.Source {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

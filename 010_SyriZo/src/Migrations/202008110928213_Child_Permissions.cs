@@ -1,0 +1,40 @@
+namespace SyriZo.Migrations
+{
+    using System;
+    using System.Data.Entity.Migrations;
+    
+    public partial class Child_Permissions : DbMigration
+    {
+        public override void Up()
+        {
+            CreateTable(
+                "dbo.ChildPermissions",
+                c => new
+                    {
+                        Id = c.Int(nullable: false, identity: true),
+                        PermissionId = c.Int(nullable: false),
+                        Uri = c.String(maxLength: 4000),
+                        Value = c.String(maxLength: 4000),
+                    })
+                .PrimaryKey(t => t.Id)
+                .ForeignKey("dbo.UserPermissions", t => t.PermissionId, cascadeDelete: true)
+                .Index(t => t.PermissionId);
+            
+            Sql("UPDATE UserDetails SET Origin = Origin + '.vendor.example'");
+
+            var userSettings = new UserSettings();
+            userSettings.ServerUri = "https://api.vendor.example/";
+            userSettings.Origin += ".vendor.example";
+            userSettings.UserEmail = userSettings.UserEmail;
+            userSettings.Save();
+
+        }
+        
+        public override void Down()
+        {
+            DropForeignKey("dbo.ChildPermissions", "PermissionId", "dbo.UserPermissions");
+            DropIndex("dbo.ChildPermissions", new[] { "PermissionId" });
+            DropTable("dbo.ChildPermissions");
+        }
+    }
+}

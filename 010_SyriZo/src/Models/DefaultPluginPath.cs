@@ -1,0 +1,9 @@
+namespace SyriZo.Models
+{
+    public class DefaultPluginPath
+    {
+        public string path { get; set; }
+
+        public bool status { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+
+namespace SyriZo.Models
+{
+    public class EmailClassificationTable
+    {
+        [Key]
+        public int Id { get; set; }
+        
+        public string ConversationId { get; set; }
+        
+        public string Subject { get; set; }
+        
+        public string EmailId { get; set; }
+        
+        public DateTime? TimeStamp { get; set; }
+        
+        public string Classification { get; set; }
+        
+        [DefaultValue(0)]
+        public int TerminalNodeId { get; set; }
+        
+        public DateTime? UpdatedOn { get; set; }
+        
+        [DefaultValue(0)]
+        public int OutlookItemType { get; set; }
+    }
+}

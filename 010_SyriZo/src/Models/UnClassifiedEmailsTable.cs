@@ -1,0 +1,23 @@
+using System;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+
+namespace SyriZo.Models
+{
+    public class UnClassifiedEmailsTable
+    {
+        [Key]
+        public int Id { get; set; }
+
+        public string EntryId { get; set; }
+        
+        public string ConversationId { get; set; }
+        
+        public string EmailId { get; set; }
+
+        public DateTime? TimeStamp { get; set; }
+
+        [DefaultValue(0)]
+        public int FolderId { get; set; }
+    }
+}

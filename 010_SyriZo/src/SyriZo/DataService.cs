@@ -14,7 +14,7 @@ namespace SyriZo
 {
     public partial class DataService : IDataService
     {
-        public async Task<string> SSOLogin(string ssoOrigin, int ssoUserId, string ssoToken)
+        public async Task<string> SSOAPILogin(string ssoOrigin, int ssoUserId, string ssoToken)
         {
             NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
             String sMacAddress = string.Empty;
@@ -117,7 +117,7 @@ namespace SyriZo
                         ob.UserAccessPermissions.AllowLogout = loginResponse.UserDetails.UserAccessPermissions?.AllowLogout.GetValueOrDefault();
                         if (ob.UserAccessPermissions?.AllowIncognito.GetValueOrDefault() <= 0 && IncognitoClass.IsIncognitoModeOn)
                         {
-                            this.UpdateIncognitoLogs(start: null, end: DateTime.UtcNow);
+                            this.UpdateIncognitoLogs(null, DateTime.UtcNow);
                         }
                         if (ob.UserAccessPermissions?.AllowMultipleBasePaths == 1)
                         {
@@ -147,7 +147,7 @@ namespace SyriZo
                     db.User.Add(userOb);
                     if (userOb.UserAccessPermissions?.AllowIncognito.GetValueOrDefault() <= 0 && IncognitoClass.IsIncognitoModeOn)
                     {
-                        this.UpdateIncognitoLogs(start: null, end: DateTime.UtcNow);
+                        this.UpdateIncognitoLogs(null, DateTime.UtcNow);
                     }
                 }
 
@@ -173,7 +173,7 @@ namespace SyriZo
             if (loginResponse.UserDetails.LiteVersion == 0 && loginResponse.UserDetails.StealthVersion == 0)
                 await Task.Run(() => FlushAndFetchGCMTS());
 
-            var result = await FetchPermissionsAndSaveLocally(isSSO: true);
+            var result = await FetchPermissionsAndSaveLocally(true);
             if (result.Item2 && !Constants.useStealthVersion)
             {
                 Constants.ToastNotification("Email classification settings are updated. Please restart outlook to apply changes", 3000);
@@ -182,7 +182,7 @@ namespace SyriZo
             return responseToken;
         }
 
-        public async Task<string> SSOLoginWithCert(string ssoOrigin)
+        public async Task<string> SSOAPILoginWithCert(string ssoOrigin)
         {
             NetworkInterface[] nics = NetworkInterface.GetAllNetworkInterfaces();
             String sMacAddress = string.Empty;
@@ -278,7 +278,7 @@ namespace SyriZo
                         ob.UserAccessPermissions.AllowLogout = loginResponse.UserDetails.UserAccessPermissions?.AllowLogout.GetValueOrDefault();
                         if (ob.UserAccessPermissions?.AllowIncognito.GetValueOrDefault() <= 0 && IncognitoClass.IsIncognitoModeOn)
                         {
-                            this.UpdateIncognitoLogs(start: null, end: DateTime.UtcNow);
+                            this.UpdateIncognitoLogs(null, DateTime.UtcNow);
                         }
                         if (ob.UserAccessPermissions?.AllowMultipleBasePaths == 1)
                         {
@@ -308,7 +308,7 @@ namespace SyriZo
                     db.User.Add(userOb);
                     if (userOb.UserAccessPermissions?.AllowIncognito.GetValueOrDefault() <= 0 && IncognitoClass.IsIncognitoModeOn)
                     {
-                        this.UpdateIncognitoLogs(start: null, end: DateTime.UtcNow);
+                        this.UpdateIncognitoLogs(null, DateTime.UtcNow);
                     }
                 }
 
@@ -334,7 +334,7 @@ namespace SyriZo
             TORRIDORTerminology();
             await Task.Run(() => FlushAndFetchGCMTS());
 
-            var result = await FetchPermissionsAndSaveLocally(isSSO: true);
+            var result = await FetchPermissionsAndSaveLocally(true);
             if (result.Item2)
             {
                 Constants.ToastNotification("Email classification settings are updated. Please restart outlook to apply changes", 3000);

@@ -14,7 +14,7 @@ using Serilog;
 
 namespace SyriZo
 {
-	public class FakeDataService : IDataService
+	public partial class FakeDataService : IDataService
     {
 		public async Task<GroupsClientsMatters> TORRIDORData(bool sync = false)
 		{

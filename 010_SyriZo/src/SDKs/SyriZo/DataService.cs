@@ -12,9 +12,8 @@ using Bugsnag;
 
 namespace SyriZo
 {
-    public class DataService : IDataService
+    public partial class DataService : IDataService
     {
-        public static bool IsLogsSyncInProgress;
 
         public async Task<bool> SendTimerLog()
         {

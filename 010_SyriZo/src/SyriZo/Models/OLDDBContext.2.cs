@@ -2,7 +2,7 @@ using SyriZo;
 using System.Data.Entity;
 using System.IO;
 
-namespace SyriZo.Models.Old
+namespace SyriZo.Models
 {
     public class TORRIDORClassificationContext : DbContext
     {
@@ -15,6 +15,8 @@ namespace SyriZo.Models.Old
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             base.OnModelCreating(modelBuilder);
+            modelBuilder.Entity<AutoClassifyTORRIDOR>().ToTable("AutoClassifyGCMs");
+            modelBuilder.Entity<L3Path>().ToTable("L3Path");
         }
 
         public DbSet<TORRIDORTable> TORRIDORData { get; set; }
@@ -50,5 +52,7 @@ namespace SyriZo.Models.Old
         public DbSet<L3Path> L3Path { get; set; }
         public DbSet<MatterTask> MatterTask { get; set; }
         public DbSet<MatterSubTask> MatterSubTask { get; set; }
+        public DbSet<NetworkBandwidthParameters> NetworkBandwidthParameters { get; set; }
+        public DbSet<IgnoreIdleApplicationWebsites> IgnoreIdleApplicationWebsites { get; set; }
     }
 }

@@ -27,7 +27,7 @@ namespace SyriZo
         /// <summary>
         /// Validates user login details and fetches user details save login data in db.
         /// </summary>
-        public async Task<string> Init(string origin, string email, string password)
+        public async Task<string> APILogin(string origin, string email, string password)
         {
             var interfaces = NetworkInterface.GetAllNetworkInterfaces();
             var macaddr = string.Empty;
@@ -215,8 +215,8 @@ namespace SyriZo
             int timeZoneOffsetFromUTC = loginResponse.UserDetails.TimezoneOffset;
             var defaultPluginPathResponse = loginResponse.UserDetails.defaultPluginPath;
             var primaryPath = defaultPluginPathResponse.status && !string.IsNullOrEmpty(defaultPluginPathResponse.path) ? defaultPluginPathResponse.path : null;
-            var secondaryPath = loginResponse.UserDetails.secondaryPath;
-            var isPrimaryPathDefault = Convert.ToBoolean(loginResponse.UserDetails.isPrimaryPathDefault);
+            var secondaryPath = loginResponse.UserDetails.SecondaryPath;
+            var isPrimaryPathDefault = Convert.ToBoolean(loginResponse.UserDetails.IsPrimaryPathDefault);
 
             Constants.useStealthVersion = false;
             using (TORRIDORClassificationContext context = new DataServiceHelper().GetDBConnection())

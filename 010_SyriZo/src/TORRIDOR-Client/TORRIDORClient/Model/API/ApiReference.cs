@@ -78,6 +78,18 @@ namespace SyriZo
         }
 
         /// <summary>
+        /// Validates an SSO session of this machine at the origin.
+        /// </summary>
+        public async static Task<KeyValuePair<string, string>> ValidateSso(string ssoOrigin, string deviceName, string macAddress)
+        {
+            return await HttpHelper.ValidateSsoAsync(ssoOrigin?.ToLower(), Constants.ValidateSsoAction, new TORRIDORAuthenticateRequest
+            {
+                Device_Name = deviceName,
+                Mac_Address = macAddress
+            });
+        }
+
+        /// <summary>
         /// SSO login with certificate
         ///  </summary>
         /// <param name="ssoOrigin"></param>
@@ -224,7 +236,7 @@ namespace SyriZo
         public async static Task<string> UpdateOutlookMeeting
             (int creatorUserId, string subject, int terminalNodeId, string location, DateTime startTime, DateTime endTime, List<MeetingMembers> meetingMembersList, List<MeetingMembers> newlyAddedMembersInMeetingList, List<MeetingMembers> removedMembersFromMeetingList, string meetingId,string note, string assemblyVersion)
         {
-            return await HttpHelper.UpdateOutlookMeeting<bool>(Constants.UpdateOutlookMeeting, meetingId, new MeetingClassificationTable()
+            return await HttpHelper.UpdateOutlookMeeting<string>(Constants.UpdateOutlookMeeting, meetingId, new MeetingClassificationTable()
             {
                 LocationPoint = "NA",
                 CreatorUserId = creatorUserId,

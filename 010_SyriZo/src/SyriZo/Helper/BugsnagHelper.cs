@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Threading.Tasks;
+using Serilog;
+using SyriZo.Helper;
+
+namespace Bugsnag
+{
+    /// <summary>
+    /// Tabs of extra data sent with an error report.
+    /// </summary>
+    public class Metadata : Dictionary<string, object>
+    {
+        public void AddToTab(string tabName, object value)
+        {
+            this[tabName] = value;
+        }
+    }
+}
+
+namespace SyriZo
+{
+    /// <summary>
+    /// Reports errors to Bugsnag when the user's permission allows it and an API key is configured (appSettings BugsnagApiKey).
+    /// </summary>
+    public static class BugsnagHelper
+    {
+        public static Task NotifyAsync(Exception exception, Bugsnag.Metadata metadata)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    Log.Error(exception, "Error report: " + string.Join("; ", metadata ?? new Bugsnag.Metadata()));
+                    var apiKey = ConfigurationManager.AppSettings["BugsnagApiKey"];
+                    if (string.IsNullOrEmpty(apiKey) || !DataServiceHelper.GetDataService().GetBugsnagReportingPermission())
+                    {
+                        return;
+                    }
+                    var client = new Bugsnag.Client(new Bugsnag.Configuration(apiKey));
+                    client.Notify(exception, (report) =>
+                    {
+                        foreach (var tab in metadata ?? new Bugsnag.Metadata())
+                        {
+                            report.Event.Metadata.Add(tab.Key, tab.Value);
+                        }
+                    });
+                }
+                catch (Exception ex)
+                {
+                    Log.Error(ex, "BugsnagHelper.NotifyAsync");
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Linq;
+using SyriZo;
+using SyriZo.Helper;
+using SyriZo.Models;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class SyriZoDatabaseTests
+    {
+        [Fact]
+        public void NewDatabaseGetsSchemaAndSeededPlugins()
+        {
+            TestEnvironment.NewDatabase();
+            Assert.StartsWith(TestEnvironment.Root, Constants.TORRIDORDataDirectory);
+            using (var context = new DataServiceHelper().GetDBConnection())
+            {
+                var plugins = context.PluginIntegration.OrderBy(p => p.AppId).ToList();
+                Assert.Equal(new[] { "Word", "Excel", "Powerpoint", "Outlook", "AdobeAcrobatProDC" }, plugins.Select(p => p.AppName));
+                Assert.All(plugins, p => Assert.False(p.PluginStatus));
+                Assert.Empty(context.User);
+            }
+        }
+
+        [Fact]
+        public void OldTogglePluginRowsAreConverted()
+        {
+            TestEnvironment.NewDatabase();
+            using (var context = new DataServiceHelper().GetDBConnection())
+            {
+                context.Database.ExecuteSqlCommand("DELETE FROM PluginIntegrations; INSERT INTO TogglePlugins (PluginName, PluginStatus) VALUES (1, 1), (4, 0);");
+                context.Database.Initialize(true);
+            }
+            using (var context = new DataServiceHelper().GetDBConnection())
+            {
+                Assert.Empty(context.TogglePlugin);
+                var plugins = context.PluginIntegration.OrderBy(p => p.AppId).ToList();
+                Assert.Equal(new[] { 111111, 111112 }, plugins.Select(p => p.AppId));
+                Assert.False(plugins[0].PluginStatus);
+                Assert.True(plugins[1].PluginStatus);
+            }
+        }
+
+        [Fact]
+        public void RawSqlOnAutoClassifyTableRuns()
+        {
+            TestEnvironment.NewDatabase();
+            using (var context = new DataServiceHelper().GetDBConnection())
+            {
+                context.AutoClassifyTORRIDOR.Add(new AutoClassifyTORRIDOR { MatterId = 7 });
+                context.SaveChanges();
+                Assert.Equal(1, context.Database.SqlQuery<int>("SELECT COUNT(*) FROM AutoClassifyGCMs WHERE MatterId = 7").Single());
+                context.Database.ExecuteSqlCommand("DELETE FROM AutoClassifyGCMs;");
+                context.Database.ExecuteSqlCommand("DELETE FROM SQLITE_SEQUENCE WHERE name='AutoClassifyGCMs';");
+                Assert.Empty(context.AutoClassifyTORRIDOR);
+            }
+        }
+    }
+}

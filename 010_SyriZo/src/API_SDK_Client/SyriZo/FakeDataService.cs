@@ -14,7 +14,7 @@ using Serilog;
 
 namespace SyriZo
 {
-	public partial class FakeDataService : IDataService
+	public class FakeDataService : IDataService
     {
 		public async Task<GroupsClientsMatters> TORRIDORData(bool sync = false)
 		{
@@ -570,6 +570,36 @@ namespace SyriZo
         public List<string> GetIgnoreIdleAppsWebsites()
         {
             return null;
+        }
+
+        public bool IsAuthenticated()
+        {
+            return false;
+        }
+
+        public async Task<int> GetClassificationIdFromClassificationTextNew(string classificationText)
+        {
+            return 0;
+        }
+
+        public int GetClassificationIdOfDocFromPathNew(string pathOfDocument)
+        {
+            return 0;
+        }
+
+        public async Task<int> GetCaptureNetworkBandwidthAndSaveLocally()
+        {
+            return 0;
+        }
+
+        public bool SaveBandwidthTimerLog(List<NetworkBandwidthParameters> data)
+        {
+            return false;
+        }
+
+        public async Task<bool> SendBandwidthTimerLog()
+        {
+            return false;
         }
     }
 }

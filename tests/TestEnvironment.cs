@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using SyriZo;
 using SyriZo.Helper;
 using Xunit;
@@ -28,6 +30,15 @@ namespace Backend.Tests
         }
 
         public static string DatabasePath => Path.Combine(Constants.TORRIDORDataDirectory, "TORRIDORLogbase.sdf");
+
+        /// <summary>A self-signed certificate of the current user whose alternative name is the e-mail, as IdentityCertReader reads it.</summary>
+        public static X509Certificate2 IdentityCertificate(string email)
+        {
+            var der = Path.Combine(Root, "identity-" + email + ".der");
+            Directory.CreateDirectory(Root);
+            Process.Start(new ProcessStartInfo("openssl", $"req -x509 -newkey rsa:2048 -nodes -keyout {der}.key -outform DER -out {der} -days 1 -subj /CN={Environment.UserName} -addext subjectAltName=email:{email}") { UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+            return new X509Certificate2(der);
+        }
 
         /// <summary>A new, empty database, initialized as the SDK does it.</summary>
         public static void NewDatabase()

@@ -7,6 +7,7 @@ namespace SyriZo.Models
     public class AllUsersDetails
     {
         [Key]
+        [JsonIgnore]
         public int Id { get; set; }
 
         public int SrNo { get; set; }

@@ -26,7 +26,7 @@ namespace SyriZo
     /// </summary>
     public static class BugsnagHelper
     {
-        public static Task NotifyAsync(Exception exception, Bugsnag.Metadata metadata)
+        public static Task NotifyAsync(Exception exception, Bugsnag.Metadata metadata = null)
         {
             return Task.Run(() =>
             {

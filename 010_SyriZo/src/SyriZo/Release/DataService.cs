@@ -53,7 +53,7 @@ namespace SyriZo
                         {
                             L3Path path = context.L3Path
                                 .OrderByDescending(x => x.MatterPath.Length)
-                                .Where(x => classificationText.ToLower().StartsWith(x.MatterPath))
+                                .Where(x => classificationText.ToLower().StartsWith(x.MatterPath.ToLower()))
                                 .FirstOrDefault();
                             id = path?.MatterId ?? 0;
                         }
@@ -187,7 +187,7 @@ namespace SyriZo
                 {
                     using (TORRIDORClassificationContext context = new DataServiceHelper().GetDBConnection())
                     {
-                        string query = "SELECT cast(c.ServerId as nvarchar(100)) + '-' + cast(b.ServerId as nvarchar(100)) + '-' + cast(a.ServerId as nvarchar(100)) as ServerIdsHierarchy \r\n                                                        FROM PathNodes a, PathNodes b, PathNodes c \r\n                                                        WHERE a.ServerId = {0} and a.IsTerminal = 1 and a.ParentId = b.a and b.ParentId = c.a";
+                        string query = "SELECT cast(c.ServerId as nvarchar(100)) || '-' || cast(b.ServerId as nvarchar(100)) || '-' || cast(a.ServerId as nvarchar(100)) as ServerIdsHierarchy \r\n                                                        FROM PathNodes a, PathNodes b, PathNodes c \r\n                                                        WHERE a.ServerId = {0} and a.IsTerminal = 1 and a.ParentId = b.Id and b.ParentId = c.Id";
                         hierarchy = context.Database.SqlQuery<string>(query, terminalNodeId.Value).Single().ToString();
                     }
                 }

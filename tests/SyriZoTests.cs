@@ -27,7 +27,7 @@ namespace Backend.Tests
         [Fact]
         public void S3_SavesTimerLogsAndRecentLogs()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.True(ds.SaveTimerLog(Log("Word", "a.docx")));
             Assert.True(ds.SaveTimerLog(new List<TimerLogItem> { Log("Word", "b.docx", 10), Log("Excel", "c.xlsx") }));
             Assert.Equal(new[] { "a.docx", "b.docx", "c.xlsx" }, Db(db => db.TimerLog.OrderBy(l => l.Id).ToList()).Select(l => JsonConvert.DeserializeObject<TimerLogItem>(l.Item).Title));
@@ -41,7 +41,7 @@ namespace Backend.Tests
         [Fact]
         public void S3_RecentLogsKeepTheLast20AndSyncAgeCountsHoursThenDays()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             ds.SaveTimerLog(Enumerable.Range(1, 15).Select(i => Log("Word", "t" + i, 10)).ToList());
             ds.SaveTimerLog(Enumerable.Range(16, 10).Select(i => Log("Word", "t" + i, 10)).ToList());
             Assert.Equal(Enumerable.Range(6, 20).Select(i => "t" + i), ds.RetrieveRecentLogs().OrderBy(r => r.ID).Select(r => r.Title));
@@ -55,7 +55,7 @@ namespace Backend.Tests
         [Fact]
         public void S3_UpdateUnclassifiedEntriesOnlyTouchesUnclassifiedLogsOfThatAppAndDocument()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             ds.SaveTimerLog(new List<TimerLogItem> { Log("Word", "Report.docx - Word"), Log("Excel", "Report.docx"), Log("Word", "Report.docx", 11), Log("Word", "Other.docx") });
             Assert.Equal(1, ds.UpdateUnclassifiedEntries("Report", 10, "Word"));
             Assert.Equal(new int?[] { 10, null, 11, null }, Db(db => db.TimerLog.OrderBy(l => l.Id).ToList()).Select(l => JsonConvert.DeserializeObject<TimerLogItem>(l.Item).MatterId));
@@ -66,7 +66,7 @@ namespace Backend.Tests
         [Fact]
         public void S4_ClassifiesOutlookMails()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.True(ds.ClassifyEmail("conv1", "1-2-11", "Offer", "ann@velveza.example", 0));
             Assert.True(ds.ClassifyEmail("conv1", "1-2-10", "Offer (ignored on update)", "ann@velveza.example", 0));
             Assert.Equal("1-2-10", ds.GetEmailClassification("conv1", "ann@velveza.example"));
@@ -95,7 +95,7 @@ namespace Backend.Tests
         [Fact]
         public void S9_PrivacyModeLog()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.Null(ds.GetIncognitoLogs());
             Assert.False(IncognitoClass.IsIncognitoModeOn);
             var on = DateTime.UtcNow.AddMinutes(-5);
@@ -114,7 +114,7 @@ namespace Backend.Tests
         [Fact]
         public void S11_SupportTicketsMoveFromPendingToClosedOrDiscarded()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             var late = ds.RaiseNewTicket(DateTime.Now, 5);
             var early = ds.RaiseNewTicket(DateTime.Now.AddHours(-1), 5);
             var third = ds.RaiseNewTicket(DateTime.Now.AddHours(1), 5);
@@ -131,7 +131,7 @@ namespace Backend.Tests
         [Fact]
         public void S13_RecentMattersAndAutoClassification()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.Null(ds.RetrieveRecentTerminalNodes());
             ds.AddRecentTerminalNode(10);
             ds.AddRecentTerminalNode(10);
@@ -147,7 +147,7 @@ namespace Backend.Tests
         [Fact]
         public void S13_RecentMattersKeepFive()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             foreach (var matter in Enumerable.Range(1, 7)) ds.AddRecentTerminalNode(matter);
             Assert.Equal(new[] { 3, 4, 5, 6, 7 }, ds.RetrieveRecentTerminalNodes().Select(r => r.MatterId).OrderBy(m => m));
         }
@@ -180,8 +180,8 @@ namespace Backend.Tests
         [Fact]
         public void S18_AssignedMattersComeFromTheLocalTreeUntilSet()
         {
-            LocalTree.SignIn();
-            LocalTree.Seed();
+            SdkTree.SignIn();
+            SdkTree.Seed();
             AssignedMattersClass.AssignedMattersList = null;
             Assert.Equal(new[] { 10, 11 }, AssignedMattersClass.AssignedMattersList.OrderBy(m => m));
             AssignedMattersClass.AssignedMattersList = new List<int> { 12 };
@@ -192,13 +192,13 @@ namespace Backend.Tests
         [Fact]
         public void S2_LocalTreeMattersTasksAndSubTasks()
         {
-            LocalTree.SignIn();
-            LocalTree.Seed();
+            SdkTree.SignIn();
+            SdkTree.Seed();
             var tree = ds.LocalGCMTSData();
             Assert.Equal("Acme", tree.Single().GroupName);
             Assert.Equal(new[] { "Matter", "Matter Extra" }, tree.Single().L2s.Single().L3s.Select(m => m.MatterName).OrderBy(n => n));
             Assert.Equal(new[] { 10, 11 }, ds.GetAssignedMatterList().OrderBy(m => m));
-            Assert.Equal(new[] { LocalTree.MatterPath, LocalTree.MatterPath + " Extra" }, ds.GetL3Paths().Select(p => p.MatterPath));
+            Assert.Equal(new[] { SdkTree.MatterPath, SdkTree.MatterPath + " Extra" }, ds.GetL3Paths().Select(p => p.MatterPath));
             Assert.Equal("Draft", ds.GetMatterTasks(10).Single().MatterTaskName);
             Assert.Empty(ds.GetMatterTasks(11));
             Assert.Equal("Review", ds.GetTaskSubTasks(100).Single().MatterSubTaskName);
@@ -211,18 +211,18 @@ namespace Backend.Tests
         [Fact]
         public void S2_ClassificationLookUps()
         {
-            LocalTree.SignIn();
-            LocalTree.Seed();
-            var old = LocalTree.MatterPath.ToLower();
+            SdkTree.SignIn();
+            SdkTree.Seed();
+            var old = SdkTree.MatterPath.ToLower();
             Assert.Equal(old, ds.GetClassificationTextFromClassificationId(10));
-            Assert.Equal(LocalTree.MatterPath, ds.GetClassificationTextFromClassificationIdNew(10));
+            Assert.Equal(SdkTree.MatterPath, ds.GetClassificationTextFromClassificationIdNew(10));
             Assert.Null(ds.GetClassificationTextFromClassificationIdNew(99));
             Assert.Equal(new[] { old, null }, ds.GetClassificationTextFromClassificationId(new List<int?> { 10, 99 }).Result.Select(p => p.Value));
-            Assert.Equal(new[] { LocalTree.MatterPath }, ds.GetClassificationTextFromClassificationIdNew(new List<int?> { 10 }).Result.Select(p => p.Value));
-            Assert.Equal(10, ds.GetClassificationIdFromClassificationText(Path.Combine(LocalTree.MatterPath, "Drafts")).Result);
+            Assert.Equal(new[] { SdkTree.MatterPath }, ds.GetClassificationTextFromClassificationIdNew(new List<int?> { 10 }).Result.Select(p => p.Value));
+            Assert.Equal(10, ds.GetClassificationIdFromClassificationText(Path.Combine(SdkTree.MatterPath, "Drafts")).Result);
             Assert.Equal(0, ds.GetClassificationIdFromClassificationText("Acme").Result);
-            Assert.Equal(10, ds.GetClassificationIdFromClassificationTextNew(LocalTree.MatterPath).Result);
-            Assert.Equal(11, ds.GetClassificationIdFromClassificationTextNew(Path.Combine(LocalTree.MatterPath + " Extra", "x")).Result);
+            Assert.Equal(10, ds.GetClassificationIdFromClassificationTextNew(SdkTree.MatterPath).Result);
+            Assert.Equal(11, ds.GetClassificationIdFromClassificationTextNew(Path.Combine(SdkTree.MatterPath + " Extra", "x")).Result);
             Assert.Equal("1-2-10", ds.GetLevelIdsHierarchyFromTerminalNode(10));
             Assert.Equal("", ds.GetLevelIdsHierarchyFromTerminalNode(null));
             Assert.Equal(10, ds.GetTerminalNodes().Single().ServerId);
@@ -233,20 +233,20 @@ namespace Backend.Tests
         [Fact]
         public void S2_DocumentFolderClassificationBelowPrimaryOrSecondaryPath()
         {
-            LocalTree.SignIn(LocalTree.Secondary);
-            LocalTree.Seed();
-            Assert.Equal(10, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(LocalTree.Primary, LocalTree.MatterPath)));
-            Assert.Equal(11, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(LocalTree.Secondary, LocalTree.MatterPath + " Extra", "Sub")));
-            Assert.Equal(10, ds.GetClassificationIdOfDocFromPath(Path.Combine(LocalTree.Secondary, LocalTree.MatterPath)));
-            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(TestEnvironment.Root, "Elsewhere", LocalTree.MatterPath)));
-            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(LocalTree.Primary + "2" + Path.DirectorySeparatorChar + LocalTree.MatterPath));
-            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(LocalTree.Primary));
+            SdkTree.SignIn(SdkTree.Secondary);
+            SdkTree.Seed();
+            Assert.Equal(10, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(SdkTree.Primary, SdkTree.MatterPath)));
+            Assert.Equal(11, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(SdkTree.Secondary, SdkTree.MatterPath + " Extra", "Sub")));
+            Assert.Equal(10, ds.GetClassificationIdOfDocFromPath(Path.Combine(SdkTree.Secondary, SdkTree.MatterPath)));
+            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(Path.Combine(TestEnvironment.Root, "Elsewhere", SdkTree.MatterPath)));
+            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(SdkTree.Primary + "2" + Path.DirectorySeparatorChar + SdkTree.MatterPath));
+            Assert.Equal(0, ds.GetClassificationIdOfDocFromPathNew(SdkTree.Primary));
         }
 
         [Fact]
         public void S2_OlderTreeIsReadFromTheStoredData()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.Null(ds.TORRIDORData().Result);
             var data = new GroupsClientsMatters { Matters = new List<TORRIDORMatter> { new TORRIDORMatter { MatterId = 10, MatterName = "Matter" } } };
             Db(db => db.TORRIDORData.Add(new TORRIDORTable { Data = JsonConvert.SerializeObject(data), UpdatedOn = DateTime.Now }));
@@ -258,7 +258,7 @@ namespace Backend.Tests
         [Fact]
         public void S7_UserSettingsAndLocalPermissions()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Db(db => db.User.First().LiteVersion = 1);
             Assert.Equal(1, ds.UseLiteVersion());
             ds.SetUserDefaultPath(false);
@@ -281,7 +281,7 @@ namespace Backend.Tests
         [Fact]
         public void S7_PluginsFollowTheUsersIntegrationsAndLiteVersionEnablesNone()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             ds.SetPluginStatus(111112, true);
             var user = new UserDetails { LiteVersion = 1, PluginIntegration = new List<PluginIntegration> { new PluginIntegration { AppId = 111111 }, new PluginIntegration { AppId = 111112 } } };
             Assert.False(ds.UpdatePluginStatusOfApplns(user));
@@ -296,7 +296,7 @@ namespace Backend.Tests
         [Fact]
         public void S7_AccessPermissionsDecideTheSecondaryPathAndPrivacyMode()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             UserDetails FromApi(int multiplePaths) => new UserDetails { UserAccessPermissions = new UserAccessPermissions { AllowMultipleBasePaths = multiplePaths, AllowIncognito = 0, CanCreateMatter = 1 } };
             ds.UpdateUserPermissionsLocally(new List<UserDetails> { FromApi(1) });
             var user = ds.GetUserInfo();
@@ -315,7 +315,7 @@ namespace Backend.Tests
         [Fact]
         public void S8_Terminology()
         {
-            LocalTree.SignIn();
+            SdkTree.SignIn();
             Assert.Equal("Matter", ds.GetTerminology("Matter"));
             ds.SaveTerminology("Matter", "Case");
             ds.SaveTerminology("Client", "Customer");

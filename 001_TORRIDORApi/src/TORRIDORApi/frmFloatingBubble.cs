@@ -190,7 +190,7 @@ namespace SyriZo
                         {
                             dataService.UpdateAutoClassifyTORRIDOR(xmlOB.TerminalNodeId, xmlOB.TaskId, xmlOB.SubTaskId);
 
-                            string[] splitText = text.Split('\\');
+                            string[] splitText = text.Split('\\', '/');
                             labelMsg.Text = splitText[splitText.Length - 1];
                             toolTip1.RemoveAll();
                             toolTip1.SetToolTip(button1, "Drag to move Velveza Bubble\nToggle-Off from Velveza Panel to hide");
@@ -268,7 +268,7 @@ namespace SyriZo
                         string text = dataService.GetClassificationTextFromClassificationIdNew(autoClassification.MatterId);
                         if (!string.IsNullOrEmpty(text))
                         {
-                            string[] splitText = text.Split('\\');
+                            string[] splitText = text.Split('\\', '/');
                             labelMsg.Text = splitText[splitText.Length - 1];
                         }
                         else
@@ -391,7 +391,7 @@ namespace SyriZo
                     {
                         dataService.UpdateAutoClassifyTORRIDOR(xmlOB.TerminalNodeId, xmlOB.TaskId, xmlOB.SubTaskId);
 
-                        string[] splitText = text.Split('\\');
+                        string[] splitText = text.Split('\\', '/');
                         labelMsg.Text = splitText[splitText.Length - 1];
                         toolTip1.RemoveAll();
                         toolTip1.SetToolTip(button1, "Drag to move Velveza Bubble\nToggle-Off from Velveza Panel to hide");

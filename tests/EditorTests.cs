@@ -39,7 +39,7 @@ namespace Backend.Tests
             ready.Wait();
         }
 
-        public static void Run(Action body)
+        public static void Run(Action body, bool closeForms = true)
         {
             ExceptionDispatchInfo error = null;
             using (var done = new ManualResetEventSlim())
@@ -47,7 +47,7 @@ namespace Backend.Tests
                 work.Add(() =>
                 {
                     try { body(); } catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
-                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList()) form.Close();
+                    if (closeForms) foreach (var form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList()) form.Close();
                     done.Set();
                 });
                 done.Wait();

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using SyriZo;
 using SyriZo.Helper;
@@ -11,10 +12,11 @@ namespace Backend.Tests
         [Fact]
         public void NewDatabaseGetsSchemaAndSeededPlugins()
         {
-            TestEnvironment.NewDatabase();
+            File.Delete(TestEnvironment.DatabasePath);
             Assert.StartsWith(TestEnvironment.Root, Constants.TORRIDORDataDirectory);
             using (var context = new DataServiceHelper().GetDBConnection())
             {
+                context.Database.Initialize(true);
                 var plugins = context.PluginIntegration.OrderBy(p => p.AppId).ToList();
                 Assert.Equal(new[] { "Word", "Excel", "Powerpoint", "Outlook", "AdobeAcrobatProDC" }, plugins.Select(p => p.AppName));
                 Assert.All(plugins, p => Assert.False(p.PluginStatus));

@@ -27,7 +27,12 @@ namespace Backend.Tests
             TestEnvironment.NewDatabase();
         }
 
-        private void SignIn() => Assert.False(string.IsNullOrEmpty(service.APILogin(server.Origin, "alice@velveza.test", "alice-pass").Result));
+        /// <summary>Signs in and waits for the terminology, which sign-in fetches in the background, to be stored.</summary>
+        private void SignIn()
+        {
+            Assert.False(string.IsNullOrEmpty(service.APILogin(server.Origin, "alice@velveza.test", "alice-pass").Result));
+            for (int i = 0; i < 50 && service.GetTerminology("subtask") == "subtask"; i++) Thread.Sleep(100);
+        }
 
         private static TORRIDORClassificationContext Db() => new DataServiceHelper().GetDBConnection();
 
@@ -46,7 +51,6 @@ namespace Backend.Tests
             Assert.True(service.GetEditorType());
             Assert.True(service.GetAllowAutoClassifyPermission());
             Assert.Contains(service.GetPluginStatus(), p => p.PluginStatus);
-            for (int i = 0; i < 50 && service.GetTerminology("L3") == null; i++) Thread.Sleep(100);
             Assert.Equal("Matter", service.GetTerminology("L3"));
 
             Assert.True(service.LogoutAndFlushData().Result);

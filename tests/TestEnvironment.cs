@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using SyriZo;
 using SyriZo.Helper;
@@ -40,12 +41,19 @@ namespace Backend.Tests
             return new X509Certificate2(der);
         }
 
-        /// <summary>A new, empty database, initialized as the SDK does it.</summary>
+        /// <summary>
+        /// A new, empty database, initialized as the SDK does it. Its rows are deleted rather than its file, as work that
+        /// an earlier test started in the background (sign-in fetches the terminology so) may still write to it.
+        /// </summary>
         public static void NewDatabase()
         {
-            File.Delete(DatabasePath);
             using (var context = new DataServiceHelper().GetDBConnection())
             {
+                context.Database.Initialize(false);
+                foreach (var table in context.Database.SqlQuery<string>("SELECT name FROM sqlite_master WHERE type = 'table'").ToList())
+                {
+                    context.Database.ExecuteSqlCommand("DELETE FROM [" + table + "]");
+                }
                 context.Database.Initialize(true);
             }
         }

@@ -31,7 +31,7 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            forms.ForEach(f => f.Dispose());
+            Ui.Run(() => forms.ForEach(f => f.Dispose()));
             processes.ForEach(p => { p.Kill(); p.WaitForExit(); });
             locks.ForEach(l => l.Dispose());
             Directory.Delete(root, true);
@@ -47,11 +47,17 @@ namespace Backend.Tests
             return path;
         }
 
+        // Shown on the test run's one WinForms thread (Ui), as Mono's WinForms wants
         private Form Window(string title)
         {
-            var form = new Form { Text = title, ShowInTaskbar = false };
-            form.Show();
-            Application.DoEvents();
+            Form form = null;
+            Ui.Run(() =>
+            {
+                form = new Form { Text = title, ShowInTaskbar = false };
+                form.Show();
+                form.CreateControl();
+                Application.DoEvents();
+            }, false);
             forms.Add(form);
             return form;
         }
@@ -242,8 +248,7 @@ namespace Backend.Tests
                 }
                 while (!Rewritten() && DateTime.Now < deadline)
                     Thread.Sleep(50);
-                form.Text = root + @"\proj\app.js - proj - Visual Studio Code";
-                Application.DoEvents();
+                Ui.Run(() => { form.Text = root + @"\proj\app.js - proj - Visual Studio Code"; Application.DoEvents(); }, false);
                 worker.Join();
 
                 Assert.Equal(Json(new Record(1, "code", root + @"\proj\app.js", "")), json);

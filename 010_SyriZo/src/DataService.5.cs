@@ -406,13 +406,13 @@ namespace SyriZo
         public int GetClassificationIdOfDocFromPath(string pathOfDocument)
         {
             var text = GetClassificationTextOfFolder(pathOfDocument);
-            return string.IsNullOrEmpty(text) ? 0 : GetClassificationIdFromClassificationText(text).Result;
+            return string.IsNullOrEmpty(text) ? 0 : Task.Run(() => GetClassificationIdFromClassificationText(text)).Result;
         }
 
         public int GetClassificationIdOfDocFromPathNew(string pathOfDocument)
         {
             var text = GetClassificationTextOfFolder(pathOfDocument);
-            return string.IsNullOrEmpty(text) ? 0 : GetClassificationIdFromClassificationTextNew(text).Result;
+            return string.IsNullOrEmpty(text) ? 0 : Task.Run(() => GetClassificationIdFromClassificationTextNew(text)).Result;
         }
 
         #endregion Classification of a document's folder

@@ -53,7 +53,9 @@ namespace Microsoft.Office.Interop.Excel
         public RecentFiles RecentFiles { get; } = new RecentFiles();
         public bool Ready => true;
         public bool DisplayAlerts { get; set; } = true;
-        public int Hwnd => 0;
+        readonly System.Lazy<System.Windows.Forms.Form> window = new System.Lazy<System.Windows.Forms.Form>(() => new System.Windows.Forms.Form { Text = "Excel", ShowInTaskbar = false });
+        /// <summary>Excel's main window (a hidden form here), the owner of the add-in's message boxes.</summary>
+        public int Hwnd => (int)window.Value.Handle;
 
         public event AppEvents_NewWorkbookEventHandler NewWorkbook;
         public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;

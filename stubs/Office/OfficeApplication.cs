@@ -55,7 +55,6 @@ namespace OfficeStandIn
         protected virtual void OnOpen(OfficeDocument doc) { }
         protected virtual void OnActivate(OfficeDocument doc) { }
         protected virtual bool OnBeforeSave(OfficeDocument doc, bool saveAsUI) => false;
-        protected virtual void OnSaving(OfficeDocument doc) { }
         protected virtual void OnSaved(OfficeDocument doc) { }
         protected virtual void OnClosing(OfficeDocument doc) { }
         protected virtual void OnLastClosed() { }
@@ -79,8 +78,9 @@ namespace OfficeStandIn
             doc.App = this;
             doc.FullName = NewName + ++created;
             Docs.Add(doc);
+            Active = doc; // its window is Office's active one when the new-document event is raised
             OnNew(doc);
-            if (!doc.Closed) Activate(doc);
+            if (!doc.Closed) OnActivate(doc);
             return doc;
         }
 
@@ -101,8 +101,6 @@ namespace OfficeStandIn
         public void Save(OfficeDocument doc, string path = null)
         {
             if (OnBeforeSave(doc, path == null && !System.IO.Path.IsPathRooted(doc.FullName))) return;
-            OnSaving(doc);
-            if (doc.Closed) return;
             if (path == null && doc.IsReadOnly) throw new COMException(doc.Name + " is read-only.");
             doc.Write(path ?? (System.IO.Path.IsPathRooted(doc.FullName) ? doc.FullName : doc.FullName + DefaultExtension));
             OnSaved(doc);

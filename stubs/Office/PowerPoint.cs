@@ -1,7 +1,8 @@
 // Stand-in for Microsoft.Office.Interop.PowerPoint: the application, its presentations (files, see OfficeApplication)
 // and the events the add-in hooks. Order: open = PresentationOpen, WindowActivate; new = AfterNewPresentation,
-// WindowActivate; save = PresentationBeforeSave (may cancel), PresentationSave, write; close = PresentationCloseFinal
-// (still counted), then the next presentation's WindowActivate.
+// WindowActivate; save = PresentationBeforeSave (may cancel), write, PresentationSave (as PowerPoint raises it: once the
+// file is written, under its new name after a Save As); close = PresentationCloseFinal (still counted), then the next
+// presentation's WindowActivate.
 using Microsoft.Office.Core;
 using OfficeStandIn;
 
@@ -58,7 +59,7 @@ namespace Microsoft.Office.Interop.PowerPoint
         protected override void OnOpen(OfficeDocument doc) => Raise("PresentationOpen", () => PresentationOpen?.Invoke((Presentation)doc));
         protected override void OnActivate(OfficeDocument doc) =>
             Raise("WindowActivate", () => WindowActivate?.Invoke((Presentation)doc, new DocumentWindow((Presentation)doc)));
-        protected override void OnSaving(OfficeDocument doc) => Raise("PresentationSave", () => PresentationSave?.Invoke((Presentation)doc));
+        protected override void OnSaved(OfficeDocument doc) => Raise("PresentationSave", () => PresentationSave?.Invoke((Presentation)doc));
         protected override void OnClosing(OfficeDocument doc) => Raise("PresentationCloseFinal", () => PresentationCloseFinal?.Invoke((Presentation)doc));
 
         protected override bool OnBeforeSave(OfficeDocument doc, bool saveAsUI)

@@ -39,6 +39,16 @@ namespace PowerPointVSTOClassification
         {
             try
             {
+                Application.AfterNewPresentation += Application_AfterNewPresentation;
+                Application.WindowActivate += Application_WindowActivate;
+                Application.PresentationOpen += Application_PresentationOpen;
+                Application.PresentationSave += Application_PresentationSave;
+                Application.PresentationCloseFinal += Application_PresentationCloseFinal;
+                Application.PresentationBeforeSave += Application_PresentationBeforeSave;
+                Globals.Ribbons.Classification.Load += Classification_Load;
+                timerForUnclassifiedPpt.Tick += UnclassifiedTimerEvent;
+                timerForSaveAsPpt.Tick += SaveAsTimerEvent;
+                timerForSavePpt.Tick += SaveTimerEvent;
             }
             catch { }
         }
@@ -57,7 +67,7 @@ namespace PowerPointVSTOClassification
                 {
                     XMLValue classificationFromMetadata = GetCustomXmlPartByNamespace<XMLValue>(Application.ActivePresentation);
                     Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(classificationFromMetadata?.TerminalNodeId);
-                    if (!Application.ActivePresentation.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase) &&
+                    if (!Application.ActivePresentation.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase) &&
                         Application.ActivePresentation.ReadOnly != MsoTriState.msoTrue )
                     {
                         ActiveWindowPpt = Application.ActivePresentation.FullName;
@@ -100,7 +110,7 @@ namespace PowerPointVSTOClassification
                 {
                     XMLValue classificationFromMetadata = GetCustomXmlPartByNamespace<XMLValue>(Application?.ActivePresentation);
                     Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(classificationFromMetadata?.TerminalNodeId);
-                    if (!Application.ActivePresentation.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase) &&
+                    if (!Application.ActivePresentation.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase) &&
                        Application.ActivePresentation.ReadOnly != MsoTriState.msoTrue )
                     {
                         ActiveWindowPpt = Application.ActivePresentation?.FullName;
@@ -206,7 +216,7 @@ namespace PowerPointVSTOClassification
                                 }
                             }
 
-                            if (!ppt.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                            if (!ppt.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 timerForSavePpt.Tag = ppt;
                                 timerForSavePpt.Start();
@@ -216,7 +226,7 @@ namespace PowerPointVSTOClassification
                             timerForUnclassifiedPpt.Tag = ppt;
                             timerForUnclassifiedPpt.Start();
                         }
-                        else if (ppt.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                        else if (ppt.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase))
                         {
                             Cancel = true;
                             timerForSaveAsPpt.Tag = ppt;
@@ -384,7 +394,7 @@ namespace PowerPointVSTOClassification
                 string pathFromClassification = Constants.GetSafePath((Path.Combine(basePath, classificationTextValue)));
                 strBuilder.Append($"\npathFromPPT : {pathFromPPT} pathFromClassification : {pathFromClassification}\n");
 
-                if (!$"{pathFromPPT}\\".StartsWith($"{pathFromClassification}\\", StringComparison.InvariantCultureIgnoreCase)) //path not same from where document opened and where it needs to be saved
+                if (!$"{pathFromPPT}{Path.DirectorySeparatorChar}".StartsWith($"{pathFromClassification}{Path.DirectorySeparatorChar}", StringComparison.InvariantCultureIgnoreCase)) //path not same from where document opened and where it needs to be saved
                 {
                     int classificationIdFromPPT = dataService.GetClassificationIdOfDocFromPathNew(pathFromPPT);
 

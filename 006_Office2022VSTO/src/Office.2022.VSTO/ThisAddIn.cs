@@ -46,7 +46,7 @@ namespace ExcelVSTOClassification
                 {
                     var xmlValue = this.GetCustomXmlPartByNamespace<XMLValue>(Application.ActiveWorkbook);
                     Globals.Ribbons.Classification.ClassificationText = dataServiceObj.GetClassificationTextFromClassificationIdNew(xmlValue?.TerminalNodeId);
-                    if (!Application.ActiveWorkbook.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                    if (!Application.ActiveWorkbook.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase))
                     {
                         ActiveWindowWbook = Application.ActiveWorkbook.FullName;
                         UpdateClassificationFromMetadata(Application.ActiveWorkbook);
@@ -87,7 +87,7 @@ namespace ExcelVSTOClassification
                     Globals.Ribbons.Classification.ClassificationText = dataServiceObj.GetClassificationTextFromClassificationIdNew(xmlValue?.TerminalNodeId);
 
                     ActiveWindowWbook = Application.ActiveWorkbook?.FullName;
-                    if (!Application.ActiveWorkbook.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                    if (!Application.ActiveWorkbook.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase))
                     {
                         UpdateClassificationFromMetadata(Application.ActiveWorkbook);
                     }
@@ -162,7 +162,7 @@ namespace ExcelVSTOClassification
                                 }
                             }
 
-                            if (!wBook.Path.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                            if (!wBook.Path.StartsWith(CommonService.InternetCache, StringComparison.InvariantCultureIgnoreCase))
                             {
                                 wBook.Save();
                             }
@@ -293,7 +293,7 @@ namespace ExcelVSTOClassification
 
                 var pathFromClassification = Path.Combine(basePath, finalClassification).GetSafePath();
                 log.Append($"\npathFromWorkbook : {pathFromWorkbook} pathFromClassification : {pathFromClassification}\n");
-                if (!$@"{pathFromWorkbook}\".StartsWith($@"{pathFromClassification}\", StringComparison.InvariantCultureIgnoreCase))
+                if (!$"{pathFromWorkbook}{Path.DirectorySeparatorChar}".StartsWith($"{pathFromClassification}{Path.DirectorySeparatorChar}", StringComparison.InvariantCultureIgnoreCase))
                 {
                     var cIdFromPath = dataServiceObj.GetClassificationIdOfDocFromPathNew(pathFromWorkbook);
                     var cIdFromMetadata = (int)finalXMLValue?.TerminalNodeId;

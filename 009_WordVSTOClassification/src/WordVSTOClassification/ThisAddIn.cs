@@ -47,6 +47,14 @@ namespace WordVSTOClassification
 
         async private void ThisAddIn_Startup(object sender, System.EventArgs e)
         {
+            Application.NewDocument += WdEvents2_NewDocument;
+            Application.DocumentChange += Application_DocumentChange;
+            Application.DocumentBeforeSave += Application_DocumentBeforeSave;
+            WordSaveHandler wsh = new WordSaveHandler(Application);
+            wsh.AfterUiSaveEvent += wsh_AfterUiSaveEvent;
+            wsh.AfterSaveEvent += wsh_AfterSaveEvent;
+            wsh.AfterAutoSaveEvent += wsh_AfterAutoSaveEvent;
+            Globals.Ribbons.Classification.Load += ClassificationRibbon_Load;
         }
 
         // Ribbon Load
@@ -59,7 +67,7 @@ namespace WordVSTOClassification
                     XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Application.ActiveDocument);
 
                     Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(NewXMLValue?.TerminalNodeId);
-                    if (!Application.ActiveDocument.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
+                    if (!Application.ActiveDocument.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
                     {
                         ActiveWindowDoc = Application.ActiveDocument.FullName;
                         UpdateClassificationFromMetadata(Application.ActiveDocument);
@@ -94,7 +102,7 @@ namespace WordVSTOClassification
 
         private void wsh_AfterAutoSaveEvent(Document doc, bool isClosed)
         {
-            if (!doc.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+            if (!doc.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase))
             {
                 Application_DocumentAfterSave(doc);
             }
@@ -125,7 +133,7 @@ namespace WordVSTOClassification
                         XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Application?.ActiveDocument);
 
                         Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(NewXMLValue?.TerminalNodeId);
-                        if (!Application.ActiveDocument.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
+                        if (!Application.ActiveDocument.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
                         {
                             ActiveWindowDoc = Application.ActiveDocument?.FullName;
                             UpdateClassificationFromMetadata(Application.ActiveDocument);
@@ -151,7 +159,7 @@ namespace WordVSTOClassification
                 }
 
                 //Allow saving document inside cache folder
-                if (Doc.ReadOnly && !Doc.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                if (Doc.ReadOnly && !Doc.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return;
                 }
@@ -209,7 +217,7 @@ namespace WordVSTOClassification
                                 catch { }
                             }
                         }
-                        if (!Doc.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                        if (!Doc.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase))
                         {
                             Doc.Save();
                         }
@@ -221,7 +229,7 @@ namespace WordVSTOClassification
                         Doc.Activate();
                         Globals.Ribbons.Classification.UpdateClassification(false, Doc);
                     }
-                    else if (Doc.Path.StartsWith(System.Environment.GetFolderPath(Environment.SpecialFolder.InternetCache), StringComparison.InvariantCultureIgnoreCase))
+                    else if (Doc.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase))
                     {
                         Application_DocumentAfterSave(Doc);
                         Cancel = true;
@@ -321,8 +329,8 @@ namespace WordVSTOClassification
                     //Use path from Tree Structure
                     pathFromClassification = GetSafePath(Path.Combine(basePath, classificationPath));
                     sb.Append("\npathFromDocument : " + pathFromDocument + " pathFromClassification : " + pathFromClassification + "\n");
-                    if (!(pathFromDocument + @"\")
-                        .StartsWith(pathFromClassification + @"\", StringComparison.InvariantCultureIgnoreCase))
+                    if (!(pathFromDocument + Path.DirectorySeparatorChar)
+                        .StartsWith(pathFromClassification + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
                     {
                         int originalStorageId = dataService.GetClassificationIdOfDocFromPathNew(pathFromDocument);
                         int newId = XMLValue?.TerminalNodeId ?? default;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml.Serialization;
@@ -79,6 +78,10 @@ namespace SyriZo
 
         public static string GetSafePath(this string path)
         {
+            if (string.IsNullOrEmpty(path))
+            {
+                return "";
+            }
             var invalid = Path.GetInvalidPathChars().Concat(new[] { ':', '*', '?', '"', '<', '>', '|' }).ToArray();
             var root = Path.GetPathRoot(path ?? "") ?? "";
             return root + new string((path ?? "").Substring(root.Length).Where(c => !invalid.Contains(c)).ToArray()).Trim();
@@ -118,26 +121,24 @@ namespace SyriZo
         }
 
         /// <summary>
-        /// Shows a small message window at the bottom right of the screen for the given milliseconds.
+        /// Shows a small message window at the bottom right of the screen for the given milliseconds,
+        /// on the thread of the program's open windows (a program without windows only logs it).
         /// </summary>
         public static void ToastNotification(string message, int duration)
         {
             Log.Information("Toast: " + message);
-            var thread = new Thread(() =>
+            var owner = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.IsHandleCreated);
+            owner?.BeginInvoke((Action)(() =>
             {
-                using (var toast = new Form { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, TopMost = true, Size = new Size(320, 60), StartPosition = FormStartPosition.Manual, Text = message })
-                using (var timer = new System.Windows.Forms.Timer { Interval = Math.Max(duration, 1) })
-                {
-                    toast.Controls.Add(new Label { Text = message, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
-                    var area = Screen.PrimaryScreen.WorkingArea;
-                    toast.Location = new Point(area.Right - toast.Width - 10, area.Bottom - toast.Height - 10);
-                    timer.Tick += (s, e) => toast.Close();
-                    timer.Start();
-                    Application.Run(toast);
-                }
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
+                var toast = new Form { FormBorderStyle = FormBorderStyle.None, ShowInTaskbar = false, TopMost = true, Size = new Size(320, 60), StartPosition = FormStartPosition.Manual, Text = message };
+                var timer = new System.Windows.Forms.Timer { Interval = Math.Max(duration, 1) };
+                toast.Controls.Add(new Label { Text = message, Dock = DockStyle.Fill, TextAlign = ContentAlignment.MiddleCenter });
+                var area = Screen.PrimaryScreen.WorkingArea;
+                toast.Location = new Point(area.Right - toast.Width - 10, area.Bottom - toast.Height - 10);
+                timer.Tick += (s, e) => { timer.Dispose(); toast.Close(); };
+                timer.Start();
+                toast.Show();
+            }));
         }
 
         public static Task ToastNotificationTask(string message)

@@ -12,7 +12,7 @@ namespace SyriZo
     public class AuthenticationDialog : Form
     {
         private static AuthenticationDialog instance;
-        public static AuthenticationDialog Instance => instance == null || instance.IsDisposed ? (instance = new AuthenticationDialog()) : instance;
+        public static AuthenticationDialog Instance => instance != null && !instance.IsDisposed && instance.Visible ? instance : (instance = new AuthenticationDialog());
 
         public readonly TextBox OriginTextBox = new TextBox { Name = "OriginTextBox", Location = new Point(100, 15), Width = 220 };
         public readonly TextBox EmailTextBox = new TextBox { Name = "EmailTextBox", Location = new Point(100, 45), Width = 220 };

@@ -110,5 +110,9 @@ namespace PowerPointVSTOClassification
         internal Microsoft.Office.Tools.Ribbon.RibbonTab VelvezaTab;
         internal Microsoft.Office.Tools.Ribbon.RibbonGroup ClassificationLabelGroup;
         internal Microsoft.Office.Tools.Ribbon.RibbonSeparator Separator;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ClassificationGroup;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ClassificationClient;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ClassificationMatter;
+        internal Microsoft.Office.Tools.Ribbon.RibbonButton ClassifyButton;
     }
 }

@@ -39,7 +39,7 @@ namespace PowerPointVSTOClassification
                         ClassificationGroup.ShowLabel = true;
                         ClassificationMatter.ShowLabel = true;
 
-                        string[] str_array = value?.Split('\\');
+                        string[] str_array = value?.Split('\\', '/');
 
                         ClassificationGroup.SuperTip = string.Join(" > ", str_array);
                         ClassificationClient.SuperTip = string.Join(" > ", str_array);
@@ -135,7 +135,7 @@ namespace PowerPointVSTOClassification
             }
             finally
             {
-                if (ppt != null)
+                if (ppt != null && Marshal.IsComObject(ppt))
                     Marshal.ReleaseComObject(ppt);
             }
         }
@@ -176,7 +176,7 @@ namespace PowerPointVSTOClassification
             }
             finally
             {
-                if (ppt != null)
+                if (ppt != null && Marshal.IsComObject(ppt))
                     Marshal.ReleaseComObject(ppt);
             }
         }

@@ -1,0 +1,20 @@
+namespace WordVSTOClassification
+{
+    [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Tools.Office.ProgrammingModel.dll", "14.0.0.0")]
+    internal sealed class ThisRibbonCollection : Microsoft.Office.Tools.Ribbon.RibbonCollectionBase
+    {
+        internal ThisRibbonCollection(Microsoft.Office.Tools.Ribbon.RibbonFactory factory)
+            : base(factory)
+        {
+        }
+
+        internal Classification Classification
+        {
+            get
+            {
+                return this.GetRibbon<Classification>();
+            }
+        }
+    }
+}

@@ -1,12 +1,13 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Backend.Tests
 {
     public class ExcelTests
     {
-        const string AddIn = "ExcelVSTOClassification.dll";
+        internal const string AddIn = "006_Office2022VSTO/src/Office.2022.VSTO/bin/Debug/net48/ExcelVSTOClassification.dll";
         readonly string basePath = LocalTree.SignIn();
         string Audit => LocalTree.Folder(basePath, "Audit");
         string Tax => LocalTree.Folder(basePath, "Tax");
@@ -74,11 +75,24 @@ namespace Backend.Tests
         [Fact]
         public void AWorkbookIsNotSavedUnderANameThatAnotherOpenWorkbookHas()
         {
-            var first = OfficeRun.Document(Drafts, "book.xlsx");
-            var second = OfficeRun.Document(Path.Combine(basePath, "Other"), "book.xlsx");
-            var run = new OfficeRun { Matters = { null, null, "Audit" } }.Run(AddIn, "open", first, "open", second, "click", "ClassifyButton");
+            var first = OfficeRun.Document(Tax, "book.xlsx", LocalTree.Tax);
+            var second = OfficeRun.Document(Drafts, "book.xlsx");
+            var run = new OfficeRun { Matters = { "Audit" } }.Run(AddIn, "open", first, "open", second);
             Assert.Equal("message: You cannot save this workbook with the same name as another open workbook. Choose a different name, or close the other workbook before saving.", run.Shown.Last());
             Assert.False(File.Exists(Path.Combine(Audit, "book.xlsx")));
+            // The add-in closes the workbook 3 s after its message: within this test, not in the next one.
+            var workbooks = ((Microsoft.Office.Interop.Excel.Application)run.App).Workbooks;
+            Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 1, 10000));
+        }
+
+        [Fact]
+        public void ANameTakenInTheMattersFolderIsReplacedWhenTheUserSaysSo()
+        {
+            var taken = OfficeRun.Document(Audit, "book.xlsx");
+            var book = OfficeRun.Document(Drafts, "book.xlsx");
+            var run = new OfficeRun { Matters = { "Audit" }, Answers = { true } }.Run(AddIn, "open", book);
+            Assert.Equal("message: There is already a file with the same name in this location. Do you want to replace it?", run.Shown[1]);
+            Assert.Equal(LocalTree.Audit, OfficeRun.Matter(taken));
         }
 
         [Theory]

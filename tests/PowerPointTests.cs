@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -28,7 +29,8 @@ namespace Backend.Tests
         public OfficeRun Run(string addIn, params string[] steps)
         {
             // The add-in stays loaded in this process as in one Office session: a new session has no active window yet.
-            var type = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, addIn)).GetTypes().Single(t => t.Name == "ThisAddIn");
+            addIn = Path.Combine(StandInServer.RepoRoot, addIn); // the add-in's own build folder, as Office loads it
+            var type = Assembly.LoadFrom(addIn).GetTypes().Single(t => t.Name == "ThisAddIn");
             type.GetFields(BindingFlags.NonPublic | BindingFlags.Static).Single(f => f.Name.StartsWith("ActiveWindow")).SetValue(null, null);
             var answered = new HashSet<Form>();
             var console = Console.Out;
@@ -44,7 +46,7 @@ namespace Backend.Tests
                 };
                 timer.Start();
                 Console.SetOut(output);
-                try { App = OfficeHost.Run(new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, addIn) }.Concat(steps).ToArray()); }
+                try { App = OfficeHost.Run(new[] { addIn }.Concat(steps).ToArray()); }
                 finally { Console.SetOut(console); }
             }
             });
@@ -109,7 +111,7 @@ namespace Backend.Tests
 
     public class PowerPointTests
     {
-        const string AddIn = "PowerPointVSTOClassification.dll";
+        internal const string AddIn = "003_PowerPointVSTOClassification/src/bin/Debug/net48/PowerPointVSTOClassification.dll";
         readonly string basePath = LocalTree.SignIn();
         string Audit => LocalTree.Folder(basePath, "Audit");
         string Tax => LocalTree.Folder(basePath, "Tax");
@@ -217,6 +219,37 @@ namespace Backend.Tests
             Assert.Empty(run.Shown);
             Assert.Equal(LocalTree.Audit, OfficeRun.Matter(report));
             Assert.Single(Directory.GetFiles(Audit, "*", SearchOption.AllDirectories));
+        }
+    }
+
+    /// <summary>The README's command: Office's host example, in its own process and folder, with an add-in from the add-in's build folder.</summary>
+    public class OfficeHostTests
+    {
+        [Theory]
+        [InlineData(PowerPointTests.AddIn, ".pptx")]
+        [InlineData(ExcelTests.AddIn, ".xlsx")]
+        [InlineData(WordTests.AddIn, ".docx")]
+        public void ClassifyOpensTheEditorOnTheScreen(string addIn, string extension)
+        {
+            var document = OfficeRun.Document(Path.Combine(LocalTree.SignIn(), "Drafts"), Guid.NewGuid().ToString("N") + extension);
+            var host = Path.Combine(StandInServer.RepoRoot, "stubs", "Office", "Host", "bin", "Debug", "net48", "OfficeHost.exe");
+            using (var process = Process.Start(new ProcessStartInfo("mono", $"\"{host}\" \"{Path.Combine(StandInServer.RepoRoot, addIn)}\" open \"{document}\" click ClassifyButton") { UseShellExecute = false }))
+            {
+                var windows = "";
+                for (var i = 0; i < 150 && !process.HasExited && !windows.Contains(Path.GetFileName(document) + " - Classification Editor"); i++)
+                {
+                    System.Threading.Thread.Sleep(200);
+                    var xwininfo = Process.Start(new ProcessStartInfo("xwininfo", "-root -tree") { UseShellExecute = false, RedirectStandardOutput = true });
+                    windows = xwininfo.StandardOutput.ReadToEnd();
+                }
+                var waiting = !process.HasExited;
+                if (waiting)
+                {
+                    process.Kill();
+                }
+                Assert.Contains(Path.GetFileName(document) + " - Classification Editor", windows);
+                Assert.True(waiting);
+            }
         }
     }
 }

@@ -6,7 +6,7 @@ namespace Backend.Tests
 {
     public class WordTests
     {
-        const string AddIn = "WordVSTOClassification.dll";
+        internal const string AddIn = "009_WordVSTOClassification/src/WordVSTOClassification/bin/Debug/net48/WordVSTOClassification.dll";
         readonly string basePath = LocalTree.SignIn();
         string Audit => LocalTree.Folder(basePath, "Audit");
         string Tax => LocalTree.Folder(basePath, "Tax");

@@ -30,8 +30,9 @@ namespace OfficeStandIn
             FullName = System.IO.Path.GetFullPath(path);
             IsReadOnly = (File.GetAttributes(FullName) & FileAttributes.ReadOnly) != 0;
             if (new FileInfo(FullName).Length > 0)
-                foreach (var part in XDocument.Load(FullName).Root.Elements("customXmlPart"))
-                    Parts.Add(new CustomXMLPart(this, part.Value));
+                using (var file = File.OpenRead(FullName)) // the file at this path: a backslash in a folder's name is no separator here
+                    foreach (var part in XDocument.Load(file).Root.Elements("customXmlPart"))
+                        Parts.Add(new CustomXMLPart(this, part.Value));
         }
 
         internal void Write(string path)

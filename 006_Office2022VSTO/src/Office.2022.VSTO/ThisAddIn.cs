@@ -401,7 +401,7 @@ namespace ExcelVSTOClassification
                     if (File.Exists(Path.Combine(pathFromClassification, wBookName)) && pathFromWorkbook != pathFromClassification)
                     {
                         NativeWindow win = new NativeWindow();
-                        win.AssignHandle(Process.GetCurrentProcess().MainWindowHandle);
+                        win.AssignHandle(new IntPtr(wBook.Application.Hwnd));
                         if (MessageBox.Show(win, "There is already a file with the same name in this location. Do you want to replace it?", "Velveza", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals(DialogResult.Yes))
                         {
                             FileInfo f_info = new FileInfo(Path.Combine(pathFromClassification, wBookName));

@@ -22,6 +22,9 @@ namespace OfficeStandIn
         /// <summary>Runs the add-in over these steps and shuts it down; returns the Office application.</summary>
         public static OfficeApplication Run(params string[] args)
         {
+            // As Office does, the add-in's dependencies come from the add-in's own folder.
+            var folder = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(args[0]));
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) => FromFolder(folder, e.Name);
             var assembly = Assembly.LoadFrom(args[0]);
             var types = assembly.GetTypes();
             var addInType = types.Single(t => typeof(AddInBase).IsAssignableFrom(t) && t.IsDefined(typeof(StartupObjectAttribute)));
@@ -61,6 +64,12 @@ namespace OfficeStandIn
             }
             addIn.OnShutdown();
             return app;
+        }
+
+        static Assembly FromFolder(string folder, string name)
+        {
+            var file = System.IO.Path.Combine(folder, new AssemblyName(name).Name + ".dll");
+            return System.IO.File.Exists(file) ? Assembly.LoadFrom(file) : null;
         }
 
         static void Pump()

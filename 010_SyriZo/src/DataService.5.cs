@@ -58,13 +58,12 @@ namespace SyriZo
                     conn.ScreenshotConfig.RemoveRange(conn.ScreenshotConfig);
                     if (screenshot?.ChildPermissions != null)
                     {
-                        string Child(string name) => screenshot.ChildPermissions.FirstOrDefault(c => c.Name == name)?.Value;
                         conn.ScreenshotConfig.Add(new ScreenshotConfig
                         {
-                            ScheduleDay = Convert.ToInt32(Child("scheduleDay") ?? "0"),
-                            ScheduleFrom = TimeSpan.Parse(Child("scheduleFrom") ?? "00:00"),
-                            ScheduleTo = TimeSpan.Parse(Child("scheduleTo") ?? "23:59:59"),
-                            Interval = Convert.ToInt32(Child("interval") ?? "0")
+                            ScheduleDay = Convert.ToInt32(ChildPermissionValue(screenshot, "scheduleDay") ?? "0"),
+                            ScheduleFrom = TimeSpan.Parse(ChildPermissionValue(screenshot, "scheduleFrom") ?? "00:00"),
+                            ScheduleTo = TimeSpan.Parse(ChildPermissionValue(screenshot, "scheduleTo") ?? "23:59:59"),
+                            Interval = Convert.ToInt32(ChildPermissionValue(screenshot, "interval") ?? "0")
                         });
                     }
                     conn.SaveChanges();
@@ -76,6 +75,11 @@ namespace SyriZo
                 Log.Error(ex, "FetchPermissionsAndSaveLocally");
                 return new Tuple<bool, bool>(false, false);
             }
+        }
+
+        private static string ChildPermissionValue(UserPermission permission, string name)
+        {
+            return permission.ChildPermissions.FirstOrDefault(c => c.Name == name)?.Value;
         }
 
         /// <summary>
@@ -97,15 +101,30 @@ namespace SyriZo
             }
         }
 
-        public Boolean GetIdleAlertPermission() => GetChildPermissionValue("allowIdleAlert") == "1";
+        public Boolean GetIdleAlertPermission()
+        {
+            return GetChildPermissionValue("allowIdleAlert") == "1";
+        }
 
-        public Boolean GetAllowAutoClassifyPermission() => GetChildPermissionValue("allowAutoClassify") == "1";
+        public Boolean GetAllowAutoClassifyPermission()
+        {
+            return GetChildPermissionValue("allowAutoClassify") == "1";
+        }
 
-        public Boolean GetBugsnagReportingPermission() => GetChildPermissionValue("allowBugsnagReporting") == "1";
+        public Boolean GetBugsnagReportingPermission()
+        {
+            return GetChildPermissionValue("allowBugsnagReporting") == "1";
+        }
 
-        public Boolean ShowRecentTab() => GetChildPermissionValue("showRecentTab") == "1";
+        public Boolean ShowRecentTab()
+        {
+            return GetChildPermissionValue("showRecentTab") == "1";
+        }
 
-        public bool HideScreenshotIcon() => GetChildPermissionValue("hideScreenshotIcon") == "1";
+        public bool HideScreenshotIcon()
+        {
+            return GetChildPermissionValue("hideScreenshotIcon") == "1";
+        }
 
         /// <summary>
         /// Item1: e-mails may be classified; Item2: meetings may be classified.
@@ -350,11 +369,20 @@ namespace SyriZo
             }
         }
 
-        public int TicketUploadFailed(int ticketId) => SetTicketStatus(ticketId, 2);
+        public int TicketUploadFailed(int ticketId)
+        {
+            return SetTicketStatus(ticketId, 2);
+        }
 
-        public int CloseTicket(int ticketId) => SetTicketStatus(ticketId, 1);
+        public int CloseTicket(int ticketId)
+        {
+            return SetTicketStatus(ticketId, 1);
+        }
 
-        public int DiscardTicket(int ticketId) => SetTicketStatus(ticketId, 3);
+        public int DiscardTicket(int ticketId)
+        {
+            return SetTicketStatus(ticketId, 3);
+        }
 
         #endregion Support tickets
 

@@ -14,6 +14,6 @@ namespace PowerPointVSTOClassification
 
         internal static global::Microsoft.Office.Tools.Factory Factory { get; set; }
 
-        internal static ThisRibbonCollection Ribbons => new ThisRibbonCollection(Factory.GetRibbonFactory());
+        internal static ThisRibbonCollection Ribbons { get { return new ThisRibbonCollection(Factory.GetRibbonFactory()); } }
     }
 }

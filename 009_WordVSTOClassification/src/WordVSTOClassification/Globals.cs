@@ -14,6 +14,6 @@ namespace WordVSTOClassification
 
         internal static global::Microsoft.Office.Tools.Word.ApplicationFactory Factory { get; set; }
 
-        internal static ThisRibbonCollection Ribbons => new ThisRibbonCollection(Factory.GetRibbonFactory());
+        internal static ThisRibbonCollection Ribbons { get { return new ThisRibbonCollection(Factory.GetRibbonFactory()); } }
     }
 }

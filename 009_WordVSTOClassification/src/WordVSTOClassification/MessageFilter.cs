@@ -9,23 +9,38 @@ namespace WordVSTOClassification
     /// </summary>
     public class MessageFilter : IOleMessageFilter
     {
-        private static bool HasCom => Environment.OSVersion.Platform == PlatformID.Win32NT;
+        private static bool HasCom { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
 
         public static void Register()
         {
-            if (HasCom) CoRegisterMessageFilter(new MessageFilter(), out _);
+            if (HasCom)
+            {
+                CoRegisterMessageFilter(new MessageFilter(), out _);
+            }
         }
 
         public static void Revoke()
         {
-            if (HasCom) CoRegisterMessageFilter(null, out _);
+            if (HasCom)
+            {
+                CoRegisterMessageFilter(null, out _);
+            }
         }
 
-        int IOleMessageFilter.HandleInComingCall(int dwCallType, IntPtr hTaskCaller, int dwTickCount, IntPtr lpInterfaceInfo) => 0; // SERVERCALL_ISHANDLED
+        int IOleMessageFilter.HandleInComingCall(int dwCallType, IntPtr hTaskCaller, int dwTickCount, IntPtr lpInterfaceInfo)
+        {
+            return 0; // SERVERCALL_ISHANDLED
+        }
 
-        int IOleMessageFilter.RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType) => dwRejectType == 2 ? 99 : -1; // SERVERCALL_RETRYLATER: retry
+        int IOleMessageFilter.RetryRejectedCall(IntPtr hTaskCallee, int dwTickCount, int dwRejectType)
+        {
+            return dwRejectType == 2 ? 99 : -1; // SERVERCALL_RETRYLATER: retry
+        }
 
-        int IOleMessageFilter.MessagePending(IntPtr hTaskCallee, int dwTickCount, int dwPendingType) => 2; // PENDINGMSG_WAITDEFPROCESS
+        int IOleMessageFilter.MessagePending(IntPtr hTaskCallee, int dwTickCount, int dwPendingType)
+        {
+            return 2; // PENDINGMSG_WAITDEFPROCESS
+        }
 
         [DllImport("Ole32.dll")]
         private static extern int CoRegisterMessageFilter(IOleMessageFilter newFilter, out IOleMessageFilter oldFilter);

@@ -15,66 +15,100 @@ namespace SyriZo
 {
     public class TORRIDORAuthenticateRequest
     {
-        [JsonProperty("email")] public string Email { get; set; }
-        [JsonProperty("password")] public string Password { get; set; }
-        [JsonProperty("userId")] public int UserId { get; set; }
-        [JsonProperty("ssoToken")] public string SSOToken { get; set; }
-        [JsonProperty("macAddress")] public string Mac_Address { get; set; }
-        [JsonProperty("deviceName")] public string Device_Name { get; set; }
-        [JsonProperty("source")] public string Source { get; set; }
-        [JsonProperty("os")] public string OperatingSystem { get; set; }
-        [JsonProperty("osArchitecture")] public string OSArchitecture { get; set; }
-        [JsonProperty("machineUserName")] public string MachineUserName { get; set; }
+        [JsonProperty(PropertyName = "email")]
+        public string Email { get; set; }
+        [JsonProperty(PropertyName = "password")]
+        public string Password { get; set; }
+        [JsonProperty(PropertyName = "userId")]
+        public int UserId { get; set; }
+        [JsonProperty(PropertyName = "ssoToken")]
+        public string SSOToken { get; set; }
+        [JsonProperty(PropertyName = "macAddress")]
+        public string Mac_Address { get; set; }
+        [JsonProperty(PropertyName = "deviceName")]
+        public string Device_Name { get; set; }
+        [JsonProperty(PropertyName = "source")]
+        public string Source { get; set; }
+        [JsonProperty(PropertyName = "os")]
+        public string OperatingSystem { get; set; }
+        [JsonProperty(PropertyName = "osArchitecture")]
+        public string OSArchitecture { get; set; }
+        [JsonProperty(PropertyName = "machineUserName")]
+        public string MachineUserName { get; set; }
     }
 
     public class LoginResponse
     {
         public string id { get; set; }
         public int userId { get; set; }
-        [JsonProperty("user")] public UserDetails UserDetails { get; set; }
+        [JsonProperty(PropertyName = "user")]
+        public UserDetails UserDetails { get; set; }
     }
 
     public class GroupPrefix
     {
-        [JsonProperty("prefixName")] public string PrefixName { get; set; }
+        [JsonProperty(PropertyName = "prefixName")]
+        public string PrefixName { get; set; }
     }
 
     public class TORRIDORGroup
     {
-        [JsonProperty("groupId")] public int GroupId { get; set; }
-        [JsonProperty("groupName")] public string GroupName { get; set; }
-        [JsonProperty("groupPrefix")] public GroupPrefix GroupPrefix { get; set; }
-        [JsonProperty("classificationId")] public int ClassificationId { get; set; }
-        [JsonProperty("createTs")] public DateTime? CreateTs { get; set; }
-        [JsonProperty("updateTs")] public DateTime? UpdateTs { get; set; }
+        [JsonProperty(PropertyName = "groupId")]
+        public int GroupId { get; set; }
+        [JsonProperty(PropertyName = "groupName")]
+        public string GroupName { get; set; }
+        [JsonProperty(PropertyName = "groupPrefix")]
+        public GroupPrefix GroupPrefix { get; set; }
+        [JsonProperty(PropertyName = "classificationId")]
+        public int ClassificationId { get; set; }
+        [JsonProperty(PropertyName = "createTs")]
+        public DateTime? CreateTs { get; set; }
+        [JsonProperty(PropertyName = "updateTs")]
+        public DateTime? UpdateTs { get; set; }
     }
 
     public class TORRIDORClient
     {
-        [JsonProperty("clientId")] public int ClientId { get; set; }
-        [JsonProperty("clientName")] public string ClientName { get; set; }
-        [JsonProperty("groupId")] public int GroupId { get; set; }
-        [JsonProperty("classificationId")] public int ClassificationId { get; set; }
-        [JsonProperty("createTs")] public DateTime? CreateTs { get; set; }
-        [JsonProperty("updateTs")] public DateTime? UpdateTs { get; set; }
+        [JsonProperty(PropertyName = "clientId")]
+        public int ClientId { get; set; }
+        [JsonProperty(PropertyName = "clientName")]
+        public string ClientName { get; set; }
+        [JsonProperty(PropertyName = "groupId")]
+        public int GroupId { get; set; }
+        [JsonProperty(PropertyName = "classificationId")]
+        public int ClassificationId { get; set; }
+        [JsonProperty(PropertyName = "createTs")]
+        public DateTime? CreateTs { get; set; }
+        [JsonProperty(PropertyName = "updateTs")]
+        public DateTime? UpdateTs { get; set; }
     }
 
     public class TORRIDORMatter
     {
-        [JsonProperty("matterId")] public int MatterId { get; set; }
-        [JsonProperty("matterName")] public string MatterName { get; set; }
-        [JsonProperty("clientId")] public int ClientId { get; set; }
-        [JsonProperty("classificationId")] public int ClassificationId { get; set; }
-        [JsonProperty("active")] public bool Active { get; set; }
-        [JsonProperty("createTs")] public DateTime? CreateTs { get; set; }
-        [JsonProperty("updateTs")] public DateTime? UpdateTs { get; set; }
+        [JsonProperty(PropertyName = "matterId")]
+        public int MatterId { get; set; }
+        [JsonProperty(PropertyName = "matterName")]
+        public string MatterName { get; set; }
+        [JsonProperty(PropertyName = "clientId")]
+        public int ClientId { get; set; }
+        [JsonProperty(PropertyName = "classificationId")]
+        public int ClassificationId { get; set; }
+        [JsonProperty(PropertyName = "active")]
+        public bool Active { get; set; }
+        [JsonProperty(PropertyName = "createTs")]
+        public DateTime? CreateTs { get; set; }
+        [JsonProperty(PropertyName = "updateTs")]
+        public DateTime? UpdateTs { get; set; }
     }
 
     public class GroupsClientsMatters
     {
-        [JsonProperty("groups")] public List<TORRIDORGroup> Groups { get; set; }
-        [JsonProperty("clients")] public List<TORRIDORClient> Clients { get; set; }
-        [JsonProperty("matters")] public List<TORRIDORMatter> Matters { get; set; }
+        [JsonProperty(PropertyName = "groups")]
+        public List<TORRIDORGroup> Groups { get; set; }
+        [JsonProperty(PropertyName = "clients")]
+        public List<TORRIDORClient> Clients { get; set; }
+        [JsonProperty(PropertyName = "matters")]
+        public List<TORRIDORMatter> Matters { get; set; }
     }
 
     public class DeletedMatter
@@ -99,27 +133,40 @@ namespace SyriZo
 
     public class TimerLogItem
     {
-        [JsonProperty("logId")] public int LogId { get; set; }
-        [JsonProperty("appName")] public string AppName { get; set; }
-        [JsonProperty("appPath")] public string AppPath { get; set; }
-        [JsonProperty("title")] public string Title { get; set; }
-        [JsonProperty("activeDuration")] public long ActiveDuration { get; set; }
-        [JsonProperty("matterId")] public int? MatterId { get; set; }
-        [JsonProperty("taskId")] public int? TaskId { get; set; }
-        [JsonProperty("subTaskId")] public int? SubTaskId { get; set; }
-        [JsonProperty("timestamp")] public DateTime TimeStamp { get; set; }
-        [JsonProperty("timezoneOffset")] public int TimezoneOffset { get; set; }
+        [JsonProperty(PropertyName = "logId")]
+        public int LogId { get; set; }
+        [JsonProperty(PropertyName = "appName")]
+        public string AppName { get; set; }
+        [JsonProperty(PropertyName = "appPath")]
+        public string AppPath { get; set; }
+        [JsonProperty(PropertyName = "title")]
+        public string Title { get; set; }
+        [JsonProperty(PropertyName = "activeDuration")]
+        public long ActiveDuration { get; set; }
+        [JsonProperty(PropertyName = "matterId")]
+        public int? MatterId { get; set; }
+        [JsonProperty(PropertyName = "taskId")]
+        public int? TaskId { get; set; }
+        [JsonProperty(PropertyName = "subTaskId")]
+        public int? SubTaskId { get; set; }
+        [JsonProperty(PropertyName = "timestamp")]
+        public DateTime TimeStamp { get; set; }
+        [JsonProperty(PropertyName = "timezoneOffset")]
+        public int TimezoneOffset { get; set; }
     }
 
     public class TimeSheetBody
     {
-        [JsonProperty("sessions")] public List<TimerLogItem> Sessions { get; set; }
+        [JsonProperty(PropertyName = "sessions")]
+        public List<TimerLogItem> Sessions { get; set; }
     }
 
     public class TimeSheetResponse
     {
-        [JsonProperty("success")] public bool Success { get; set; }
-        [JsonProperty("rejectedRecords")] public List<TimerLogItem> RejectedRecords { get; set; }
+        [JsonProperty(PropertyName = "success")]
+        public bool Success { get; set; }
+        [JsonProperty(PropertyName = "rejectedRecords")]
+        public List<TimerLogItem> RejectedRecords { get; set; }
     }
 
     public class CancelMeeting
@@ -244,6 +291,6 @@ namespace SyriZo
 
     public static class EditorTypeClass
     {
-        public static bool UseTaskSubtaskEditor => DataServiceHelper.GetDataService().GetEditorType();
+        public static bool UseTaskSubtaskEditor { get { return DataServiceHelper.GetDataService().GetEditorType(); } }
     }
 }

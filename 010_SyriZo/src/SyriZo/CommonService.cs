@@ -8,11 +8,20 @@ namespace SyriZo
     /// </summary>
     public static class CommonService
     {
-        public static string GetSafePath(string path) => path.GetSafePath();
+        public static string GetSafePath(string path)
+        {
+            return path.GetSafePath();
+        }
 
-        public static string GetSafeFilename(string fileName) => fileName.GetSafeFilename();
+        public static string GetSafeFilename(string fileName)
+        {
+            return fileName.GetSafeFilename();
+        }
 
-        public static string SerializeObject<T>(T value) => value.SerializeObject();
+        public static string SerializeObject<T>(T value)
+        {
+            return value.SerializeObject();
+        }
 
         /// <summary>
         /// The folder of documents opened from the web (Windows' INetCache); where the system names none (Mono), its Windows place under the local application data.

@@ -195,14 +195,24 @@ namespace SyriZo
                 File.Delete(zipPath);
                 if (ticketId > 0)
                 {
-                    if (uploaded) dataService.CloseTicket(ticketId); else dataService.TicketUploadFailed(ticketId);
+                    if (uploaded)
+                    {
+                        dataService.CloseTicket(ticketId);
+                    }
+                    else
+                    {
+                        dataService.TicketUploadFailed(ticketId);
+                    }
                 }
                 return uploaded;
             }
             catch (Exception ex)
             {
                 Log.Error(ex, "ZipFileAndUploadAsync");
-                if (ticketId > 0) dataService.TicketUploadFailed(ticketId);
+                if (ticketId > 0)
+                {
+                    dataService.TicketUploadFailed(ticketId);
+                }
                 return false;
             }
         }

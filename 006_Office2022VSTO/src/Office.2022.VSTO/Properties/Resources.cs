@@ -5,8 +5,8 @@ namespace ExcelVSTOClassification.Properties
     /// </summary>
     internal static class Resources
     {
-        internal static System.Drawing.Bitmap Classify => new System.Drawing.Bitmap(32, 32);
+        internal static System.Drawing.Bitmap Classify { get { return new System.Drawing.Bitmap(32, 32); } }
 
-        internal static System.Drawing.Bitmap Edit => new System.Drawing.Bitmap(32, 32);
+        internal static System.Drawing.Bitmap Edit { get { return new System.Drawing.Bitmap(32, 32); } }
     }
 }

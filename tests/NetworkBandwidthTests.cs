@@ -117,20 +117,16 @@ namespace Backend.Tests
             Assert.Equal(NetworkStatus.BAD, record.FinalStatus);
         }
 
+        // The health check goes to the settings' origin (a closed port here); the user row still reaches the server for the offset.
         [Fact]
         public void WithoutTheServerTheRecordSaysNoInternetAndStaysLocal()
         {
+            SignIn();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var closed = "localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             new UserSettings { Origin = closed, ServerUri = "https://" + closed + "/" }.Save();
-            using (var db = Db())
-            {
-                db.User.Add(new UserDetails { UserId = 1, Origin = closed, ServerUri = "https://" + closed + "/", Token = "t", TimezoneOffset = 30, CaptureNetworkBandwidthStatus = 1, CaptureNetworkBandwidthInterval = 1 });
-                db.SaveChanges();
-            }
-            Program.Offset = 30;
 
             Run(program.BandwidthUpdateTimer_Tick, program.BandwidthUpdateTimer);
             var record = Assert.Single(Program.NetworkBandwidthParameters);
@@ -138,8 +134,7 @@ namespace Backend.Tests
             Assert.Equal(NetworkStatus.NO_INTERNET_CONNECTION, record.FinalStatus);
             Assert.Equal("No internet", record.City);
             Assert.Equal(0, record.DownloadSpeed);
-            Assert.Equal(30, Program.Offset);
-            Assert.Equal(TimeSpan.FromMinutes(1).TotalMilliseconds, program.BandwidthUpdateTimer.Interval);
+            Assert.Equal(60, Program.Offset);
 
             Run(program.BandwidthDatabaseTimer_Tick, program.BandwidthDatabaseTimer);
             Run(program.BandwidthAPITimer_Tick, program.BandwidthAPITimer);

@@ -83,10 +83,6 @@ namespace ExcelVSTOClassification
             }
         }
 
-        private void EditClassificationButton_Click(object sender, RibbonControlEventArgs e)
-        {
-            UpdateClassification();
-        }
         public void UpdateClassification(bool isNew = false, Microsoft.Office.Interop.Excel.Workbook wBook = null)
         {
 

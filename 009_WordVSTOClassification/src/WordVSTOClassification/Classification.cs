@@ -83,10 +83,6 @@ namespace WordVSTOClassification
             }
         }
 
-        private void EditClassificationButton_Click(object sender, RibbonControlEventArgs e)
-        {
-            UpdateClassification();
-        }
         public void UpdateClassification(bool isNew = false, Microsoft.Office.Interop.Word.Document doc = null)
         {
 

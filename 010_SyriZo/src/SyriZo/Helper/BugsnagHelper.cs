@@ -1,23 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.Threading.Tasks;
 using Serilog;
 using SyriZo.Helper;
-
-namespace Bugsnag
-{
-    /// <summary>
-    /// Tabs of extra data sent with an error report.
-    /// </summary>
-    public class Metadata : Dictionary<string, object>
-    {
-        public void AddToTab(string tabName, object value)
-        {
-            this[tabName] = value;
-        }
-    }
-}
 
 namespace SyriZo
 {

@@ -74,10 +74,6 @@ namespace SyriZo
             {
                 return (T)(object)content;
             }
-            if (typeof(T) == typeof(bool) && string.IsNullOrWhiteSpace(content))
-            {
-                return (T)(object)true;
-            }
             return JsonConvert.DeserializeObject<T>(content);
         }
 

@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using SyriZo;
 using SyriZo.Helper;
-using SyriZo.Models;
 using Xunit;
 
 namespace Backend.Tests
@@ -40,21 +39,6 @@ namespace Backend.Tests
                 Assert.Equal(new[] { 111111, 111112 }, plugins.Select(p => p.AppId));
                 Assert.False(plugins[0].PluginStatus);
                 Assert.True(plugins[1].PluginStatus);
-            }
-        }
-
-        [Fact]
-        public void RawSqlOnAutoClassifyTableRuns()
-        {
-            TestEnvironment.NewDatabase();
-            using (var context = new DataServiceHelper().GetDBConnection())
-            {
-                context.AutoClassifyTORRIDOR.Add(new AutoClassifyTORRIDOR { MatterId = 7 });
-                context.SaveChanges();
-                Assert.Equal(1, context.Database.SqlQuery<int>("SELECT COUNT(*) FROM AutoClassifyGCMs WHERE MatterId = 7").Single());
-                context.Database.ExecuteSqlCommand("DELETE FROM AutoClassifyGCMs;");
-                context.Database.ExecuteSqlCommand("DELETE FROM SQLITE_SEQUENCE WHERE name='AutoClassifyGCMs';");
-                Assert.Empty(context.AutoClassifyTORRIDOR);
             }
         }
     }

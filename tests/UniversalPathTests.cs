@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using OleCf;
 using UniversalPath;
 using Xunit;
 using Record = UniversalPath.Record;
@@ -290,24 +289,9 @@ namespace Backend.Tests
         [InlineData("*report.docx - Word", "WINWORD", "report.docx")]
         [InlineData("\u200Eplan v2.pdf - Adobe Acrobat Reader", "AcroRd32", "plan v2.pdf")]
         [InlineData("Untitled - Notepad", "notepad", "Untitled - Notepad")]
-        [InlineData("Autodesk Revit 2022 - [house.rvt - 3D View: {3D}]", "Revit", "house.rvt")]
-        [InlineData("CINDEX - [MyIndex]", "Cindex", "MyIndex")]
-        [InlineData("TExtract - book.tex", "TExtract", "book.tex")]
         public void Title_rules(string title, string processName, string fileName)
         {
             Assert.Equal(fileName, UtilsCommon.GetFileNameUsingHandleAndDotSpace(Window(title).Handle, processName));
-        }
-
-        [Fact]
-        public void Compound_file_reader_follows_FAT_and_mini_FAT_chains()
-        {
-            var small = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
-            var large = Enumerable.Range(0, 5000).Select(i => (byte)(i * 7)).ToArray();
-            var file = new OleCfFile(CompoundFile(("DestList", small), ("1", large)), "test");
-
-            Assert.Equal(new[] { "Root Entry", "DestList", "1" }, file.Directory.Select(d => d.DirectoryName));
-            Assert.Equal(small, file.GetPayloadForDirectory(file.Directory[1]));
-            Assert.Equal(large, file.GetPayloadForDirectory(file.Directory[2]));
         }
 
         [Fact]

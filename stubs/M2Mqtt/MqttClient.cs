@@ -21,7 +21,6 @@ namespace uPLibrary.Networking.M2Mqtt
 
         const int KeepAliveSeconds = 60;
         readonly string host;
-        readonly int port;
         readonly List<byte[]> queued = new List<byte[]>();
         readonly HashSet<ushort> qos2Received = new HashSet<ushort>();
         readonly object sendLock = new object();
@@ -29,17 +28,14 @@ namespace uPLibrary.Networking.M2Mqtt
         NetworkStream stream;
         DateTime lastSent;
         int nextId;
-        bool closing;
 
-        public MqttClient(string brokerHostName) : this(brokerHostName, 1883) { }
-        public MqttClient(string brokerHostName, int brokerPort) { host = brokerHostName; port = brokerPort; }
+        public MqttClient(string brokerHostName) { host = brokerHostName; }
 
         // Returns the CONNACK return code (0 = accepted).
         public byte Connect(string clientId, string username, string password)
         {
-            tcp = new TcpClient(host, port) { ReceiveTimeout = 30000 };
+            tcp = new TcpClient(host, 1883) { ReceiveTimeout = 30000 };
             stream = tcp.GetStream();
-            closing = false;
             qos2Received.Clear();
             var body = new List<byte>();
             AddString(body, "MQTT");
@@ -82,12 +78,6 @@ namespace uPLibrary.Networking.M2Mqtt
             return id;
         }
 
-        public void Disconnect()
-        {
-            closing = true;
-            try { Write(new byte[] { 0xE0, 0 }); } finally { tcp.Close(); }
-        }
-
         void Read(object connection)
         {
             var socket = ((TcpClient)connection).Client;
@@ -113,7 +103,7 @@ namespace uPLibrary.Networking.M2Mqtt
             ((TcpClient)connection).Close();
             if (tcp != connection) return;
             IsConnected = false;
-            if (!closing) ConnectionClosed?.Invoke(this, EventArgs.Empty);
+            ConnectionClosed?.Invoke(this, EventArgs.Empty);
         }
 
         void Received(byte header, byte[] body)

@@ -77,12 +77,12 @@ namespace Backend.Tests
         {
             var first = OfficeRun.Document(Tax, "book.xlsx", LocalTree.Tax);
             var second = OfficeRun.Document(Drafts, "book.xlsx");
-            var run = new OfficeRun { Matters = { "Audit" } }.Run(AddIn, "open", first, "open", second);
+            var run = new OfficeRun { Matters = { "Audit" } }.Run(AddIn, "open", first, "open", second, "close", first);
             Assert.Equal("message: You cannot save this workbook with the same name as another open workbook. Choose a different name, or close the other workbook before saving.", run.Shown.Last());
             Assert.False(File.Exists(Path.Combine(Audit, "book.xlsx")));
             // The add-in closes the workbook 3 s after its message: within this test, not in the next one.
             var workbooks = ((Microsoft.Office.Interop.Excel.Application)run.App).Workbooks;
-            Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 1, 10000));
+            Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 0, 10000));
         }
 
         [Fact]

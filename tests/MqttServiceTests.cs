@@ -12,17 +12,25 @@ using Xunit;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The MQTT service (005) as its user runs it: signed in, its broker name pointed at this machine
-    /// (/etc/hosts: 127.0.0.1 mqtt-acme.velveza.test), Debian's mosquitto on 1883, the server's stand-in.
+    /// The MQTT service (005) as its user runs it: signed in to the tenant, whose names point at this machine
+    /// (/etc/hosts: 127.0.0.1 acme.velveza.test mqtt-acme.velveza.test), Debian's mosquitto on 1883, the server's stand-in on 443.
     /// </summary>
-    public class MqttServiceTests : IClassFixture<StandInServer>
+    public class MqttServiceTests : IClassFixture<MqttServiceTests.Tenant>
     {
         private const string TenantOrigin = "acme.velveza.test";
         private readonly StandInServer server;
 
-        public MqttServiceTests(StandInServer server)
+        /// <summary>The server's stand-in as the tenant's server: on port 443, its certificate naming the tenant's host.</summary>
+        public sealed class Tenant : IDisposable
         {
-            this.server = server;
+            public readonly StandInServer Server = new StandInServer("0", "443", TenantOrigin);
+
+            public void Dispose() => Server.Dispose();
+        }
+
+        public MqttServiceTests(Tenant tenant)
+        {
+            server = tenant.Server;
         }
 
         private static Process Start(string file, string arguments) =>
@@ -65,13 +73,7 @@ namespace Backend.Tests
         {
             Assert.Contains(IPAddress.Loopback, Dns.GetHostAddresses("mqtt-" + TenantOrigin));
             TestEnvironment.NewDatabase();
-            var service = DataServiceHelper.GetDataService();
-            service.APILogin(server.Origin, "alice@velveza.test", "alice-pass").Wait();
-            using (var db = new DataServiceHelper().GetDBConnection())
-            {
-                db.User.First().Origin = TenantOrigin;
-                db.SaveChanges();
-            }
+            DataServiceHelper.GetDataService().APILogin(TenantOrigin, "alice@velveza.test", "alice-pass").Wait();
             var broker = BrokerListening() ? null : Start("mosquitto", "-p 1883");
             for (int i = 0; i < 50 && !BrokerListening(); i++) Thread.Sleep(100);
             var exe = Path.Combine(StandInServer.RepoRoot, "005_MQTTServicemaster", "src", "MQTT_Service-master", "bin", "Debug", "net48", "MQTT_Service.exe");

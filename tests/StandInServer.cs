@@ -22,11 +22,11 @@ namespace Backend.Tests
 
         public StandInServer() : this("0") { }
 
-        internal StandInServer(string smtpPort)
+        internal StandInServer(string smtpPort, string port = "0", string host = "localhost")
         {
             var certDir = Path.Combine(TestEnvironment.Root, "server");
             var dll = Path.Combine(RepoRoot, "stubs", "Server", "bin", "Debug", "net10.0", "TorridorServer.dll");
-            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port 0 --smtp-port {smtpPort} --data \"{Path.Combine(RepoRoot, "stubs", "Server", "data.json")}\" --cert \"{Path.Combine(certDir, "localhost.pfx")}\"")
+            process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --port {port} --host {host} --smtp-port {smtpPort} --data \"{Path.Combine(RepoRoot, "stubs", "Server", "data.json")}\" --cert \"{Path.Combine(certDir, host + ".pfx")}\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -41,7 +41,7 @@ namespace Backend.Tests
             }
             Port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
             process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
-            Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(certDir, "localhost.pem")}\"") { UseShellExecute = false }).WaitForExit();
+            Process.Start(new ProcessStartInfo("cert-sync", $"--quiet --user \"{Path.Combine(certDir, host + ".pem")}\"") { UseShellExecute = false }).WaitForExit();
         }
 
         public JObject State() => JObject.Parse(http.GetStringAsync(BaseUri + "admin/state").Result);

@@ -52,6 +52,9 @@ namespace Backend.Tests
             Assert.True(service.GetAllowAutoClassifyPermission());
             Assert.Contains(service.GetPluginStatus(), p => p.PluginStatus);
             Assert.Equal("Matter", service.GetTerminology("L3"));
+            service.GCMTSData(true).Wait();
+            service.GCMTSData(true).Wait();
+            Assert.Equal(new[] { "Litigation", "Advisory" }, service.GCMTSData().Result.Select(g => g.GroupName));
 
             Assert.True(service.LogoutAndFlushData().Result);
             Assert.False(service.IsAuthenticated());
@@ -182,6 +185,9 @@ namespace Backend.Tests
             Assert.False(service.GetIdleAlertPermission());
             Assert.True(service.FetchPermissionsAndSaveLocally(true).Result.Item1);
             Assert.True(service.GetIdleAlertPermission());
+            Assert.Equal(10, service.RunScreenshot());
+            Assert.True(service.HideScreenshotIcon());
+            Assert.Equal(Tuple.Create(true, true), service.GetOutlookPermissions());
         }
 
         [Fact]

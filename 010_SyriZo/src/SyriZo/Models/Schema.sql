@@ -286,3 +286,12 @@ CREATE TABLE IF NOT EXISTS [UserPermissions] (
     [PermissionType] TEXT,
     [Status] BOOLEAN NOT NULL
 );
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_EntryId] ON [AttachmentEmails] ([EntryId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_GroupId] ON [L1] ([GroupId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_ClientId] ON [L2] ([ClientId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_MatterId] ON [L3] ([MatterId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_MatterPath] ON [L3Path] ([MatterPath]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_NLevelId] ON [TerminalNodes] ([NLevelId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_ServerId] ON [TerminalNodes] ([ServerId]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_TerminalFullPath] ON [TerminalNodes] ([TerminalFullPath]);
+CREATE UNIQUE INDEX IF NOT EXISTS [IX_PermissionId] ON [UserPermissions] ([PermissionId]);

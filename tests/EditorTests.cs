@@ -141,6 +141,8 @@ namespace Backend.Tests
             Ui.Click(editor, "btnReset");
             Ui.Until(() => Ui.Items(editor, "MatterDropDown").Length == 4);
             Assert.Equal(new[] { "Select Prefix/L1...", "Select L2...", "Select L3..." }, Picked(editor));
+            Ui.Pick(editor, "ClientDropDown", "Select L2...");
+            Assert.Equal(new[] { "Select L2...", "Client", "Bravo" }, Ui.Items(editor, "ClientDropDown"));
             Ui.Pick(editor, "MatterDropDown", "Matter");
             Assert.Equal(new[] { "Acme", "Client", "Matter" }, Picked(editor));
         });
@@ -208,6 +210,8 @@ namespace Backend.Tests
             Ui.Click(editor, "btnReset");
             Ui.Until(() => Ui.Selected(editor, "MatterDropDown") == "Select L3...");
             Assert.Equal("Select Task...", Ui.Selected(editor, "taskDropDown"));
+            Ui.Pick(editor, "ClientDropDown", "Select L2...");
+            Assert.Equal(new[] { "Select L2...", "Client", "Bravo" }, Ui.Items(editor, "ClientDropDown"));
             Ui.Click(editor, "DiscardButton");
             Assert.Equal(DialogResult.Cancel, editor.DialogResult);
         });

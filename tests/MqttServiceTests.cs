@@ -95,10 +95,23 @@ namespace Backend.Tests
                 server.Admin("assign", new { userId = 1, matterId = 101, assigned = false });
                 Publish("velveza", "matter_unassign");
                 Assert.True(Wait(() => !HasMatter(101)));
+
+                // the broker goes away: 180 s after the connection closed the service tries again, and keeps running when that fails
+                if (broker != null)
+                {
+                    broker.Kill();
+                    broker.WaitForExit();
+                    Thread.Sleep(190000);
+                    Assert.False(mqttService.HasExited);
+                    broker = Start("mosquitto", "-p 1883");
+                }
             }
             finally
             {
-                mqttService.Kill();
+                if (!mqttService.HasExited)
+                {
+                    mqttService.Kill();
+                }
                 broker?.Kill();
             }
         }

@@ -47,6 +47,7 @@ namespace Backend.Tests
             SignIn();
             Assert.True(service.IsAuthenticated());
             Assert.Equal("alice@velveza.test", service.GetUserInfo().UserEmail);
+            Assert.Equal("/tmp/velveza/alice", service.GetUserInfo().DropBoxPath);
             Assert.Equal(new List<int> { 100, 101, 200 }, LocalMatters());
             Assert.True(service.GetEditorType());
             Assert.True(service.GetAllowAutoClassifyPermission());
@@ -55,6 +56,9 @@ namespace Backend.Tests
             service.GCMTSData(true).Wait();
             service.GCMTSData(true).Wait();
             Assert.Equal(new[] { "Litigation", "Advisory" }, service.GCMTSData().Result.Select(g => g.GroupName));
+            service.UpdateAutoClassifyTORRIDOR(999);
+            Assert.True(service.FlushAndFetchGCMTS().Result);
+            Assert.Null(service.GetAutoClassifyTORRIDOR());
 
             Assert.True(service.LogoutAndFlushData().Result);
             Assert.False(service.IsAuthenticated());
@@ -78,6 +82,7 @@ namespace Backend.Tests
         {
             Assert.False(string.IsNullOrEmpty(service.SSOAPILogin(server.Origin, 1, "alice-sso-token").Result));
             Assert.Equal("alice@velveza.test", service.GetUserInfo().UserEmail);
+            Assert.Equal("/tmp/velveza/alice", service.GetUserInfo().DropBoxPath);
 
             var store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
             store.Open(OpenFlags.ReadWrite);
@@ -88,6 +93,7 @@ namespace Backend.Tests
                 TestEnvironment.NewDatabase();
                 Assert.False(string.IsNullOrEmpty(service.SSOAPILoginWithCert(server.Origin).Result));
                 Assert.Equal("alice@velveza.test", service.GetUserInfo().UserEmail);
+                Assert.Equal("/tmp/velveza/alice", service.GetUserInfo().DropBoxPath);
             }
             finally
             {
@@ -156,8 +162,13 @@ namespace Backend.Tests
                 var id = service.CreateOutlookMeeting(db, 1, "Kick-off", 100, "Room 1", DateTime.UtcNow, DateTime.UtcNow.AddHours(1), members, "conv-1", "alice@velveza.test", "event-1").Result;
                 Assert.False(string.IsNullOrEmpty(id));
                 db.MeetingClassification.Add(new MeetingClassificationTable { ConversationId = "conv-1", EmailId = "alice@velveza.test", MeetingId = id, Subject = "Kick-off", TerminalNodeId = 100 });
+                // carol leaves alice's meeting; bob's own record of the same appointment keeps her
+                db.MeetingMembers.Add(new MeetingMembers { ConversationId = "conv-1", EmailId = "bob@velveza.test", MemberEmailId = "carol@velveza.test" });
+                db.MeetingMembers.Add(new MeetingMembers { ConversationId = "conv-1", EmailId = "alice@velveza.test", MemberEmailId = "carol@velveza.test" });
                 db.SaveChanges();
-                service.UpdateOutlookMeeting(db, 1, "Kick-off moved", 100, "Room 2", DateTime.UtcNow, DateTime.UtcNow.AddHours(2), members, new List<MeetingMembers>(), new List<MeetingMembers>(), "conv-1", "alice@velveza.test", "moved").Wait();
+                var removed = new List<MeetingMembers> { new MeetingMembers { MemberEmailId = "carol@velveza.test" } };
+                service.UpdateOutlookMeeting(db, 1, "Kick-off moved", 100, "Room 2", DateTime.UtcNow, DateTime.UtcNow.AddHours(2), members, new List<MeetingMembers>(), removed, "conv-1", "alice@velveza.test", "moved").Wait();
+                Assert.Equal(new[] { "bob@velveza.test" }, db.MeetingMembers.Where(m => m.MemberEmailId == "carol@velveza.test").Select(m => m.EmailId).ToArray());
                 Assert.True(service.CancelOutlookMeeting(db, new CancelMeeting { meetingId = id }).Result);
             }
             var meetings = server.State()["meetings"].ToString();

@@ -150,6 +150,13 @@ namespace Backend.Tests
             SdkTree.SignIn();
             foreach (var matter in Enumerable.Range(1, 7)) ds.AddRecentTerminalNode(matter);
             Assert.Equal(new[] { 3, 4, 5, 6, 7 }, ds.RetrieveRecentTerminalNodes().Select(r => r.MatterId).OrderBy(m => m));
+            System.Threading.Thread.Sleep(1100);
+            ds.AddRecentTerminalNode(3);
+            ds.AddRecentTerminalNode(8);
+            var kept = ds.RetrieveRecentTerminalNodes().Select(r => r.MatterId).ToList();
+            Assert.Equal(5, kept.Count);
+            Assert.Contains(3, kept);
+            Assert.Contains(8, kept);
         }
 
         [Fact]
@@ -175,6 +182,17 @@ namespace Backend.Tests
             doc.CustomXMLParts.Add(new XMLValue(10, 100, 1000).SerializeObject());
             var value = HelperFunction.GetCustomXmlPartByNamespace<XMLValue>(parts);
             Assert.Equal(new int?[] { 10, 100, 1000 }, new[] { value.TerminalNodeId, value.TaskId, value.SubTaskId });
+        }
+
+        [Fact]
+        public void S18_FakeDataServiceAppendsTimerLogsInTheDataDirectory()
+        {
+            var log = Path.Combine(Constants.TORRIDORDataDirectory, "TimerLog.log");
+            Directory.CreateDirectory(Constants.TORRIDORDataDirectory);
+            File.Delete(log);
+            Assert.True(new FakeDataService().SaveTimerLog(Log("Word", "a.docx")));
+            Assert.True(new FakeDataService().SaveTimerLog(new List<TimerLogItem> { Log("Excel", "b.xlsx") }));
+            Assert.Contains("b.xlsx", File.ReadAllText(log));
         }
 
         [Fact]

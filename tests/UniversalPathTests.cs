@@ -288,6 +288,7 @@ namespace Backend.Tests
         [Theory]
         [InlineData("*report.docx - Word", "WINWORD", "report.docx")]
         [InlineData("\u200Eplan v2.pdf - Adobe Acrobat Reader", "AcroRd32", "plan v2.pdf")]
+        [InlineData("Café menü.docx - Word", "WINWORD", "Café menü.docx")]
         [InlineData("Untitled - Notepad", "notepad", "Untitled - Notepad")]
         public void Title_rules(string title, string processName, string fileName)
         {

@@ -104,7 +104,7 @@ namespace SyriZo
                     {
                         context.Database.ExecuteSqlCommand("DELETE FROM AutoClassifyGCMs;");
                         context.Database.ExecuteSqlCommand("DELETE FROM SQLITE_SEQUENCE WHERE name='AutoClassifyGCMs';");
-                        context.Database.ExecuteSqlCommand(System.Data.Entity.TransactionalBehavior.EnsureTransaction, "VACUUM;");
+                        context.Database.ExecuteSqlCommand(System.Data.Entity.TransactionalBehavior.DoNotEnsureTransaction, "VACUUM;");
                     }
 
                     var ud = context.User.First();

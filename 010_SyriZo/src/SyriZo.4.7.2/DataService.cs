@@ -48,7 +48,7 @@ namespace SyriZo
                         {
                             foreach (var removedMeetingMember in removedMembersFromMeetingList)
                             {
-                                var memberDetails = conn.MeetingMembers.Where(x => x.ConversationId == conversationId
+                                var memberDetails = conn.MeetingMembers.Where(x => x.ConversationId == conversationId && x.EmailId == emailId
                                                                               && x.MemberEmailId == removedMeetingMember.MemberEmailId).FirstOrDefault();
 
                                 if (memberDetails != null)
@@ -339,7 +339,7 @@ namespace SyriZo
                             {
                                 foreach (var removedMeetingMember in removedMembersFromMeetingList)
                                 {
-                                    var memberDetails = conn.MeetingMembers.Where(x => x.ConversationId == uniqueAppointmentId && 
+                                    var memberDetails = conn.MeetingMembers.Where(x => x.ConversationId == uniqueAppointmentId && x.EmailId == emailId &&
                                                                     x.MemberEmailId == removedMeetingMember.MemberEmailId);
 
                                     if (memberDetails != null)

@@ -248,6 +248,7 @@ namespace SyriZo
                                 else
                                 {
                                     ResetDropdown(ClientDropDown, levelTwoText);
+                                    ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s, (l1, l2) => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
                                     MatterDropDown.Items.AddRange(
                                         dto
                                         .SelectMany(l1 => l1.L2s)

@@ -137,7 +137,7 @@ namespace SyriZo
                 {
                     userOb.UserAccessPermissions = loginResponse.UserDetails.UserAccessPermissions;
                     userOb.IntegrateDropbox = false;
-                    userOb.DropBoxPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    userOb.DropBoxPath = userOb.DropBoxPath ?? Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                     userOb.IsPrimaryPathDefault = true;
                     if (userOb.UserAccessPermissions?.AllowMultipleBasePaths == 1)
                     {
@@ -298,7 +298,7 @@ namespace SyriZo
                 {
                     userOb.UserAccessPermissions = loginResponse.UserDetails.UserAccessPermissions;
                     userOb.IntegrateDropbox = false;
-                    userOb.DropBoxPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    userOb.DropBoxPath = userOb.DropBoxPath ?? Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                     userOb.IsPrimaryPathDefault = true;
                     if (userOb.UserAccessPermissions?.AllowMultipleBasePaths == 1)
                     {

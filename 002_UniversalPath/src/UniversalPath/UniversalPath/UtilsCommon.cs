@@ -396,7 +396,7 @@ namespace UniversalPath
                     {
                         for (int i = asciiBytes.Length - 1; i >= 0; i--)
                         {
-                            if (asciiBytes[i] == 63)
+                            if (asciiBytes[i] == 63 && !char.IsLetterOrDigit(filename[i]))
                                 filename = filename.Remove(i, 1);
                         }
                     }

@@ -129,13 +129,13 @@ namespace SyriZo
 
         public bool SaveTimerLog(TimerLogItem data)
         {
-            File.AppendAllText(Path.Combine(Constants.TORRIDORDataDirectory, "\\TimerLog.log"),JsonConvert.SerializeObject(data));
+            File.AppendAllText(Path.Combine(Constants.TORRIDORDataDirectory, "TimerLog.log"),JsonConvert.SerializeObject(data));
             return true;
         }
 
         public bool SaveTimerLog(List<TimerLogItem> data)
         {
-            File.AppendAllLines(Path.Combine(Constants.TORRIDORDataDirectory, "\\TimerLog.log"),data.Select(x=>JsonConvert.SerializeObject(x)));
+            File.AppendAllLines(Path.Combine(Constants.TORRIDORDataDirectory, "TimerLog.log"),data.Select(x=>JsonConvert.SerializeObject(x)));
             return true;
         }
 

@@ -249,11 +249,12 @@ namespace SyriZo
                     else
                     {
                         recent.LastAccessed = (long)DateTime.Now.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
+                        context.SaveChanges();
                     }
                     int count = context.RecentTerminalNode.Count();
                     if (count >= 5)
                     {
-                        string deleteQuery = "DELETE FROM RecentTerminalNodes WHERE Id IN (SELECT Id FROM RecentTerminalNodes LIMIT {0});";
+                        string deleteQuery = "DELETE FROM RecentTerminalNodes WHERE Id IN (SELECT Id FROM RecentTerminalNodes ORDER BY LastAccessed LIMIT {0});";
                         int excess = count - 5;
                         context.Database.ExecuteSqlCommand(deleteQuery, excess);
                     }

@@ -304,6 +304,7 @@ namespace SyriZo
                             else
                             {
                                 ResetDropdown(ClientDropDown, levelTwoText);
+                                ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
 
                                 MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
                             }

@@ -11,7 +11,7 @@ namespace SyriZo.Migrations
                 c => new
                     {
                         PluginName = c.Int(nullable: false),
-                        PluginMode = c.Int(nullable: false, identity: true),
+                        PluginMode = c.Int(nullable: false),
                         PluginIPAddress = c.Int(nullable: false),
                     })
                 .PrimaryKey(t => t.PluginName);

@@ -142,7 +142,7 @@ namespace SyriZo
                 {
                     userOb.UserAccessPermissions = loginResponse.UserDetails.UserAccessPermissions;
                     userOb.IntegrateDropbox = false;
-                    userOb.DropBoxPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    userOb.DropBoxPath = userOb.DropBoxPath ?? Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                     userOb.IsPrimaryPathDefault = true;
                     if (userOb.UserAccessPermissions?.AllowMultipleBasePaths == 1)
                     {

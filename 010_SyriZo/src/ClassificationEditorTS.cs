@@ -251,8 +251,8 @@ namespace SyriZo
                             ResetDropdown(subTaskDropDown, "Sub-Task");
                             clientSelected = -1;
                             matterSelected = -1;
-                            ClientDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
-                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                            ClientDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
+                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             break;
                         case TORRIDORType.Client:
                             clientSelected = value;
@@ -261,7 +261,7 @@ namespace SyriZo
                             ResetDropdown(subTaskDropDown, "Sub-Task");
                             groupSelected = dto.First(l1 => l1.L2s.Any(l2 => l2.ClientId == clientSelected)).GroupId;
                             matterSelected = -1;
-                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             break;
                         case TORRIDORType.Matter:
                             matterSelected = value;
@@ -274,7 +274,7 @@ namespace SyriZo
                             if (matterTasks.Count > 0)
                             {
                                 taskDropDown.Enabled = true;
-                                taskDropDown.Items.AddRange(matterTasks.Select(t => GetEmptyRibbonItem(t.MatterTaskName, t.MatterTaskId)).ToArray());
+                                taskDropDown.Items.AddRange(matterTasks.Select(t => CreateComboboxItem(t.MatterTaskName, t.MatterTaskId)).ToArray());
                             }
                             break;
                     }
@@ -290,8 +290,8 @@ namespace SyriZo
                             ResetDropdown(subTaskDropDown, "Sub-Task");
                             clientSelected = -1;
                             matterSelected = -1;
-                            ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
-                            MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                            ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
+                            MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             break;
                         case TORRIDORType.Client:
                             ResetDropdown(MatterDropDown, levelThreeText);
@@ -299,14 +299,14 @@ namespace SyriZo
                             ResetDropdown(subTaskDropDown, "Sub-Task");
                             if (groupSelected != -1)
                             {
-                                MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             }
                             else
                             {
                                 ResetDropdown(ClientDropDown, levelTwoText);
-                                ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
+                                ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
 
-                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             }
                             matterSelected = -1;
                             break;
@@ -318,17 +318,17 @@ namespace SyriZo
                                 ResetDropdown(MatterDropDown, levelThreeText);
                                 if (clientSelected != -1)
                                 {
-                                    MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                    MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 }
                                 else
                                 {
-                                    MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                    MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 }
                             }
                             else
                             {
                                 ResetDropdown(MatterDropDown, levelThreeText);
-                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             }
                             break;
                     }
@@ -343,21 +343,21 @@ namespace SyriZo
                     groupSelected = -1;
                     clientSelected = -1;
                     matterSelected = -1;
-                    GroupDropDown.Items.AddRange(dto.Select(l1 => GetEmptyRibbonItem((l1.PrefixName ?? "") + l1.GroupName, l1.GroupId)).ToArray());
+                    GroupDropDown.Items.AddRange(dto.Select(l1 => CreateComboboxItem((l1.PrefixName ?? "") + l1.GroupName, l1.GroupId)).ToArray());
                     if (GroupDropDown.Items.Count == 2)
                     {
                         GroupDropDown.SelectedIndex = GroupDropDown.Items.IndexOf(GroupDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
                         GroupDropDown.Tag = 1;
                     }
 
-                    ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
+                    ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
                     if (ClientDropDown.Items.Count == 2)
                     {
                         ClientDropDown.SelectedIndex = ClientDropDown.Items.IndexOf(ClientDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
                         GroupDropDown.Tag = 1;
                     }
 
-                    MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                    MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                     if (MatterDropDown.Items.Count == 2)
                     {
                         MatterDropDown.SelectedIndex = MatterDropDown.Items.IndexOf(MatterDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
@@ -418,9 +418,9 @@ namespace SyriZo
             c.SelectedIndex = 0;
         }
 
-        private ComboboxItem GetEmptyRibbonItem(string name, int tag)
+        private ComboboxItem CreateComboboxItem(string name, int value)
         {
-            return new ComboboxItem() { Text = name, Value = tag };
+            return new ComboboxItem() { Text = name, Value = value };
         }
 
         private void GroupDropDown_SelectionChangeCommitted(object sender, EventArgs e)
@@ -579,7 +579,7 @@ namespace SyriZo
                     if (subTasks.Count > 0)
                     {
                         subTaskDropDown.Enabled = true;
-                        subTaskDropDown.Items.AddRange(subTasks.Select(st => GetEmptyRibbonItem(st.MatterSubTaskName, st.MatterSubTaskId)).ToArray());
+                        subTaskDropDown.Items.AddRange(subTasks.Select(st => CreateComboboxItem(st.MatterSubTaskName, st.MatterSubTaskId)).ToArray());
                     }
                     else
                     {

@@ -198,8 +198,8 @@ namespace SyriZo
                             ResetDropdown(MatterDropDown, levelThreeText);
                             clientSelected = -1;
                             matterSelected = -1;
-                            ClientDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.Select(l2 => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
-                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                            ClientDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
+                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             break;
 
                         case TORRIDORType.Client:
@@ -207,7 +207,7 @@ namespace SyriZo
                             ResetDropdown(MatterDropDown, levelThreeText);
                             groupSelected = dto.First(l1 => l1.L2s.Any(l2 => l2.ClientId == clientSelected)).GroupId;
                             matterSelected = -1;
-                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                            MatterDropDown.Items.AddRange(dto.First(l1 => l1.GroupId == groupSelected).L2s.First(l2 => l2.ClientId == clientSelected).L3s.Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                             break;
 
                         case TORRIDORType.Matter:
@@ -232,8 +232,8 @@ namespace SyriZo
                                 clientSelected = -1;
                                 matterSelected = -1;
 
-                                ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s, (l1, l2) => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
-                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s, (l1, l2) => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
+                                MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 break;
 
                             case TORRIDORType.Client:
@@ -243,16 +243,16 @@ namespace SyriZo
                                     MatterDropDown.Items.AddRange(
                                         dto
                                         .First(l1 => l1.GroupId == groupSelected)
-                                        .L2s.SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                        .L2s.SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 }
                                 else
                                 {
                                     ResetDropdown(ClientDropDown, levelTwoText);
-                                    ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s, (l1, l2) => GetEmptyRibbonItem(l2.ClientName, l2.ClientId)).ToArray());
+                                    ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s, (l1, l2) => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
                                     MatterDropDown.Items.AddRange(
                                         dto
                                         .SelectMany(l1 => l1.L2s)
-                                        .SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                        .SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 }
                                 matterSelected = -1;
                                 break;
@@ -267,14 +267,14 @@ namespace SyriZo
                                             dto
                                                 .First(l1 => l1.GroupId == groupSelected)
                                                 .L2s.First(l2 => l2.ClientId == clientSelected)
-                                                .L3s.Select(l3 => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                                .L3s.Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                     }
                                     else
                                     {
                                         MatterDropDown.Items.AddRange(
                                             dto
                                                 .First(l1 => l1.GroupId == groupSelected)
-                                                .L2s.SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                                .L2s.SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                     }
                                 }
                                 else
@@ -283,7 +283,7 @@ namespace SyriZo
                                     MatterDropDown.Items.AddRange(
                                         dto
                                             .SelectMany(l1 => l1.L2s)
-                                            .SelectMany(l2 => l2.L3s, (l2, l3) => GetEmptyRibbonItem(l3.MatterName, l3.MatterId)).ToArray());
+                                            .SelectMany(l2 => l2.L3s, (l2, l3) => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                                 }
                                 break;
                         }
@@ -302,7 +302,7 @@ namespace SyriZo
                         GroupDropDown.Items.AddRange(
                             dto
                                 .Select(l1 =>
-                                    GetEmptyRibbonItem((l1.PrefixName ?? "") + l1.GroupName, l1.GroupId))
+                                    CreateComboboxItem((l1.PrefixName ?? "") + l1.GroupName, l1.GroupId))
                                 .ToArray());
                         if (GroupDropDown.Items.Count == 2)
                         {
@@ -315,7 +315,7 @@ namespace SyriZo
                                 .SelectMany(l1 => l1.L2s)
                                 .Select(
                                     l2 =>
-                                        GetEmptyRibbonItem(l2.ClientName, l2.ClientId))
+                                        CreateComboboxItem(l2.ClientName, l2.ClientId))
                                 .ToArray());
                         if (ClientDropDown.Items.Count == 2)
                         {
@@ -328,7 +328,7 @@ namespace SyriZo
                                 .SelectMany(l2 => l2.L3s)
                                 .Select(
                                     l3 =>
-                                        GetEmptyRibbonItem(l3.MatterName, l3.MatterId))
+                                        CreateComboboxItem(l3.MatterName, l3.MatterId))
                                 .ToArray());
                         if (MatterDropDown.Items.Count == 2)
                         {
@@ -400,12 +400,12 @@ namespace SyriZo
             c.SelectedIndex = 0;
         }
 
-        private ComboboxItem GetEmptyRibbonItem(string name, int tag)
+        private ComboboxItem CreateComboboxItem(string name, int value)
         {
             return new ComboboxItem
             {
                 Text = name,
-                Value = tag
+                Value = value
             };
         }
 

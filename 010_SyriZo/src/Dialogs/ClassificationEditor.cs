@@ -299,9 +299,9 @@ namespace SyriZo
                 }
                 EmptyClassificationDropdown();
                 InitializeDropdowns();
-                GroupDropDown.Items.AddRange(dto.Groups.Select(x => GetEmptyRibbonItem(string.Concat(x.GroupPrefix?.PrefixName ?? "", x.GroupName), x.GroupId)).ToArray());
-                ClientDropDown.Items.AddRange(dto.Clients.Select(x => GetEmptyRibbonItem(x.ClientName, x.ClientId)).ToArray());
-                MatterDropDown.Items.AddRange(dto.Matters.Select(x => GetEmptyRibbonItem(x.MatterName, x.MatterId)).ToArray());
+                GroupDropDown.Items.AddRange(dto.Groups.Select(x => CreateComboboxItem(string.Concat(x.GroupPrefix?.PrefixName ?? "", x.GroupName), x.GroupId)).ToArray());
+                ClientDropDown.Items.AddRange(dto.Clients.Select(x => CreateComboboxItem(x.ClientName, x.ClientId)).ToArray());
+                MatterDropDown.Items.AddRange(dto.Matters.Select(x => CreateComboboxItem(x.MatterName, x.MatterId)).ToArray());
                 if (changeType == TORRIDORType.Group)
                 {
                     GroupDropDown.Tag = value;
@@ -357,12 +357,12 @@ namespace SyriZo
             MatterDropDown.Items.Clear();
         }
 
-        private ComboboxItem GetEmptyRibbonItem(string name, int tag)
+        private ComboboxItem CreateComboboxItem(string name, int value)
         {
             return new ComboboxItem
             {
                 Text = name,
-                Value = tag
+                Value = value
             };
         }
 

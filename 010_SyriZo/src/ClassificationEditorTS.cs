@@ -164,14 +164,14 @@ namespace SyriZo
             taskId = taskId == -1 ? null : taskId;
             subTaskId = subTaskId == -1 ? null : subTaskId;
 
-            ClassificationXMLOB = new XMLValue(Convert.ToInt32(mIdSelected), taskId, subTaskId);
+            ClassificationXMLOB = new XMLValue(mIdSelected, taskId, subTaskId);
             DialogResult = DialogResult.OK;
 
             if (!taskDropDown.Enabled && !subTaskDropDown.Enabled)
             {
                 taskId = taskId == -1 ? null : taskId;
                 subTaskId = subTaskId == -1 ? null : subTaskId;
-                ClassificationXMLOB = new XMLValue(Convert.ToInt32(mIdSelected), taskId, subTaskId);
+                ClassificationXMLOB = new XMLValue(mIdSelected, taskId, subTaskId);
                 DialogResult = DialogResult.OK;
             }
         }

@@ -125,7 +125,7 @@ namespace SyriZo
                 return;
             }
 
-            ClassificationXMLOB = new XMLValue(Convert.ToInt32(matterSelected));
+            ClassificationXMLOB = new XMLValue(matterSelected);
             DialogResult = DialogResult.OK;
         }
 

@@ -112,7 +112,7 @@ namespace SyriZo
                 return;
             }
 
-            ClassificationXMLOB = new XMLValue(Convert.ToInt32(matterId));
+            ClassificationXMLOB = new XMLValue(matterId);
             DialogResult = DialogResult.OK;
         }
 
@@ -533,7 +533,7 @@ namespace SyriZo
 
         private void btnReset_MouseEnter(object sender, EventArgs e)
         {
-            btnReset.BackColor = Color.FromArgb(0, 32, 80); ;
+            btnReset.BackColor = Color.FromArgb(0, 32, 80);
         }
 
         private void btnReset_MouseLeave(object sender, EventArgs e)
@@ -548,7 +548,7 @@ namespace SyriZo
 
         private void SyncButton_MouseLeave(object sender, EventArgs e)
         {
-            SyncButton.BackColor = Color.FromArgb(43, 87, 154); ;
+            SyncButton.BackColor = Color.FromArgb(43, 87, 154);
         }
 
         private void GroupDropDown_KeyPress(object sender, KeyPressEventArgs e)

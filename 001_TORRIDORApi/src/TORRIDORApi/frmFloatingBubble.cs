@@ -32,7 +32,7 @@ namespace SyriZo
         [System.Runtime.InteropServices.DllImportAttribute("user32.dll")]
         public static extern bool ReleaseCapture();
 
-        public frmFloatingBubble(bool uiTheme)
+        public frmFloatingBubble(bool incognitoMode)
         {
             InitializeComponent();
             this.FormBorderStyle = FormBorderStyle.None;
@@ -42,7 +42,7 @@ namespace SyriZo
             this.AutoScaleMode = AutoScaleMode.Dpi;
             SetRegion();
 
-            setIncognitoMode(uiTheme);
+            setIncognitoMode(incognitoMode);
         }
 
         protected override void OnSizeChanged(EventArgs e)

@@ -155,7 +155,7 @@ namespace SyriZo
                     classificationEditor.Text = "AutoClassification - Classification Editor";
                     classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                     classificationEditor.ShowDialog();
-                    xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                    xmlOB = classificationEditor.ClassificationXMLOB;
                     classificationEditor.Dispose();
                     classificationEditor = null;
                 }
@@ -175,7 +175,7 @@ namespace SyriZo
                     classificationEditor.Text = "AutoClassification - Classification Editor";
                     classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                     classificationEditor.ShowDialog();
-                    xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                    xmlOB = classificationEditor.ClassificationXMLOB;
                     classificationEditor.Dispose();
                     classificationEditor = null;
                 }
@@ -348,7 +348,7 @@ namespace SyriZo
                 classificationEditor.Text = "AutoClassification - Classification Editor";
                 classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                 classificationEditor.ShowDialog();
-                xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                xmlOB = classificationEditor.ClassificationXMLOB;
                 classificationEditor.Dispose();
                 classificationEditor = null;
             }
@@ -368,7 +368,7 @@ namespace SyriZo
                 classificationEditor.Text = "AutoClassification - Classification Editor";
                 classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                 classificationEditor.ShowDialog();
-                xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                xmlOB = classificationEditor.ClassificationXMLOB;
                 classificationEditor.Dispose();
                 classificationEditor = null;
             }

@@ -115,8 +115,7 @@ namespace SyriZo
 
         private void btnAction_Click(object sender, EventArgs e)
         {
-            bool? btnTag = btnAction.Tag?.ToString().Equals("Clear");
-            if (btnTag == true)
+            if (btnAction.Tag?.ToString().Equals("Clear") == true)
             {
                 #region Clear Auto-Classification
                 using (TORRIDORClassificationContext context = new DataServiceHelper().GetDBConnection())

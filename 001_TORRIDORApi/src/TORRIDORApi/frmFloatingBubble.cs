@@ -6,9 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using UserActivityLibrary;
 using SyriZo;
-using TORRIDORDesktop.GeneralHelpers;
 
 namespace SyriZo
 {

@@ -6,9 +6,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using UserActivityLibrary;
 using SyriZo;
-using TORRIDORDesktop.GeneralHelpers;
 
 namespace SyriZo
 {
@@ -32,7 +30,7 @@ namespace SyriZo
         [System.Runtime.InteropServices.DllImportAttribute("user32.dll")]
         public static extern bool ReleaseCapture();
 
-        public frmFloatingBubble(bool uiTheme)
+        public frmFloatingBubble(bool incognitoMode)
         {
             InitializeComponent();
             this.FormBorderStyle = FormBorderStyle.None;
@@ -42,7 +40,7 @@ namespace SyriZo
             this.AutoScaleMode = AutoScaleMode.Dpi;
             SetRegion();
 
-            setIncognitoMode(uiTheme);
+            setIncognitoMode(incognitoMode);
         }
 
         protected override void OnSizeChanged(EventArgs e)
@@ -115,8 +113,7 @@ namespace SyriZo
 
         private void btnAction_Click(object sender, EventArgs e)
         {
-            bool? btnTag = btnAction.Tag?.ToString().Equals("Clear");
-            if (btnTag == true)
+            if (btnAction.Tag?.ToString().Equals("Clear") == true)
             {
                 #region Clear Auto-Classification
                 using (TORRIDORClassificationContext context = new DataServiceHelper().GetDBConnection())
@@ -155,7 +152,7 @@ namespace SyriZo
                     classificationEditor.Text = "AutoClassification - Classification Editor";
                     classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                     classificationEditor.ShowDialog();
-                    xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                    xmlOB = classificationEditor.ClassificationXMLOB;
                     classificationEditor.Dispose();
                     classificationEditor = null;
                 }
@@ -175,7 +172,7 @@ namespace SyriZo
                     classificationEditor.Text = "AutoClassification - Classification Editor";
                     classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                     classificationEditor.ShowDialog();
-                    xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                    xmlOB = classificationEditor.ClassificationXMLOB;
                     classificationEditor.Dispose();
                     classificationEditor = null;
                 }
@@ -348,7 +345,7 @@ namespace SyriZo
                 classificationEditor.Text = "AutoClassification - Classification Editor";
                 classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                 classificationEditor.ShowDialog();
-                xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                xmlOB = classificationEditor.ClassificationXMLOB;
                 classificationEditor.Dispose();
                 classificationEditor = null;
             }
@@ -368,7 +365,7 @@ namespace SyriZo
                 classificationEditor.Text = "AutoClassification - Classification Editor";
                 classificationEditor.BackColor = Color.FromArgb(165, 185, 209);
                 classificationEditor.ShowDialog();
-                xmlOB = (classificationEditor as IClassificationEditor).ClassificationXMLOB;
+                xmlOB = classificationEditor.ClassificationXMLOB;
                 classificationEditor.Dispose();
                 classificationEditor = null;
             }

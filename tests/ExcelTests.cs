@@ -7,7 +7,7 @@ namespace Backend.Tests
 {
     public class ExcelTests
     {
-        internal const string AddIn = "006_Office2022VSTO/src/Office.2022.VSTO/bin/Debug/net48/ExcelVSTOClassification.dll";
+        internal const string AddIn = "006_Office2022VSTO/src/ExcelVSTOClassification/bin/Debug/net48/ExcelVSTOClassification.dll";
         readonly string basePath = LocalTree.SignIn();
         string Audit => LocalTree.Folder(basePath, "Audit");
         string Tax => LocalTree.Folder(basePath, "Tax");

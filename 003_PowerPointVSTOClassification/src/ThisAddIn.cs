@@ -202,15 +202,15 @@ namespace PowerPointVSTOClassification
                         if (AssignedMattersClass.AssignedMattersList != null &&
                             !AssignedMattersClass.AssignedMattersList.Contains(classificationId))
                         {
-                            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                            if (customTaskPanes != null && customTaskPanes.Count > 0)
+                            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                            if (xmlParts != null && xmlParts.Count > 0)
                             {
-                                int count = customTaskPanes.Count;
+                                int count = xmlParts.Count;
                                 for (int i = 1; i <= count; i++)
                                 {
                                     try
                                     {
-                                        customTaskPanes[1].Delete();
+                                        xmlParts[1].Delete();
                                     }
                                     catch { }
                                 }
@@ -562,15 +562,15 @@ namespace PowerPointVSTOClassification
                     XMLValue value = new XMLValue(matterFromPPT);
                     if (value != null && value != null && value.TerminalNodeId != null)
                     {
-                        var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                        if (customTaskPanes != null && customTaskPanes.Count > 0)
+                        var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                        if (xmlParts != null && xmlParts.Count > 0)
                         {
-                            int count = customTaskPanes.Count;
+                            int count = xmlParts.Count;
                             for (int i = 1; i <= count; i++)
                             {
                                 try
                                 {
-                                    customTaskPanes[1].Delete();
+                                    xmlParts[1].Delete();
                                 }
                                 catch { }
                             }
@@ -604,15 +604,15 @@ namespace PowerPointVSTOClassification
                             DialogResult result = MessageBox.Show($"Do you wish to save document at {pathFromDesktop}?", "Velveza", MessageBoxButtons.YesNo);
                             if (result.Equals(DialogResult.No))
                             {
-                                var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                                if (customTaskPanes != null && customTaskPanes.Count > 0)
+                                var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                                if (xmlParts != null && xmlParts.Count > 0)
                                 {
-                                    int count = customTaskPanes.Count;
+                                    int count = xmlParts.Count;
                                     for (int i = 1; i <= count; i++)
                                     {
                                         try
                                         {
-                                            customTaskPanes[1].Delete();
+                                            xmlParts[1].Delete();
                                         }
                                         catch { }
                                     }
@@ -668,15 +668,15 @@ namespace PowerPointVSTOClassification
                         }
                         else
                         {
-                            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                            if (customTaskPanes != null && customTaskPanes.Count > 0)
+                            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                            if (xmlParts != null && xmlParts.Count > 0)
                             {
-                                int count = customTaskPanes.Count;
+                                int count = xmlParts.Count;
                                 for (int i = 1; i <= count; i++)
                                 {
                                     try
                                     {
-                                        customTaskPanes[1].Delete();
+                                        xmlParts[1].Delete();
                                     }
                                     catch { }
                                 }
@@ -711,29 +711,29 @@ namespace PowerPointVSTOClassification
         /// <returns></returns>
         public T GetCustomXmlPartByNamespace<T>(Presentation ppt)
         {
-            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-            if (customTaskPanes == null)
+            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+            if (xmlParts == null)
             {
                 return default;
             }
-            if (customTaskPanes.Count == 0)
+            if (xmlParts.Count == 0)
             {
                 return default;
             }
-            if (customTaskPanes.Count > 1)
+            if (xmlParts.Count > 1)
             {
-                int count = customTaskPanes.Count;
+                int count = xmlParts.Count;
                 for (int i = 1; i <= count - 1; i++)
                 {
                     try
                     {
-                        customTaskPanes[1].Delete();
+                        xmlParts[1].Delete();
                     }
                     catch { }
                 }
             }
 
-            var xmlString = customTaskPanes[customTaskPanes.Count].XML;
+            var xmlString = xmlParts[xmlParts.Count].XML;
             if (string.IsNullOrEmpty(xmlString))
             {
                 return default;
@@ -764,15 +764,15 @@ namespace PowerPointVSTOClassification
             {
                 if (value != null)
                 {
-                    var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                    if (customTaskPanes != null && customTaskPanes.Count > 0)
+                    var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                    if (xmlParts != null && xmlParts.Count > 0)
                     {
-                        int count = customTaskPanes.Count;
+                        int count = xmlParts.Count;
                         for (int i = 1; i <= count; i++)
                         {
                             try
                             {
-                                customTaskPanes[1].Delete();
+                                xmlParts[1].Delete();
                             }
                             catch { }
                         }

@@ -560,7 +560,7 @@ namespace PowerPointVSTOClassification
                 if ((matterFromPPT > 0 && oldClassification <= 0) || (matterFromPPT > 0 && oldClassification > 0 && matterFromPPT != oldClassification))
                 {
                     XMLValue value = new XMLValue(matterFromPPT);
-                    if (value != null && value != null && value.TerminalNodeId != null)
+                    if (value != null && value.TerminalNodeId != null)
                     {
                         var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
                         if (xmlParts != null && xmlParts.Count > 0)
@@ -579,7 +579,7 @@ namespace PowerPointVSTOClassification
                         isSave = true;
                         ppt.Save();
                         Constants.ToastNotification($"Document auto-classified successfully.", 3000);
-                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(value?.TerminalNodeId); ;
+                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(value?.TerminalNodeId);
                     }
                     else
                     {
@@ -620,7 +620,7 @@ namespace PowerPointVSTOClassification
 
                                 isSave = true;
                                 ppt.Save();
-                                Globals.Ribbons.Classification.ClassificationText = ""; ;
+                                Globals.Ribbons.Classification.ClassificationText = "";
                                 Globals.Ribbons.Classification.UpdateClassification(false, ppt);
                             }
                             else
@@ -657,7 +657,7 @@ namespace PowerPointVSTOClassification
                     }
                 }
 
-                if (classificationFromMetadata != null && classificationFromMetadata != null)
+                if (classificationFromMetadata != null)
                 {
                     if (classificationFromMetadata.TerminalNodeId != null)
                     {

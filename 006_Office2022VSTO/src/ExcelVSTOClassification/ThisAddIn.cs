@@ -615,7 +615,7 @@ namespace ExcelVSTOClassification
                         UpdateXML(xmlValue, wBook);
                     }
                 }
-                if (xmlValue != null && xmlValue != null && xmlValue?.TerminalNodeId != null)
+                if (xmlValue != null && xmlValue?.TerminalNodeId != null)
                 {
                     if (AssignedMattersClass.AssignedMattersList != null)
                     {
@@ -665,7 +665,7 @@ namespace ExcelVSTOClassification
                 if (classificationId > 0 && (oldClassification == null || (oldClassification > 0 && classificationId != oldClassification)))
                 {
                     XMLValue xmlValue = new XMLValue(classificationId);
-                    if (xmlValue != null && xmlValue != null && xmlValue?.TerminalNodeId != null)
+                    if (xmlValue != null && xmlValue?.TerminalNodeId != null)
                     {
                         var xmlParts = wBook.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
                         if (xmlParts != null && xmlParts.Count > 0)

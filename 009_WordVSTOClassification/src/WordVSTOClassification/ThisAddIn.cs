@@ -408,7 +408,7 @@ namespace WordVSTOClassification
                 if ((storageId > 0 && oldClassification <= 0) || (storageId > 0 && oldClassification > 0 && storageId != oldClassification))
                 {
                     XMLValue value = new XMLValue(storageId);
-                    if (value != null && value != null && value.TerminalNodeId != null)
+                    if (value != null && value.TerminalNodeId != null)
                     {
                         //Delete the old classification xml parts
                         CustomXMLParts oldxmlparts = Doc.CustomXMLParts.SelectByNamespace(XMLNameSpace);

@@ -739,17 +739,17 @@ namespace PowerPointVSTOClassification
                 return default;
             }
 
-            T obj = default;
+            T xmlValue = default;
 
             try
             {
                 var stringreader = new StringReader(xmlString);
                 var serializer = new XmlSerializer(typeof(T), Constants.XMLNameSpace);
-                obj = (T)serializer.Deserialize(stringreader);
+                xmlValue = (T)serializer.Deserialize(stringreader);
             }
             catch (Exception) { }
 
-            return obj;
+            return xmlValue;
         }
 
         /// <summary>

@@ -582,19 +582,18 @@ namespace WordVSTOClassification
                     return default(T);
                 }
 
-                T cipList = default(T);
+                T xmlValue = default(T);
                 try
                 {
-                    string xmlPart = xml;
-                    StringReader sr = new StringReader(xmlPart);
+                    StringReader sr = new StringReader(xml);
                     XmlSerializer mySerializer = new XmlSerializer(typeof(T), XMLNameSpace);
-                    cipList = (T)mySerializer.Deserialize(sr);
+                    xmlValue = (T)mySerializer.Deserialize(sr);
                 }
                 catch (Exception ex)
                 {
                     Log.Error(ex, "ThisAddIn : GetCustomXmlPartByNamespace, Deserialize from XML into the data structure" + "\nStackTrace : " + ex.StackTrace);
                 }
-                return cipList;
+                return xmlValue;
             }
             catch (Exception ex)
             {

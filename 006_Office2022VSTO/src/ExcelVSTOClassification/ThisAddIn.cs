@@ -112,8 +112,7 @@ namespace ExcelVSTOClassification
                 {
                     return;
                 }
-                var Paths = Constants.DocumentDefaultPathOrDropboxPath;
-                var basePath = Paths.Value;
+                var basePath = Constants.DocumentDefaultPathOrDropboxPath.Value;
                 if (!Directory.Exists(basePath))
                 {
                     Constants.ToastNotification($"Failed to save, {basePath} inaccessible", 3000);
@@ -206,15 +205,9 @@ namespace ExcelVSTOClassification
                     SendKeys.Send("{ESC}");
                     new Thread(() =>
                     {
-                        try
-                        {
-                            Constants.ToastNotification("Closing Workbook.", 3000);
-                            Thread.Sleep(3000);
-                            Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
-                        }
-                        finally
-                        {
-                        }
+                        Constants.ToastNotification("Closing Workbook.", 3000);
+                        Thread.Sleep(3000);
+                        Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
                     }).Start();
 
                     return;
@@ -275,15 +268,9 @@ namespace ExcelVSTOClassification
                             SendKeys.Send("{ESC}");
                             new Thread(() =>
                             {
-                                try
-                                {
-                                    Constants.ToastNotification("Closing Workbook.", 3000);
-                                    Thread.Sleep(3000);
-                                    Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
-                                }
-                                finally
-                                {
-                                }
+                                Constants.ToastNotification("Closing Workbook.", 3000);
+                                Thread.Sleep(3000);
+                                Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
                             }).Start();
                         }
 
@@ -382,15 +369,9 @@ namespace ExcelVSTOClassification
                         SendKeys.Send("{ESC}");
                         new Thread(() =>
                         {
-                            try
-                            {
-                                Constants.ToastNotification("Closing Workbook.", 3000);
-                                Thread.Sleep(3000);
-                                Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
-                            }
-                            finally
-                            {
-                            }
+                            Constants.ToastNotification("Closing Workbook.", 3000);
+                            Thread.Sleep(3000);
+                            Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
                         }).Start();
                     }
                     return;
@@ -411,15 +392,9 @@ namespace ExcelVSTOClassification
                                 SendKeys.Send("{ESC}");
                                 new Thread(() =>
                                 {
-                                    try
-                                    {
-                                        Constants.ToastNotification("Closing Workbook.", 3000);
-                                        Thread.Sleep(3000);
-                                        Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
-                                    }
-                                    finally
-                                    {
-                                    }
+                                    Constants.ToastNotification("Closing Workbook.", 3000);
+                                    Thread.Sleep(3000);
+                                    Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
                                 }).Start();
                             }
 
@@ -565,12 +540,9 @@ namespace ExcelVSTOClassification
             {
                 stream = file.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.None);
             }
-            catch (IOException e)
+            catch (IOException)
             {
-                if (e != null)
-                {
-                    return true;
-                }
+                return true;
             }
             finally
             {

@@ -64,9 +64,9 @@ namespace WordVSTOClassification
             {
                 if (Application.Documents.Count > 0)
                 {
-                    XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Application.ActiveDocument);
+                    XMLValue xmlValue = GetCustomXmlPartByNamespace<XMLValue>(Application.ActiveDocument);
 
-                    Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(NewXMLValue?.TerminalNodeId);
+                    Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(xmlValue?.TerminalNodeId);
                     if (!Application.ActiveDocument.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
                     {
                         ActiveWindowDoc = Application.ActiveDocument.FullName;
@@ -130,9 +130,9 @@ namespace WordVSTOClassification
                             Globals.Ribbons.Classification.ClassifyButton.Enabled = true;
                         }
 
-                        XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Application?.ActiveDocument);
+                        XMLValue xmlValue = GetCustomXmlPartByNamespace<XMLValue>(Application?.ActiveDocument);
 
-                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(NewXMLValue?.TerminalNodeId);
+                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(xmlValue?.TerminalNodeId);
                         if (!Application.ActiveDocument.Path.StartsWith(InternetCache, StringComparison.InvariantCultureIgnoreCase) && !Application.ActiveDocument.ReadOnly)
                         {
                             ActiveWindowDoc = Application.ActiveDocument?.FullName;
@@ -176,10 +176,10 @@ namespace WordVSTOClassification
                     return;
                 }
 
-                XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Doc);
+                XMLValue xmlValue = GetCustomXmlPartByNamespace<XMLValue>(Doc);
 
                 //Get Classification based on folder path and save it in CustomXMLPart
-                if (NewXMLValue == null || NewXMLValue.TerminalNodeId == null || NewXMLValue.TerminalNodeId <= 0)
+                if (xmlValue == null || xmlValue.TerminalNodeId == null || xmlValue.TerminalNodeId <= 0)
                 {
                     string containingFolderName = Doc.Path;
 
@@ -202,7 +202,7 @@ namespace WordVSTOClassification
                 else
                 {
                     //Check if User has access to document of classification in CustomXMLPart
-                    if (NewXMLValue?.TerminalNodeId > 0 && AssignedMattersClass.AssignedMattersList != null && !AssignedMattersClass.AssignedMattersList.Contains((int)NewXMLValue.TerminalNodeId))
+                    if (xmlValue?.TerminalNodeId > 0 && AssignedMattersClass.AssignedMattersList != null && !AssignedMattersClass.AssignedMattersList.Contains((int)xmlValue.TerminalNodeId))
                     {
                         CustomXMLParts oldxmlparts = Doc.CustomXMLParts.SelectByNamespace(XMLNameSpace);
                         if (oldxmlparts != null && oldxmlparts.Count > 0)
@@ -498,27 +498,27 @@ namespace WordVSTOClassification
         {
             try
             {
-                XMLValue NewXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Doc);
+                XMLValue xmlValue = GetCustomXmlPartByNamespace<XMLValue>(Doc);
 
-                if (NewXMLValue != null)
+                if (xmlValue != null)
                 {
-                    if ((NewXMLValue != null && NewXMLValue.TerminalNodeId == null) && NewXMLValue?.GCMID != null)
+                    if ((xmlValue != null && xmlValue.TerminalNodeId == null) && xmlValue?.GCMID != null)
                     {
-                        string[] GCMID_Values = NewXMLValue.GCMID.Split(new[] { '-' });
+                        string[] GCMID_Values = xmlValue.GCMID.Split(new[] { '-' });
                         if (GCMID_Values.Count() == 3)
                         {
-                            NewXMLValue.TerminalNodeId = int.Parse(GCMID_Values[2]);
-                            UpdateXML(NewXMLValue, Doc);
+                            xmlValue.TerminalNodeId = int.Parse(GCMID_Values[2]);
+                            UpdateXML(xmlValue, Doc);
                         }
                     }
                 }
-                if (NewXMLValue != null)
+                if (xmlValue != null)
                 {
-                    if (NewXMLValue.TerminalNodeId != null && NewXMLValue != null)
+                    if (xmlValue.TerminalNodeId != null && xmlValue != null)
                     {
-                        if (AssignedMattersClass.AssignedMattersList != null && AssignedMattersClass.AssignedMattersList.Contains((int)NewXMLValue.TerminalNodeId))
+                        if (AssignedMattersClass.AssignedMattersList != null && AssignedMattersClass.AssignedMattersList.Contains((int)xmlValue.TerminalNodeId))
                         {
-                            ClassifyDocument(Doc, (int)NewXMLValue.TerminalNodeId);
+                            ClassifyDocument(Doc, (int)xmlValue.TerminalNodeId);
                             return;
                         }
                         CustomXMLParts oldxmlparts = Doc.CustomXMLParts.SelectByNamespace(XMLNameSpace);

@@ -275,8 +275,8 @@ namespace WordVSTOClassification
                 }
 
                 XMLValue oldXMLValue = GetCustomXmlPartByNamespace<XMLValue>(Doc);
-                XMLValue XMLValue = newXMLValue == null ? oldXMLValue : newXMLValue;
-                string classificationPath = dataService.GetClassificationTextFromClassificationIdNew(XMLValue?.TerminalNodeId);
+                XMLValue finalXMLValue = newXMLValue == null ? oldXMLValue : newXMLValue;
+                string classificationPath = dataService.GetClassificationTextFromClassificationIdNew(finalXMLValue?.TerminalNodeId);
                 sb.Append("\nClassification : " + classificationPath);
 
                 if (!string.IsNullOrEmpty(classificationPath))
@@ -333,18 +333,18 @@ namespace WordVSTOClassification
                         .StartsWith(pathFromClassification + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase))
                     {
                         int originalStorageId = dataService.GetClassificationIdOfDocFromPathNew(pathFromDocument);
-                        int newId = XMLValue?.TerminalNodeId ?? default;
+                        int newId = finalXMLValue?.TerminalNodeId ?? default;
                         if (!classificationChanged)
                         {
                             if (originalStorageId > 0 && newId > 0)
                             {
                                 pathFromClassification = pathFromDocument;
-                                XMLValue = new XMLValue(originalStorageId);
+                                finalXMLValue = new XMLValue(originalStorageId);
                             }
                             if (originalStorageId > 0 && newId <= 0)
                             {
                                 pathFromClassification = pathFromDocument;
-                                XMLValue = new XMLValue(originalStorageId);
+                                finalXMLValue = new XMLValue(originalStorageId);
                             }
                         }
                         if (!DocumentDefaultPathOrDropboxPath.Key && !Directory.Exists(pathFromClassification))
@@ -354,7 +354,7 @@ namespace WordVSTOClassification
 
                         if (Directory.Exists(pathFromClassification))
                         {
-                            SaveDocument(pathFromClassification, docName, Doc, pathFromDocument, XMLValue);
+                            SaveDocument(pathFromClassification, docName, Doc, pathFromDocument, finalXMLValue);
                         }
                         else
                         {

@@ -202,15 +202,15 @@ namespace PowerPointVSTOClassification
                         if (AssignedMattersClass.AssignedMattersList != null &&
                             !AssignedMattersClass.AssignedMattersList.Contains(classificationId))
                         {
-                            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                            if (customTaskPanes != null && customTaskPanes.Count > 0)
+                            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                            if (xmlParts != null && xmlParts.Count > 0)
                             {
-                                int count = customTaskPanes.Count;
+                                int count = xmlParts.Count;
                                 for (int i = 1; i <= count; i++)
                                 {
                                     try
                                     {
-                                        customTaskPanes[1].Delete();
+                                        xmlParts[1].Delete();
                                     }
                                     catch { }
                                 }
@@ -560,17 +560,17 @@ namespace PowerPointVSTOClassification
                 if ((matterFromPPT > 0 && oldClassification <= 0) || (matterFromPPT > 0 && oldClassification > 0 && matterFromPPT != oldClassification))
                 {
                     XMLValue value = new XMLValue(matterFromPPT);
-                    if (value != null && value != null && value.TerminalNodeId != null)
+                    if (value != null && value.TerminalNodeId != null)
                     {
-                        var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                        if (customTaskPanes != null && customTaskPanes.Count > 0)
+                        var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                        if (xmlParts != null && xmlParts.Count > 0)
                         {
-                            int count = customTaskPanes.Count;
+                            int count = xmlParts.Count;
                             for (int i = 1; i <= count; i++)
                             {
                                 try
                                 {
-                                    customTaskPanes[1].Delete();
+                                    xmlParts[1].Delete();
                                 }
                                 catch { }
                             }
@@ -579,7 +579,7 @@ namespace PowerPointVSTOClassification
                         isSave = true;
                         ppt.Save();
                         Constants.ToastNotification($"Document auto-classified successfully.", 3000);
-                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(value?.TerminalNodeId); ;
+                        Globals.Ribbons.Classification.ClassificationText = dataService.GetClassificationTextFromClassificationIdNew(value?.TerminalNodeId);
                     }
                     else
                     {
@@ -604,15 +604,15 @@ namespace PowerPointVSTOClassification
                             DialogResult result = MessageBox.Show($"Do you wish to save document at {pathFromDesktop}?", "Velveza", MessageBoxButtons.YesNo);
                             if (result.Equals(DialogResult.No))
                             {
-                                var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                                if (customTaskPanes != null && customTaskPanes.Count > 0)
+                                var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                                if (xmlParts != null && xmlParts.Count > 0)
                                 {
-                                    int count = customTaskPanes.Count;
+                                    int count = xmlParts.Count;
                                     for (int i = 1; i <= count; i++)
                                     {
                                         try
                                         {
-                                            customTaskPanes[1].Delete();
+                                            xmlParts[1].Delete();
                                         }
                                         catch { }
                                     }
@@ -620,7 +620,7 @@ namespace PowerPointVSTOClassification
 
                                 isSave = true;
                                 ppt.Save();
-                                Globals.Ribbons.Classification.ClassificationText = ""; ;
+                                Globals.Ribbons.Classification.ClassificationText = "";
                                 Globals.Ribbons.Classification.UpdateClassification(false, ppt);
                             }
                             else
@@ -657,7 +657,7 @@ namespace PowerPointVSTOClassification
                     }
                 }
 
-                if (classificationFromMetadata != null && classificationFromMetadata != null)
+                if (classificationFromMetadata != null)
                 {
                     if (classificationFromMetadata.TerminalNodeId != null)
                     {
@@ -668,15 +668,15 @@ namespace PowerPointVSTOClassification
                         }
                         else
                         {
-                            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                            if (customTaskPanes != null && customTaskPanes.Count > 0)
+                            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                            if (xmlParts != null && xmlParts.Count > 0)
                             {
-                                int count = customTaskPanes.Count;
+                                int count = xmlParts.Count;
                                 for (int i = 1; i <= count; i++)
                                 {
                                     try
                                     {
-                                        customTaskPanes[1].Delete();
+                                        xmlParts[1].Delete();
                                     }
                                     catch { }
                                 }
@@ -711,45 +711,45 @@ namespace PowerPointVSTOClassification
         /// <returns></returns>
         public T GetCustomXmlPartByNamespace<T>(Presentation ppt)
         {
-            var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-            if (customTaskPanes == null)
+            var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+            if (xmlParts == null)
             {
                 return default;
             }
-            if (customTaskPanes.Count == 0)
+            if (xmlParts.Count == 0)
             {
                 return default;
             }
-            if (customTaskPanes.Count > 1)
+            if (xmlParts.Count > 1)
             {
-                int count = customTaskPanes.Count;
+                int count = xmlParts.Count;
                 for (int i = 1; i <= count - 1; i++)
                 {
                     try
                     {
-                        customTaskPanes[1].Delete();
+                        xmlParts[1].Delete();
                     }
                     catch { }
                 }
             }
 
-            var xmlString = customTaskPanes[customTaskPanes.Count].XML;
+            var xmlString = xmlParts[xmlParts.Count].XML;
             if (string.IsNullOrEmpty(xmlString))
             {
                 return default;
             }
 
-            T obj = default;
+            T xmlValue = default;
 
             try
             {
                 var stringreader = new StringReader(xmlString);
                 var serializer = new XmlSerializer(typeof(T), Constants.XMLNameSpace);
-                obj = (T)serializer.Deserialize(stringreader);
+                xmlValue = (T)serializer.Deserialize(stringreader);
             }
             catch (Exception) { }
 
-            return obj;
+            return xmlValue;
         }
 
         /// <summary>
@@ -764,15 +764,15 @@ namespace PowerPointVSTOClassification
             {
                 if (value != null)
                 {
-                    var customTaskPanes = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                    if (customTaskPanes != null && customTaskPanes.Count > 0)
+                    var xmlParts = ppt.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                    if (xmlParts != null && xmlParts.Count > 0)
                     {
-                        int count = customTaskPanes.Count;
+                        int count = xmlParts.Count;
                         for (int i = 1; i <= count; i++)
                         {
                             try
                             {
-                                customTaskPanes[1].Delete();
+                                xmlParts[1].Delete();
                             }
                             catch { }
                         }

@@ -47,7 +47,7 @@ namespace ZwSoft.ZwCAD.EditorInput
     }
 }
 
-// DynamicBlock.cs imports these namespaces without using a type of them; each needs one type to exist.
+// ZwcadClass.cs imports these namespaces without using a type of them; each needs one type to exist.
 namespace ZwSoft.ZwCAD.Colors { public class Color { } }
 namespace ZwSoft.ZwCAD.Geometry { public struct Point3d { } }
 

@@ -20,7 +20,7 @@ namespace AutocadLibrary
         {
             Log.Logger = new LoggerConfiguration().WriteTo.SQLite(Path.Combine(TORRIDORDataDirectory, "Autocad-s.db"), "<db-password>", "Logs", Serilog.Events.LogEventLevel.Verbose, null, false, null, null, null, 100u, 50u, true).CreateLogger();
 
-            Log.Information(string.Format("Initialize"));
+            Log.Information("Initialize");
 
             documentCollection = AcadApp.DocumentManager;
             Do();

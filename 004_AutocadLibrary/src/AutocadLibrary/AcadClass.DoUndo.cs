@@ -1,7 +1,7 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.AutoCAD.DatabaseServices;
-using acadApp = Autodesk.AutoCAD.Interop;
+using AcadInterop = Autodesk.AutoCAD.Interop;
 using Serilog;
 using System;
 
@@ -20,7 +20,7 @@ namespace AutocadLibrary
                 {
                     document.Database.SaveComplete += new DatabaseIOEventHandler(Callback_SaveComplete);
                 }
-                acadInteropApp = (acadApp.AcadApplication)AcadApp.AcadApplication;
+                acadInteropApp = (AcadInterop.AcadApplication)AcadApp.AcadApplication;
                 acadInteropApp.AppActivate += AcadInteropApp_AppActivate;
             }
             catch (Exception e)

@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using AcadApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
-using acadApp = Autodesk.AutoCAD.Interop;
+using AcadInterop = Autodesk.AutoCAD.Interop;
 using Serilog;
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ namespace AutocadLibrary
     {
         public static readonly string TORRIDORDataDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TORRIDORPlugin");
         private DocumentCollection documentCollection;
-        acadApp.AcadApplication acadInteropApp = null;
+        AcadInterop.AcadApplication acadInteropApp = null;
 
         public void Initialize()
         {

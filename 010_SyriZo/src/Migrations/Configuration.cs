@@ -16,27 +16,27 @@ namespace SyriZo.Migrations
         {
             if (context.TogglePlugin != null && context.TogglePlugin?.Find(1) != null)
             {
-                foreach (TogglePlugin o in context.TogglePlugin)
+                foreach (TogglePlugin togglePlugin in context.TogglePlugin)
                 {
-                    if (1 == o.PluginName)
+                    if (1 == togglePlugin.PluginName)
                     {
-                        context.PluginIntegration.Add(new PluginIntegration() { AppId = 111112, AppName = Constants.ApplicationIds.Excel.ToString(), PluginStatus = (o.PluginStatus == 1) ? true : false });
+                        context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Excel, AppName = Constants.ApplicationIds.Excel.ToString(), PluginStatus = togglePlugin.PluginStatus == 1 });
                     }
-                    else if (2 == o.PluginName)
+                    else if (2 == togglePlugin.PluginName)
                     {
-                        context.PluginIntegration.Add(new PluginIntegration() { AppId = 111114, AppName = Constants.ApplicationIds.Outlook.ToString(), PluginStatus = (o.PluginStatus == 1) ? true : false });
+                        context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Outlook, AppName = Constants.ApplicationIds.Outlook.ToString(), PluginStatus = togglePlugin.PluginStatus == 1 });
                     }
-                    else if (3 == o.PluginName)
+                    else if (3 == togglePlugin.PluginName)
                     {
-                        context.PluginIntegration.Add(new PluginIntegration() { AppId = 111113, AppName = Constants.ApplicationIds.Powerpoint.ToString(), PluginStatus = (o.PluginStatus == 1) ? true : false });
+                        context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Powerpoint, AppName = Constants.ApplicationIds.Powerpoint.ToString(), PluginStatus = togglePlugin.PluginStatus == 1 });
                     }
-                    else if (4 == o.PluginName)
+                    else if (4 == togglePlugin.PluginName)
                     {
-                        context.PluginIntegration.Add(new PluginIntegration() { AppId = 111111, AppName = Constants.ApplicationIds.Word.ToString(), PluginStatus = (o.PluginStatus == 1) ? true : false });
+                        context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Word, AppName = Constants.ApplicationIds.Word.ToString(), PluginStatus = togglePlugin.PluginStatus == 1 });
                     }
-                    else if (5 == o.PluginName)
+                    else if (5 == togglePlugin.PluginName)
                     {
-                        context.PluginIntegration.Add(new PluginIntegration() { AppId = 111115, AppName = Constants.ApplicationIds.AdobeAcrobatProDC.ToString(), PluginStatus = (o.PluginStatus == 1) ? true : false });
+                        context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.AdobeAcrobatProDC, AppName = Constants.ApplicationIds.AdobeAcrobatProDC.ToString(), PluginStatus = togglePlugin.PluginStatus == 1 });
                     }
                 }
                 context.TogglePlugin.RemoveRange(context.TogglePlugin);
@@ -45,27 +45,27 @@ namespace SyriZo.Migrations
             {
                 if (context.PluginIntegration.Find(1) == null)
                 {
-                    context.PluginIntegration.Add(new PluginIntegration() { AppId = 111111, AppName = Constants.ApplicationIds.Word.ToString(), PluginStatus = false });
+                    context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Word, AppName = Constants.ApplicationIds.Word.ToString(), PluginStatus = false });
                 }
 
                 if (context.PluginIntegration.Find(2) == null)
                 {
-                    context.PluginIntegration.Add(new PluginIntegration() { AppId = 111112, AppName = Constants.ApplicationIds.Excel.ToString(), PluginStatus = false });
+                    context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Excel, AppName = Constants.ApplicationIds.Excel.ToString(), PluginStatus = false });
                 }
 
                 if (context.PluginIntegration.Find(3) == null)
                 {
-                    context.PluginIntegration.Add(new PluginIntegration() { AppId = 111113, AppName = Constants.ApplicationIds.Powerpoint.ToString(), PluginStatus = false });
+                    context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Powerpoint, AppName = Constants.ApplicationIds.Powerpoint.ToString(), PluginStatus = false });
                 }
 
                 if (context.PluginIntegration.Find(4) == null)
                 {
-                    context.PluginIntegration.Add(new PluginIntegration() { AppId = 111114, AppName = Constants.ApplicationIds.Outlook.ToString(), PluginStatus = false });
+                    context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.Outlook, AppName = Constants.ApplicationIds.Outlook.ToString(), PluginStatus = false });
                 }
 
                 if (context.PluginIntegration.Find(5) == null)
                 {
-                    context.PluginIntegration.Add(new PluginIntegration() { AppId = 111115, AppName = Constants.ApplicationIds.AdobeAcrobatProDC.ToString(), PluginStatus = false });
+                    context.PluginIntegration.Add(new PluginIntegration() { AppId = (int)Constants.ApplicationIds.AdobeAcrobatProDC, AppName = Constants.ApplicationIds.AdobeAcrobatProDC.ToString(), PluginStatus = false });
                 }
             }
         }

@@ -51,12 +51,12 @@ namespace SyriZo
             Task.Run(() => {
                 try
                 {
-                    string folderPath = Path.Combine(path, ".classification");
-                    if (!File.Exists(folderPath))
+                    string metaFilePath = Path.Combine(path, ".classification");
+                    if (!File.Exists(metaFilePath))
                     {
-                        File.Create(folderPath).Close();
-                        File.WriteAllText(folderPath, GCMID);
-                        File.SetAttributes(folderPath,
+                        File.Create(metaFilePath).Close();
+                        File.WriteAllText(metaFilePath, GCMID);
+                        File.SetAttributes(metaFilePath,
                             FileAttributes.ReadOnly | FileAttributes.Hidden 
                             | FileAttributes.Archive);
                     }
@@ -74,11 +74,11 @@ namespace SyriZo
                 try
                 {
                     var dirs = Directory.EnumerateDirectories(path);
-                    string folderPath = Path.Combine(path, ".classification");
-                    if (File.Exists(folderPath))
+                    string metaFilePath = Path.Combine(path, ".classification");
+                    if (File.Exists(metaFilePath))
                     {
-                        File.SetAttributes(folderPath, FileAttributes.Normal);
-                        File.Delete(folderPath);
+                        File.SetAttributes(metaFilePath, FileAttributes.Normal);
+                        File.Delete(metaFilePath);
                     }
 
                     foreach (var dir in dirs)

@@ -40,8 +40,7 @@ namespace SyriZo
                 folderOptions.iIconIndex = 0;
                 uint FCS_READ = 0x00000001, FCS_FORCEWRITE = 0x00000002;
                 uint FCS_WRITE = FCS_READ | FCS_FORCEWRITE;
-                string FolderPath = folderPath;
-                SHGetSetFolderCustomSettings(ref folderOptions, FolderPath, FCS_WRITE);
+                SHGetSetFolderCustomSettings(ref folderOptions, folderPath, FCS_WRITE);
                 return true;
             }
             catch (Exception ex)

@@ -15,7 +15,7 @@ namespace SyriZo.Helper
             try
             {
                 store.Open(OpenFlags.ReadOnly);
-                X509Certificate2Collection collection = (X509Certificate2Collection)store.Certificates.Find(X509FindType.FindBySubjectName, Environment.UserName, false);
+                X509Certificate2Collection collection = store.Certificates.Find(X509FindType.FindBySubjectName, Environment.UserName, false);
 
                 if (collection.Count > 0)
                 {

@@ -25,7 +25,6 @@ namespace SyriZo.Migrations
             var userSettings = new UserSettings();
             userSettings.ServerUri = "https://api.vendor.example/";
             userSettings.Origin += ".vendor.example";
-            userSettings.UserEmail = userSettings.UserEmail;
             userSettings.Save();
 
         }

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using SyriZo.Helper;
 using SyriZo.Models;
 
-namespace SyriZo.APIModels { }
 namespace SyriZo.Models.Entity { }
 namespace SyriZo.Models.UserColumnInfo { }
 namespace SyriZo.TempData { }

@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Threading.Tasks;
-using SyriZo.APIModels;
 using SyriZo.Models;
 using Newtonsoft.Json;
 using Serilog;

@@ -35,7 +35,7 @@ namespace SyriZo
             try
             {
                 LPSHFOLDERCUSTOMSETTINGS folderOptions = new LPSHFOLDERCUSTOMSETTINGS();
-                folderOptions.dwMask = Convert.ToUInt32(16);
+                folderOptions.dwMask = 16;
                 folderOptions.pszIconFile = iconFilePath;
                 folderOptions.iIconIndex = 0;
                 uint FCS_READ = 0x00000001, FCS_FORCEWRITE = 0x00000002;

@@ -35,13 +35,12 @@ namespace SyriZo
             try
             {
                 LPSHFOLDERCUSTOMSETTINGS folderOptions = new LPSHFOLDERCUSTOMSETTINGS();
-                folderOptions.dwMask = Convert.ToUInt32(16);
+                folderOptions.dwMask = 16;
                 folderOptions.pszIconFile = iconFilePath;
                 folderOptions.iIconIndex = 0;
                 uint FCS_READ = 0x00000001, FCS_FORCEWRITE = 0x00000002;
                 uint FCS_WRITE = FCS_READ | FCS_FORCEWRITE;
-                string FolderPath = folderPath;
-                SHGetSetFolderCustomSettings(ref folderOptions, FolderPath, FCS_WRITE);
+                SHGetSetFolderCustomSettings(ref folderOptions, folderPath, FCS_WRITE);
                 return true;
             }
             catch (Exception ex)

@@ -76,7 +76,7 @@ namespace Backend.Tests
             DataServiceHelper.GetDataService().APILogin(TenantOrigin, "alice@velveza.test", "alice-pass").Wait();
             var broker = BrokerListening() ? null : Start("mosquitto", "-p 1883");
             for (int i = 0; i < 50 && !BrokerListening(); i++) Thread.Sleep(100);
-            var exe = Path.Combine(StandInServer.RepoRoot, "005_MQTTServicemaster", "src", "MQTT_Service-master", "bin", "Debug", "net48", "MQTT_Service.exe");
+            var exe = Path.Combine(StandInServer.RepoRoot, "005_MQTTServicemaster", "src", "MQTT_Service", "bin", "Debug", "net48", "MQTT_Service.exe");
             var mqttService = Start("mono", $"\"{exe}\"");
             try
             {

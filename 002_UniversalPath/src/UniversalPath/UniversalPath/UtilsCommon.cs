@@ -369,14 +369,14 @@ namespace UniversalPath
                     }
                 }
 
-                int lastotDot = windowTitle.LastIndexOf('.');
-                if (lastotDot == -1)
+                int lastDot = windowTitle.LastIndexOf('.');
+                if (lastDot == -1)
                 {
                     filename = windowTitle;
                 }
                 else
                 {
-                    int firstSpaceAfterLastDot = windowTitle.IndexOf(' ', lastotDot);
+                    int firstSpaceAfterLastDot = windowTitle.IndexOf(' ', lastDot);
                     if (firstSpaceAfterLastDot == -1)
                     {
                         filename = windowTitle;
@@ -423,11 +423,11 @@ namespace UniversalPath
             List<Record> records = new List<Record>();
             try
             {
-                bool flag = true;
+                bool noPathFound = true;
                 var windowTitle = GetWindowTitle(currentWindowHandle);
 
-                records = ReadPathFromJumplist(ref records, fileName, windowTitle, process, ref flag);
-                if (flag)
+                records = ReadPathFromJumplist(ref records, fileName, windowTitle, process, ref noPathFound);
+                if (noPathFound)
                     records.Add(new Record(1, process.ProcessName, fileName, ""));
             }
             catch (Exception ex)
@@ -438,13 +438,13 @@ namespace UniversalPath
         }
 
         private static List<Record> ReadPathFromJumplist(ref List<Record> records, string fileName, string windowTitle,
-            Process process, ref bool flag)
+            Process process, ref bool noPathFound)
         {
             try
             {
-                string d1 = "5f7b5f1e01b83767";
+                string appId = "5f7b5f1e01b83767";
                 //Path of jumplist location
-                string jumpListFile = AppDataPath + @"\Microsoft\Windows\Recent\AutomaticDestinations\" + d1 + ".automaticDestinations-ms";
+                string jumpListFile = AppDataPath + @"\Microsoft\Windows\Recent\AutomaticDestinations\" + appId + ".automaticDestinations-ms";
 
                 if (!File.Exists(jumpListFile))
                 {
@@ -461,20 +461,20 @@ namespace UniversalPath
                         throw new Exception("Empty JumpListFile");
                     }
                     //CfbReader parse and get the DestList stram
-                    var cbfReader = new OleCfFile(originalFileBytes, jumpListFile);
-                    var destListStream = cbfReader.Directory.SingleOrDefault(t => t.DirectoryName.ToLowerInvariant() == "destlist");
+                    var cfbReader = new OleCfFile(originalFileBytes, jumpListFile);
+                    var destListStream = cfbReader.Directory.SingleOrDefault(t => t.DirectoryName.ToLowerInvariant() == "destlist");
                     if (destListStream != null
                         && destListStream.DirectorySize > 0)
                     {
                         //Extract the content of DestList
-                        var destListStreamContent = cbfReader.GetPayloadForDirectory(destListStream);
+                        var destListStreamContent = cfbReader.GetPayloadForDirectory(destListStream);
                         //Work out the version number and entry count
-                        byte[] destlistversion = new byte[32];
-                        Buffer.BlockCopy(destListStreamContent, 0, destlistversion, 0, 32);
+                        byte[] destListHeader = new byte[32];
+                        Buffer.BlockCopy(destListStreamContent, 0, destListHeader, 0, 32);
                         //first four bytes are the version number
-                        int versionn = BitConverter.ToInt32(destlistversion, 0);
+                        int version = BitConverter.ToInt32(destListHeader, 0);
                         //next four bytes are the number of entries
-                        int entrycount = BitConverter.ToInt32(destlistversion, 4);
+                        int entrycount = BitConverter.ToInt32(destListHeader, 4);
                         int index = 32;
                         int entrysize = 0;
                         int entrecordsize = 0;
@@ -482,7 +482,7 @@ namespace UniversalPath
                         string Path = string.Empty;
 
                         //Version 0x00000001 has 114 byte entry headers
-                        if (versionn == 1)
+                        if (version == 1)
                         {
                             //Loop through each entry in the DestList stream
                             index = 32; //start just after the header
@@ -501,13 +501,13 @@ namespace UniversalPath
                                 //extract the record
                                 byte[] tempBuffer = new byte[entrecordsize];
                                 Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
-                                GetPathFromJumplistBytes(tempBuffer, versionn, ref Path);
+                                GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
                                 {
                                     if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                     {
-                                        flag = false;
+                                        noPathFound = false;
                                         records.Add(new Record(1, process.ProcessName, Path, ""));
                                     }
                                 }
@@ -521,7 +521,7 @@ namespace UniversalPath
                                         {
                                             if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                             {
-                                                flag = false;
+                                                noPathFound = false;
                                                 records.Add(new Record(1, process.ProcessName, Path, ""));
                                             }
                                         }
@@ -534,7 +534,7 @@ namespace UniversalPath
                                     {
                                         if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                         {
-                                            flag = false;
+                                            noPathFound = false;
                                             records.Add(new Record(1, process.ProcessName, Path, ""));
                                         }
                                     }
@@ -563,13 +563,13 @@ namespace UniversalPath
                                 //extract the record
                                 byte[] tempBuffer = new byte[entrecordsize];
                                 Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
-                                GetPathFromJumplistBytes(tempBuffer, versionn, ref Path);
+                                GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
                                 {
                                     if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                     {
-                                        flag = false;
+                                        noPathFound = false;
                                         records.Add(new Record(1, process.ProcessName, Path, ""));
                                     }
                                 }
@@ -583,7 +583,7 @@ namespace UniversalPath
                                         {
                                             if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                             {
-                                                flag = false;
+                                                noPathFound = false;
                                                 records.Add(new Record(1, process.ProcessName, Path, ""));
                                             }
                                         }
@@ -596,7 +596,7 @@ namespace UniversalPath
                                     {
                                         if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                         {
-                                            flag = false;
+                                            noPathFound = false;
                                             records.Add(new Record(1, process.ProcessName, Path, ""));
                                         }
                                     }

@@ -67,8 +67,7 @@ namespace UniversalPath
         public static string GetProcessAndPopulateListFromHandle(IntPtr currentWindowHandle, Process process)
         {
             var list = PopulateList(process, currentWindowHandle);
-            string output = JsonConvert.SerializeObject(list);
-            return output;
+            return JsonConvert.SerializeObject(list);
         }
         public static List<Record> PopulateList(Process p, IntPtr hwnd)
         {
@@ -182,8 +181,7 @@ namespace UniversalPath
                 {
                     try
                     {
-                        var currentWindowHandle = hwnd;
-                        string fileName = GetFileNameUsingHandleAndDotSpace(currentWindowHandle, p.ProcessName);
+                        string fileName = GetFileNameUsingHandleAndDotSpace(hwnd, p.ProcessName);
                         // VS Code: if title does not contain the full path, switch the title setting to show it
                         if (
                             string.Equals(p.ProcessName, "code", StringComparison.OrdinalIgnoreCase) && (!fileName.Contains("\\"))
@@ -219,7 +217,7 @@ namespace UniversalPath
                             }
 
                             System.Threading.Thread.Sleep(1000);
-                            fileName = GetFileNameUsingHandleAndDotSpace(currentWindowHandle);
+                            fileName = GetFileNameUsingHandleAndDotSpace(hwnd);
                         }
 
                         if (string.IsNullOrEmpty(fileName))
@@ -414,8 +412,7 @@ namespace UniversalPath
             // get title bar window text
             StringBuilder buff = new StringBuilder(size);
             GetWindowText(currentWindowHandle, buff, size);
-            string fileNameWindowTitle = buff.ToString();
-            return fileNameWindowTitle;
+            return buff.ToString();
         }
         public static List<Record> ReadAutomaticDestinationFileAndGetPath(string fileName,
             IntPtr currentWindowHandle, Process process)

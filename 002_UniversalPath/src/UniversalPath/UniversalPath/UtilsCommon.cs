@@ -129,10 +129,10 @@ namespace UniversalPath
                 {
                     try
                     {
-                        CorelDRAW.Application ap = (CorelDRAW.Application)Activator.CreateInstance(
+                        CorelDRAW.Application app = (CorelDRAW.Application)Activator.CreateInstance(
                         Type.GetTypeFromCLSID(
                             new Guid("F3110002-1771-7086-4DFA-3A9E19087E76")));
-                        String fileName = ap.ActiveDocument.FullFileName;
+                        String fileName = app.ActiveDocument.FullFileName;
                         if (String.IsNullOrEmpty(fileName))
                         {
                             recordList.Add(new Record(1, p.ProcessName, "Unsaved file", ""));
@@ -159,10 +159,10 @@ namespace UniversalPath
                 {
                     try
                     {
-                        PHOTOPAINT.Application ap2 = (PHOTOPAINT.Application)Activator.CreateInstance(
+                        PHOTOPAINT.Application app = (PHOTOPAINT.Application)Activator.CreateInstance(
                         Type.GetTypeFromCLSID(
                             new Guid("2E300005-660F-1CA2-476C-A5DC088FD7A5")));
-                        recordList.Add(new Record(1, p.ProcessName, ap2.ActiveDocument.FullFileName, ""));
+                        recordList.Add(new Record(1, p.ProcessName, app.ActiveDocument.FullFileName, ""));
                     }
                     catch (NullReferenceException ex)
                     {

@@ -230,7 +230,7 @@ namespace UniversalPath
                         }
                         else if (string.Equals(p.ProcessName, "notepad", StringComparison.OrdinalIgnoreCase))
                         {
-                            String result = GetMainModuleFilepath(p.Id);
+                            String result = GetFilePathFromCommandLine(p.Id);
                             if (result.Contains("\\"))
                             {
                                 recordList.Add(new Record(1, p.ProcessName, result, ""));
@@ -319,12 +319,12 @@ namespace UniversalPath
             }
         }
 
-        public static string GetMainModuleFilepath(int processId)
+        public static string GetFilePathFromCommandLine(int processId)
         {
-            var commandLine = new List<string>();
-            var searcher = $"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {processId}";
-            using (var searcher1 = new ManagementObjectSearcher(searcher))
-            using (var results = searcher1.Get())
+            var fileArguments = new List<string>();
+            var query = $"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {processId}";
+            using (var searcher = new ManagementObjectSearcher(query))
+            using (var results = searcher.Get())
             {
                 var p = results.Cast<ManagementObject>().FirstOrDefault();
                 if (p != null)
@@ -333,11 +333,11 @@ namespace UniversalPath
                     {
                         if (item.Length > 4 && item.Contains('.') && !item.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                         {
-                            commandLine.Add(item);
+                            fileArguments.Add(item);
                         }
                     }
 
-                    return commandLine.Count > 0 ? commandLine.Last() : "";
+                    return fileArguments.Count > 0 ? fileArguments.Last() : "";
                 }
             }
             return null;

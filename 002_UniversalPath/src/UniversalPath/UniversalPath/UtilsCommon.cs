@@ -638,9 +638,9 @@ namespace UniversalPath
                 }
                 if (Path.StartsWith("knownfolder"))
                 {
-                    var path = Path.Split('{').Last();
-                    path = path.Substring(0, path.Length - 1);
-                    var folder = Utils.GetFolderNameFromGuid(path);
+                    var guid = Path.Split('{').Last();
+                    guid = guid.Substring(0, guid.Length - 1);
+                    var folder = Utils.GetFolderNameFromGuid(guid);
                     Path = Path + " ==> " + folder;
                 }
                 if (Path.StartsWith("::"))
@@ -655,9 +655,9 @@ namespace UniversalPath
                             Match myMatch = r.Match(item);
                             if (myMatch.Success)
                             {
-                                var path1 = myMatch.Groups[0].Value;
-                                path1 = path1.Substring(1, path1.Length - 2);
-                                var folder = Utils.GetFolderNameFromGuid(path1);
+                                var guid = myMatch.Groups[0].Value;
+                                guid = guid.Substring(1, guid.Length - 2);
+                                var folder = Utils.GetFolderNameFromGuid(guid);
                                 newPaths.Add(folder);
                             }
                             else

@@ -473,8 +473,8 @@ namespace UniversalPath
                         //next four bytes are the number of entries
                         int entrycount = BitConverter.ToInt32(destListHeader, 4);
                         int index = 32;
-                        int entrysize = 0;
-                        int entrecordsize = 0;
+                        int pathLength = 0;
+                        int entrySize = 0;
                         int records_count = 0;
                         string Path = string.Empty;
 
@@ -491,13 +491,13 @@ namespace UniversalPath
                                 //at byte position 112 of each entry is the length of the
                                 //name skip about the header.
                                 //Length is x2 as the file name is encoded as UTF-16
-                                entrysize = BitConverter.ToInt16(destListStreamContent, index + 112);
+                                pathLength = BitConverter.ToInt16(destListStreamContent, index + 112);
 
-                                entrecordsize = 114 + entrysize * 2;
+                                entrySize = 114 + pathLength * 2;
 
                                 //extract the record
-                                byte[] tempBuffer = new byte[entrecordsize];
-                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
+                                byte[] tempBuffer = new byte[entrySize];
+                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrySize);
                                 GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
@@ -538,7 +538,7 @@ namespace UniversalPath
                                 }
 
                                 records_count += 1;
-                                index += entrecordsize;
+                                index += entrySize;
                             }
                         }
                         else //all other versions have 130 byte entry headers
@@ -553,13 +553,13 @@ namespace UniversalPath
                                 //at byte position 128 of each entry is the length of the
                                 //name skip about the header.
                                 //Length is x2 as the file name is encoded as UTF-16
-                                entrysize = BitConverter.ToInt16(destListStreamContent, index + 128);
+                                pathLength = BitConverter.ToInt16(destListStreamContent, index + 128);
 
-                                entrecordsize = 130 + entrysize * 2 + 4;
+                                entrySize = 130 + pathLength * 2 + 4;
 
                                 //extract the record
-                                byte[] tempBuffer = new byte[entrecordsize];
-                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
+                                byte[] tempBuffer = new byte[entrySize];
+                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrySize);
                                 GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
@@ -600,7 +600,7 @@ namespace UniversalPath
                                 }
 
                                 records_count += 1;
-                                index += entrecordsize;
+                                index += entrySize;
                             }
                         }
                     }

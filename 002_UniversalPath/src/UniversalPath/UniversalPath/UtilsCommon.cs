@@ -67,8 +67,7 @@ namespace UniversalPath
         public static string GetProcessAndPopulateListFromHandle(IntPtr currentWindowHandle, Process process)
         {
             var list = PopulateList(process, currentWindowHandle);
-            string output = JsonConvert.SerializeObject(list);
-            return output;
+            return JsonConvert.SerializeObject(list);
         }
         public static List<Record> PopulateList(Process p, IntPtr hwnd)
         {
@@ -130,10 +129,10 @@ namespace UniversalPath
                 {
                     try
                     {
-                        CorelDRAW.Application ap = (CorelDRAW.Application)Activator.CreateInstance(
+                        CorelDRAW.Application app = (CorelDRAW.Application)Activator.CreateInstance(
                         Type.GetTypeFromCLSID(
                             new Guid("F3110002-1771-7086-4DFA-3A9E19087E76")));
-                        String fileName = ap.ActiveDocument.FullFileName;
+                        String fileName = app.ActiveDocument.FullFileName;
                         if (String.IsNullOrEmpty(fileName))
                         {
                             recordList.Add(new Record(1, p.ProcessName, "Unsaved file", ""));
@@ -160,10 +159,10 @@ namespace UniversalPath
                 {
                     try
                     {
-                        PHOTOPAINT.Application ap2 = (PHOTOPAINT.Application)Activator.CreateInstance(
+                        PHOTOPAINT.Application app = (PHOTOPAINT.Application)Activator.CreateInstance(
                         Type.GetTypeFromCLSID(
                             new Guid("2E300005-660F-1CA2-476C-A5DC088FD7A5")));
-                        recordList.Add(new Record(1, p.ProcessName, ap2.ActiveDocument.FullFileName, ""));
+                        recordList.Add(new Record(1, p.ProcessName, app.ActiveDocument.FullFileName, ""));
                     }
                     catch (NullReferenceException ex)
                     {
@@ -182,8 +181,7 @@ namespace UniversalPath
                 {
                     try
                     {
-                        var currentWindowHandle = hwnd;
-                        string fileName = GetFileNameUsingHandleAndDotSpace(currentWindowHandle, p.ProcessName);
+                        string fileName = GetFileNameUsingHandleAndDotSpace(hwnd, p.ProcessName);
                         // VS Code: if title does not contain the full path, switch the title setting to show it
                         if (
                             string.Equals(p.ProcessName, "code", StringComparison.OrdinalIgnoreCase) && (!fileName.Contains("\\"))
@@ -219,7 +217,7 @@ namespace UniversalPath
                             }
 
                             System.Threading.Thread.Sleep(1000);
-                            fileName = GetFileNameUsingHandleAndDotSpace(currentWindowHandle);
+                            fileName = GetFileNameUsingHandleAndDotSpace(hwnd);
                         }
 
                         if (string.IsNullOrEmpty(fileName))
@@ -232,7 +230,7 @@ namespace UniversalPath
                         }
                         else if (string.Equals(p.ProcessName, "notepad", StringComparison.OrdinalIgnoreCase))
                         {
-                            String result = GetMainModuleFilepath(p.Id);
+                            String result = GetFilePathFromCommandLine(p.Id);
                             if (result.Contains("\\"))
                             {
                                 recordList.Add(new Record(1, p.ProcessName, result, ""));
@@ -321,12 +319,12 @@ namespace UniversalPath
             }
         }
 
-        public static string GetMainModuleFilepath(int processId)
+        public static string GetFilePathFromCommandLine(int processId)
         {
-            var commandLine = new List<string>();
-            var searcher = $"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {processId}";
-            using (var searcher1 = new ManagementObjectSearcher(searcher))
-            using (var results = searcher1.Get())
+            var fileArguments = new List<string>();
+            var query = $"SELECT CommandLine FROM Win32_Process WHERE ProcessId = {processId}";
+            using (var searcher = new ManagementObjectSearcher(query))
+            using (var results = searcher.Get())
             {
                 var p = results.Cast<ManagementObject>().FirstOrDefault();
                 if (p != null)
@@ -335,11 +333,11 @@ namespace UniversalPath
                     {
                         if (item.Length > 4 && item.Contains('.') && !item.EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
                         {
-                            commandLine.Add(item);
+                            fileArguments.Add(item);
                         }
                     }
 
-                    return commandLine.Count > 0 ? commandLine.Last() : "";
+                    return fileArguments.Count > 0 ? fileArguments.Last() : "";
                 }
             }
             return null;
@@ -369,14 +367,14 @@ namespace UniversalPath
                     }
                 }
 
-                int lastotDot = windowTitle.LastIndexOf('.');
-                if (lastotDot == -1)
+                int lastDot = windowTitle.LastIndexOf('.');
+                if (lastDot == -1)
                 {
                     filename = windowTitle;
                 }
                 else
                 {
-                    int firstSpaceAfterLastDot = windowTitle.IndexOf(' ', lastotDot);
+                    int firstSpaceAfterLastDot = windowTitle.IndexOf(' ', lastDot);
                     if (firstSpaceAfterLastDot == -1)
                     {
                         filename = windowTitle;
@@ -414,8 +412,7 @@ namespace UniversalPath
             // get title bar window text
             StringBuilder buff = new StringBuilder(size);
             GetWindowText(currentWindowHandle, buff, size);
-            string fileNameWindowTitle = buff.ToString();
-            return fileNameWindowTitle;
+            return buff.ToString();
         }
         public static List<Record> ReadAutomaticDestinationFileAndGetPath(string fileName,
             IntPtr currentWindowHandle, Process process)
@@ -423,11 +420,11 @@ namespace UniversalPath
             List<Record> records = new List<Record>();
             try
             {
-                bool flag = true;
+                bool noPathFound = true;
                 var windowTitle = GetWindowTitle(currentWindowHandle);
 
-                records = ReadPathFromJumplist(ref records, fileName, windowTitle, process, ref flag);
-                if (flag)
+                records = ReadPathFromJumplist(ref records, fileName, windowTitle, process, ref noPathFound);
+                if (noPathFound)
                     records.Add(new Record(1, process.ProcessName, fileName, ""));
             }
             catch (Exception ex)
@@ -438,13 +435,13 @@ namespace UniversalPath
         }
 
         private static List<Record> ReadPathFromJumplist(ref List<Record> records, string fileName, string windowTitle,
-            Process process, ref bool flag)
+            Process process, ref bool noPathFound)
         {
             try
             {
-                string d1 = "5f7b5f1e01b83767";
+                string appId = "5f7b5f1e01b83767";
                 //Path of jumplist location
-                string jumpListFile = AppDataPath + @"\Microsoft\Windows\Recent\AutomaticDestinations\" + d1 + ".automaticDestinations-ms";
+                string jumpListFile = AppDataPath + @"\Microsoft\Windows\Recent\AutomaticDestinations\" + appId + ".automaticDestinations-ms";
 
                 if (!File.Exists(jumpListFile))
                 {
@@ -461,28 +458,28 @@ namespace UniversalPath
                         throw new Exception("Empty JumpListFile");
                     }
                     //CfbReader parse and get the DestList stram
-                    var cbfReader = new OleCfFile(originalFileBytes, jumpListFile);
-                    var destListStream = cbfReader.Directory.SingleOrDefault(t => t.DirectoryName.ToLowerInvariant() == "destlist");
+                    var cfbReader = new OleCfFile(originalFileBytes, jumpListFile);
+                    var destListStream = cfbReader.Directory.SingleOrDefault(t => t.DirectoryName.ToLowerInvariant() == "destlist");
                     if (destListStream != null
                         && destListStream.DirectorySize > 0)
                     {
                         //Extract the content of DestList
-                        var destListStreamContent = cbfReader.GetPayloadForDirectory(destListStream);
+                        var destListStreamContent = cfbReader.GetPayloadForDirectory(destListStream);
                         //Work out the version number and entry count
-                        byte[] destlistversion = new byte[32];
-                        Buffer.BlockCopy(destListStreamContent, 0, destlistversion, 0, 32);
+                        byte[] destListHeader = new byte[32];
+                        Buffer.BlockCopy(destListStreamContent, 0, destListHeader, 0, 32);
                         //first four bytes are the version number
-                        int versionn = BitConverter.ToInt32(destlistversion, 0);
+                        int version = BitConverter.ToInt32(destListHeader, 0);
                         //next four bytes are the number of entries
-                        int entrycount = BitConverter.ToInt32(destlistversion, 4);
+                        int entrycount = BitConverter.ToInt32(destListHeader, 4);
                         int index = 32;
-                        int entrysize = 0;
-                        int entrecordsize = 0;
+                        int pathLength = 0;
+                        int entrySize = 0;
                         int records_count = 0;
                         string Path = string.Empty;
 
                         //Version 0x00000001 has 114 byte entry headers
-                        if (versionn == 1)
+                        if (version == 1)
                         {
                             //Loop through each entry in the DestList stream
                             index = 32; //start just after the header
@@ -494,20 +491,20 @@ namespace UniversalPath
                                 //at byte position 112 of each entry is the length of the
                                 //name skip about the header.
                                 //Length is x2 as the file name is encoded as UTF-16
-                                entrysize = BitConverter.ToInt16(destListStreamContent, index + 112);
+                                pathLength = BitConverter.ToInt16(destListStreamContent, index + 112);
 
-                                entrecordsize = 114 + entrysize * 2;
+                                entrySize = 114 + pathLength * 2;
 
                                 //extract the record
-                                byte[] tempBuffer = new byte[entrecordsize];
-                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
-                                GetPathFromJumplistBytes(tempBuffer, versionn, ref Path);
+                                byte[] tempBuffer = new byte[entrySize];
+                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrySize);
+                                GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
                                 {
                                     if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                     {
-                                        flag = false;
+                                        noPathFound = false;
                                         records.Add(new Record(1, process.ProcessName, Path, ""));
                                     }
                                 }
@@ -521,7 +518,7 @@ namespace UniversalPath
                                         {
                                             if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                             {
-                                                flag = false;
+                                                noPathFound = false;
                                                 records.Add(new Record(1, process.ProcessName, Path, ""));
                                             }
                                         }
@@ -534,14 +531,14 @@ namespace UniversalPath
                                     {
                                         if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                         {
-                                            flag = false;
+                                            noPathFound = false;
                                             records.Add(new Record(1, process.ProcessName, Path, ""));
                                         }
                                     }
                                 }
 
                                 records_count += 1;
-                                index += entrecordsize;
+                                index += entrySize;
                             }
                         }
                         else //all other versions have 130 byte entry headers
@@ -556,20 +553,20 @@ namespace UniversalPath
                                 //at byte position 128 of each entry is the length of the
                                 //name skip about the header.
                                 //Length is x2 as the file name is encoded as UTF-16
-                                entrysize = BitConverter.ToInt16(destListStreamContent, index + 128);
+                                pathLength = BitConverter.ToInt16(destListStreamContent, index + 128);
 
-                                entrecordsize = 130 + entrysize * 2 + 4;
+                                entrySize = 130 + pathLength * 2 + 4;
 
                                 //extract the record
-                                byte[] tempBuffer = new byte[entrecordsize];
-                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrecordsize);
-                                GetPathFromJumplistBytes(tempBuffer, versionn, ref Path);
+                                byte[] tempBuffer = new byte[entrySize];
+                                Buffer.BlockCopy(destListStreamContent, index, tempBuffer, 0, entrySize);
+                                GetPathFromJumplistBytes(tempBuffer, version, ref Path);
 
                                 if (Path.EndsWith("\\" + fileName))
                                 {
                                     if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                     {
-                                        flag = false;
+                                        noPathFound = false;
                                         records.Add(new Record(1, process.ProcessName, Path, ""));
                                     }
                                 }
@@ -583,7 +580,7 @@ namespace UniversalPath
                                         {
                                             if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                             {
-                                                flag = false;
+                                                noPathFound = false;
                                                 records.Add(new Record(1, process.ProcessName, Path, ""));
                                             }
                                         }
@@ -596,14 +593,14 @@ namespace UniversalPath
                                     {
                                         if (File.Exists(Path) && IsFileOpen(fileName, windowTitle, Path, process))
                                         {
-                                            flag = false;
+                                            noPathFound = false;
                                             records.Add(new Record(1, process.ProcessName, Path, ""));
                                         }
                                     }
                                 }
 
                                 records_count += 1;
-                                index += entrecordsize;
+                                index += entrySize;
                             }
                         }
                     }
@@ -641,9 +638,9 @@ namespace UniversalPath
                 }
                 if (Path.StartsWith("knownfolder"))
                 {
-                    var path = Path.Split('{').Last();
-                    path = path.Substring(0, path.Length - 1);
-                    var folder = Utils.GetFolderNameFromGuid(path);
+                    var guid = Path.Split('{').Last();
+                    guid = guid.Substring(0, guid.Length - 1);
+                    var folder = Utils.GetFolderNameFromGuid(guid);
                     Path = Path + " ==> " + folder;
                 }
                 if (Path.StartsWith("::"))
@@ -658,9 +655,9 @@ namespace UniversalPath
                             Match myMatch = r.Match(item);
                             if (myMatch.Success)
                             {
-                                var path1 = myMatch.Groups[0].Value;
-                                path1 = path1.Substring(1, path1.Length - 2);
-                                var folder = Utils.GetFolderNameFromGuid(path1);
+                                var guid = myMatch.Groups[0].Value;
+                                guid = guid.Substring(1, guid.Length - 2);
+                                var folder = Utils.GetFolderNameFromGuid(guid);
                                 newPaths.Add(folder);
                             }
                             else

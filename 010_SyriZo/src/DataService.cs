@@ -69,18 +69,18 @@ namespace SyriZo
         #region Data Portion
 
         private static async Task SavePathNodeBatch(TORRIDORClassificationContext conn,
-            List<PathNode> PathNodeLst)
+            List<PathNode> pathNodes)
         {
-            var lst = "INSERT INTO PathNodes (LevelIndex, ParentId, LevelText, ServerId, IsTerminal) SELECT ";
-            lst += string.Join(" UNION ALL SELECT ",
-                PathNodeLst.Select(p => p.LevelIndex.ToString() + ", " + p.ParentId.ToString() + ", '" +
+            var insertSql = "INSERT INTO PathNodes (LevelIndex, ParentId, LevelText, ServerId, IsTerminal) SELECT ";
+            insertSql += string.Join(" UNION ALL SELECT ",
+                pathNodes.Select(p => p.LevelIndex.ToString() + ", " + p.ParentId.ToString() + ", '" +
                                         (p.LevelText ?? "").Replace("'", "''") + "', " +
                                         (p.ServerId.GetValueOrDefault() == 0 ? "NULL" : p.ServerId.ToString()) +
                                         ", " + (p.IsTerminal ? 1 : 0).ToString()));
 
             try
             {
-                await conn.Database.ExecuteSqlCommandAsync(lst);
+                await conn.Database.ExecuteSqlCommandAsync(insertSql);
             }
             catch (Exception ex)
             {
@@ -89,17 +89,17 @@ namespace SyriZo
         }
 
         private static async Task SaveTerminalNodeBatch(TORRIDORClassificationContext conn,
-            List<TerminalNode> TerminalNodeLst)
+            List<TerminalNode> terminalNodes)
         {
-            var lst = "INSERT INTO TerminalNodes (NLevelId, LevelIndex , ServerId, TerminalFullPath) SELECT ";
-            lst += string.Join(" UNION ALL SELECT ",
-                TerminalNodeLst.Select(t => t.NLevelId.ToString() + ", " + t.LevelIndex.ToString() + ", " +
+            var insertSql = "INSERT INTO TerminalNodes (NLevelId, LevelIndex , ServerId, TerminalFullPath) SELECT ";
+            insertSql += string.Join(" UNION ALL SELECT ",
+                terminalNodes.Select(t => t.NLevelId.ToString() + ", " + t.LevelIndex.ToString() + ", " +
                                             t.ServerId.ToString() + ", '" +
                                             (t.TerminalFullPath ?? "").Replace("'", "''") + "'"));
 
             try
             {
-                await conn.Database.ExecuteSqlCommandAsync(lst);
+                await conn.Database.ExecuteSqlCommandAsync(insertSql);
             }
             catch (Exception ex)
             {
@@ -331,7 +331,7 @@ namespace SyriZo
                 using (var conn = new DataServiceHelper().GetDBConnection())
                 {
                     conn.TimerLog.AddRange(items.Select(x => new TimerLog { Item = JsonConvert.SerializeObject(x) }));
-                    retVal = conn.SaveChanges() > 0 ? true : false;
+                    retVal = conn.SaveChanges() > 0;
                     conn.RecentLogItem.AddRange(items.Where(i => i.MatterId.HasValue).Select(i => new RecentLogItem(i)));
                     conn.SaveChanges();
 
@@ -339,11 +339,11 @@ namespace SyriZo
                         "DELETE FROM RecentLogItems WHERE Id NOT IN (SELECT Id FROM RecentLogItems ORDER BY Id DESC LIMIT 20);");
                     conn.SaveChanges();
 
-                    foreach(var x in items.Where(i => i.MatterId.HasValue).Select(i => i.MatterId).Distinct())
+                    foreach(var matterId in items.Where(i => i.MatterId.HasValue).Select(i => i.MatterId).Distinct())
                     {
-                        if (x != null)
+                        if (matterId != null)
                         {
-                            AddRecentTerminalNode((int)x);
+                            AddRecentTerminalNode((int)matterId);
                         }
                     }
                 }

@@ -11,7 +11,7 @@ namespace SyriZo
 {
   public partial class DataService : IDataService
   {
-        public async System.Threading.Tasks.Task<int> GetClassificationIdFromClassificationText(string classificationText)
+        public async Task<int> GetClassificationIdFromClassificationText(string classificationText)
         {
             int id = 0;
             try
@@ -40,7 +40,7 @@ namespace SyriZo
             }
         }
 
-        public async System.Threading.Tasks.Task<int> GetClassificationIdFromClassificationTextNew(string classificationText)
+        public async Task<int> GetClassificationIdFromClassificationTextNew(string classificationText)
         {
             int id = 0;
             try
@@ -114,7 +114,7 @@ namespace SyriZo
             }
         }
 
-        public async System.Threading.Tasks.Task<List<System.Collections.Generic.KeyValuePair<int?, string>>> GetClassificationTextFromClassificationId(List<int?> classificationIds)
+        public async Task<List<KeyValuePair<int?, string>>> GetClassificationTextFromClassificationId(List<int?> classificationIds)
         {
             List<KeyValuePair<int?, string>> classificationTextLst;
             try
@@ -146,7 +146,7 @@ namespace SyriZo
             }
         }
 
-        public async System.Threading.Tasks.Task<List<System.Collections.Generic.KeyValuePair<int?, string>>> GetClassificationTextFromClassificationIdNew(List<int?> classificationIds)
+        public async Task<List<KeyValuePair<int?, string>>> GetClassificationTextFromClassificationIdNew(List<int?> classificationIds)
         {
             List<KeyValuePair<int?, string>> classificationTextLst;
             try
@@ -188,7 +188,7 @@ namespace SyriZo
                     using (TORRIDORClassificationContext context = new DataServiceHelper().GetDBConnection())
                     {
                         string query = "SELECT cast(c.ServerId as nvarchar(100)) || '-' || cast(b.ServerId as nvarchar(100)) || '-' || cast(a.ServerId as nvarchar(100)) as ServerIdsHierarchy \r\n                                                        FROM PathNodes a, PathNodes b, PathNodes c \r\n                                                        WHERE a.ServerId = {0} and a.IsTerminal = 1 and a.ParentId = b.Id and b.ParentId = c.Id";
-                        hierarchy = context.Database.SqlQuery<string>(query, terminalNodeId.Value).Single().ToString();
+                        hierarchy = context.Database.SqlQuery<string>(query, terminalNodeId.Value).Single();
                     }
                 }
                 return hierarchy;
@@ -267,7 +267,7 @@ namespace SyriZo
             }
         }
 
-        public List<SyriZo.Models.RecentTerminalNode> RetrieveRecentTerminalNodes()
+        public List<RecentTerminalNode> RetrieveRecentTerminalNodes()
         {
             try
             {
@@ -287,7 +287,7 @@ namespace SyriZo
             }
         }
 
-        public SyriZo.Models.AutoClassifyTORRIDOR UpdateAutoClassifyTORRIDOR(int? matterId = 0, int? taskId = null, int? subTaskId = null)
+        public AutoClassifyTORRIDOR UpdateAutoClassifyTORRIDOR(int? matterId = 0, int? taskId = null, int? subTaskId = null)
         {
             try
             {
@@ -321,7 +321,7 @@ namespace SyriZo
             }
         }
 
-        public SyriZo.Models.AutoClassifyTORRIDOR GetAutoClassifyTORRIDOR()
+        public AutoClassifyTORRIDOR GetAutoClassifyTORRIDOR()
         {
             try
             {
@@ -398,7 +398,7 @@ namespace SyriZo
             }
         }
 
-        public async System.Threading.Tasks.Task<bool> LogoutAndFlushData()
+        public async Task<bool> LogoutAndFlushData()
         {
             try
             {

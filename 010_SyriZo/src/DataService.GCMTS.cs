@@ -51,11 +51,11 @@ namespace SyriZo
                                                 L3 l3ToDel = ConObj.L3.Where(m => m.MatterId == l3.MatterId)
                                                     .Include(m => m.MatterTasks.Select(mt => mt.MatterSubTasks)).FirstOrDefault();
 
-                                                L3 l3ToDelGuid = ConObj.L3.Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
+                                                L3 storedL3 = ConObj.L3.Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
 
                                                 L3Path l3PathToDel = ConObj.L3Path
                                                     .Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
-                                                if (l3ToDelGuid != null && l3PathToDel != null)
+                                                if (storedL3 != null && l3PathToDel != null)
                                                 {
                                                     ConObj.MatterSubTask.RemoveRange(l3ToDel.MatterTasks.SelectMany(mt => mt.MatterSubTasks));
                                                     ConObj.MatterTask.RemoveRange(l3ToDel.MatterTasks);
@@ -87,11 +87,11 @@ namespace SyriZo
                                                 L3 l3ToDel = ConObj.L3.Where(m => m.MatterId == l3.MatterId)
                                                     .Include(m => m.MatterTasks.Select(mt => mt.MatterSubTasks)).FirstOrDefault();
 
-                                                L3 l3ToDelGuid = ConObj.L3.Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
+                                                L3 storedL3 = ConObj.L3.Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
 
                                                 L3Path l3PathToDel = ConObj.L3Path
                                                     .Where(m => m.MatterId == l3.MatterId).FirstOrDefault();
-                                                if (l3ToDelGuid != null && l3PathToDel != null)
+                                                if (storedL3 != null && l3PathToDel != null)
                                                 {
                                                     ConObj.MatterSubTask.RemoveRange(l3ToDel.MatterTasks.SelectMany(mt => mt.MatterSubTasks));
                                                     ConObj.MatterTask.RemoveRange(l3ToDel.MatterTasks);
@@ -115,11 +115,11 @@ namespace SyriZo
                                 L3 l3ToDel = ConObj.L3.Where(m => m.MatterId == l3)
                                     .Include(m => m.MatterTasks.Select(mt => mt.MatterSubTasks)).FirstOrDefault();
 
-                                L3 l3ToDelGuid = ConObj.L3.Where(m => m.MatterId == l3).FirstOrDefault();
+                                L3 storedL3 = ConObj.L3.Where(m => m.MatterId == l3).FirstOrDefault();
 
                                 L3Path l3PathToDel = ConObj.L3Path
                                     .Where(m => m.MatterId == l3).FirstOrDefault();
-                                if (l3ToDelGuid != null && l3PathToDel != null)
+                                if (storedL3 != null && l3PathToDel != null)
                                 {
                                     ConObj.MatterSubTask.RemoveRange(l3ToDel.MatterTasks.SelectMany(mt => mt.MatterSubTasks));
                                     ConObj.MatterTask.RemoveRange(l3ToDel.MatterTasks);
@@ -137,7 +137,7 @@ namespace SyriZo
                         duplicatePaths.AppendLine("Duplicate Paths: ");
                             if (gcmtsBatch != null && gcmtsBatch.Count > 0)
                             {
-                                logMsg.AppendLine(string.Format("Total L1s: {0}, Min L1 a : {1}, Max L1 a : {2}", gcmtsBatch?.Count, (gcmtsBatch).First().GroupId, (gcmtsBatch).Last().GroupId));
+                                logMsg.AppendLine(string.Format("Total L1s: {0}, Min L1 a : {1}, Max L1 a : {2}", gcmtsBatch?.Count, gcmtsBatch.First().GroupId, gcmtsBatch.Last().GroupId));
                                 foreach (L1 l1 in gcmtsBatch)
                                 {
                                     L1 l1FromDB = ConObj.L1.Where(g => g.GroupId == l1.GroupId)
@@ -389,7 +389,7 @@ namespace SyriZo
         {
             using (var ConObj = new DataServiceHelper().GetDBConnection())
             {
-                return ConObj.L3.Select(l3 => l3.MatterId).ToList<int>();
+                return ConObj.L3.Select(l3 => l3.MatterId).ToList();
             }
         }
 

@@ -85,8 +85,8 @@ namespace SyriZo
             {
                 using (var db = new DataServiceHelper().GetDBConnection())
                 {
-                    var isTaskSubtaskPermissionAllowed = db.ChildPermissions.First(p => (p.Name == "allowFetchTaskSubtask"));
-                    return (isTaskSubtaskPermissionAllowed != null) ? (isTaskSubtaskPermissionAllowed.Value.Equals("1") ? true : false) : false;
+                    var taskSubtaskPermission = db.ChildPermissions.First(p => (p.Name == "allowFetchTaskSubtask"));
+                    return taskSubtaskPermission != null && taskSubtaskPermission.Value.Equals("1");
                 } 
             }
             catch (Exception ex)

@@ -78,7 +78,7 @@ namespace SyriZo
                 try
                 {
                     string newPath = loginResponse.UserDetails.defaultPluginPath.path;
-                    bool accessToPath = (bool)loginResponse.UserDetails.defaultPluginPath.status;
+                    bool accessToPath = loginResponse.UserDetails.defaultPluginPath.status;
 
                     if (accessToPath && newPath != "")
                         userOb.DropBoxPath = newPath;

@@ -83,7 +83,7 @@ namespace SyriZo
         {
             try
             {
-                SyriZo.Models.UserDetails user = GetUserInfo();
+                UserDetails user = GetUserInfo();
                 var apiResult = await ApiReference.GetConfiguration("CAPTURE_NETWORK_BANDWIDTH", "https://" + user.Origin, user.Token);
                 CaptureNetworkBandwidthValue settings = JsonConvert.DeserializeObject<CaptureNetworkBandwidthValue>(apiResult);
                 int captureNetworkBandwidthStatus = settings.value.status ? 1 : 0;

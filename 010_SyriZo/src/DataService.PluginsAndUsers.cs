@@ -30,7 +30,7 @@ namespace SyriZo
         {
             try
             {
-                bool isanyApplnDisabled = false;
+                bool isAnyPluginStatusChanged = false;
                 if (userDetailsObj != null)
                 {
                     #region Update Users's Integration Settings based on Plugins Installed on this Machine
@@ -44,7 +44,7 @@ namespace SyriZo
                                 .Where(x => x.AppId == pluginIntegrationInDb.AppId).FirstOrDefault();
                             switch (pluginIntegrationInDb.AppId)
                             {
-                                case 111111: // Word Add in
+                                case (int)Constants.ApplicationIds.Word: // Word Add in
 
                                     // if found in API_List
                                     if (pluginIntegrationInApi != null)
@@ -53,13 +53,13 @@ namespace SyriZo
                                         if (pluginIntegrationInDb.PluginStatus == false
                                             && userDetailsObj.LiteVersion == 0)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111111, true) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Word, true) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\SixMod5.WordAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\SixMod5.WordAddIn", true);
+                                                if (addInKey != null)
                                                 {
-                                                    OfficeKey_x.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
@@ -71,14 +71,14 @@ namespace SyriZo
                                         // Disable the plugin if its On in DB
                                         if (pluginIntegrationInDb.PluginStatus == true)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111111, false) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Word, false) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\SixMod5.WordAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Word\\Addins\\SixMod5.WordAddIn", true);
+                                                if (addInKey != null)
                                                 {
                                                     //Set the Key value to 0 to Unregister 
-                                                    OfficeKey_x.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
@@ -86,7 +86,7 @@ namespace SyriZo
 
                                     break;
 
-                                case 111112: // Excel Add in
+                                case (int)Constants.ApplicationIds.Excel: // Excel Add in
 
                                     // if found in API_List
                                     if (pluginIntegrationInApi != null)
@@ -95,13 +95,13 @@ namespace SyriZo
                                         if (pluginIntegrationInDb.PluginStatus == false
                                             && userDetailsObj.LiteVersion == 0)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111112, true) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Excel, true) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Excel\\Addins\\SixMod5.ExcelAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Excel\\Addins\\SixMod5.ExcelAddIn", true);
+                                                if (addInKey != null)
                                                 {
-                                                    OfficeKey_x.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
@@ -113,21 +113,21 @@ namespace SyriZo
                                         // Disable the plugin if its On in DB
                                         if (pluginIntegrationInDb.PluginStatus == true)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111112, false) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Excel, false) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Excel\\Addins\\SixMod5.ExcelAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Excel\\Addins\\SixMod5.ExcelAddIn", true);
+                                                if (addInKey != null)
                                                 {
                                                     //Set the Key value to 0 to Unregister 
-                                                    OfficeKey_x.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
                                     }
                                     break;
 
-                                case 111113: // Power Point Add in
+                                case (int)Constants.ApplicationIds.Powerpoint: // Power Point Add in
 
                                     // if found in API_List
                                     if (pluginIntegrationInApi != null)
@@ -136,13 +136,13 @@ namespace SyriZo
                                         if (pluginIntegrationInDb.PluginStatus == false
                                             && userDetailsObj.LiteVersion == 0)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111113, true) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Powerpoint, true) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\PowerPoint\\Addins\\SixMod5.PowerPointAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\PowerPoint\\Addins\\SixMod5.PowerPointAddIn", true);
+                                                if (addInKey != null)
                                                 {
-                                                    OfficeKey_x.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
@@ -154,56 +154,14 @@ namespace SyriZo
                                         // Disable the plugin if its On in DB
                                         if (pluginIntegrationInDb.PluginStatus == true)
                                         {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111113, false) > 0)
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Powerpoint, false) > 0)
                                             {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\PowerPoint\\Addins\\SixMod5.PowerPointAddIn", true);
-                                                if (OfficeKey_x != null)
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\PowerPoint\\Addins\\SixMod5.PowerPointAddIn", true);
+                                                if (addInKey != null)
                                                 {
                                                     //Set the Key value to 0 to Unregister 
-                                                    OfficeKey_x.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
-                                                }
-                                            }
-                                        }
-                                    }
-
-                                    break;
-
-                                case 111114: // Outlook Add in
-
-                                    // if found in API_List
-                                    if (pluginIntegrationInApi != null)
-                                    {
-                                        // Enable the plugin if its Off in DB
-                                        if (pluginIntegrationInDb.PluginStatus == false
-                                            && userDetailsObj.LiteVersion == 0)
-                                        {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111114, true) > 0)
-                                            {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Outlook\\Addins\\SixMod5.OutlookAddIn", true);
-                                                if (OfficeKey_x != null)
-                                                {
-                                                    OfficeKey_x.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
-                                                }
-                                            }
-                                        }
-                                    }
-                                    else
-                                    {
-                                        // if not found in API_List
-
-                                        // Disable the plugin if its On in DB
-                                        if (pluginIntegrationInDb.PluginStatus == true)
-                                        {
-                                            isanyApplnDisabled = true;
-                                            if (SetPluginStatus(111114, false) > 0)
-                                            {
-                                                RegistryKey OfficeKey_x = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Outlook\\Addins\\SixMod5.OutlookAddIn", true);
-                                                if (OfficeKey_x != null)
-                                                {
-                                                    //Set the Key value to 0 to Unregister 
-                                                    OfficeKey_x.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
                                                 }
                                             }
                                         }
@@ -211,7 +169,7 @@ namespace SyriZo
 
                                     break;
 
-                                case 111115: // Safelist Add in
+                                case (int)Constants.ApplicationIds.Outlook: // Outlook Add in
 
                                     // if found in API_List
                                     if (pluginIntegrationInApi != null)
@@ -220,8 +178,15 @@ namespace SyriZo
                                         if (pluginIntegrationInDb.PluginStatus == false
                                             && userDetailsObj.LiteVersion == 0)
                                         {
-                                            isanyApplnDisabled = true;
-                                            SetPluginStatus(111115, true);
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Outlook, true) > 0)
+                                            {
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Outlook\\Addins\\SixMod5.OutlookAddIn", true);
+                                                if (addInKey != null)
+                                                {
+                                                    addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                }
+                                            }
                                         }
                                     }
                                     else
@@ -231,8 +196,43 @@ namespace SyriZo
                                         // Disable the plugin if its On in DB
                                         if (pluginIntegrationInDb.PluginStatus == true)
                                         {
-                                            isanyApplnDisabled = true;
-                                            SetPluginStatus(111115, false);
+                                            isAnyPluginStatusChanged = true;
+                                            if (SetPluginStatus((int)Constants.ApplicationIds.Outlook, false) > 0)
+                                            {
+                                                RegistryKey addInKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Office\\Outlook\\Addins\\SixMod5.OutlookAddIn", true);
+                                                if (addInKey != null)
+                                                {
+                                                    //Set the Key value to 0 to Unregister 
+                                                    addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                }
+                                            }
+                                        }
+                                    }
+
+                                    break;
+
+                                case (int)Constants.ApplicationIds.AdobeAcrobatProDC: // Adobe Acrobat Pro DC Add in
+
+                                    // if found in API_List
+                                    if (pluginIntegrationInApi != null)
+                                    {
+                                        // Enable the plugin if its Off in DB
+                                        if (pluginIntegrationInDb.PluginStatus == false
+                                            && userDetailsObj.LiteVersion == 0)
+                                        {
+                                            isAnyPluginStatusChanged = true;
+                                            SetPluginStatus((int)Constants.ApplicationIds.AdobeAcrobatProDC, true);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        // if not found in API_List
+
+                                        // Disable the plugin if its On in DB
+                                        if (pluginIntegrationInDb.PluginStatus == true)
+                                        {
+                                            isAnyPluginStatusChanged = true;
+                                            SetPluginStatus((int)Constants.ApplicationIds.AdobeAcrobatProDC, false);
                                         }
                                     }
 
@@ -243,7 +243,7 @@ namespace SyriZo
                     }
                     #endregion
                 }
-                return isanyApplnDisabled;
+                return isAnyPluginStatusChanged;
             }
             catch (Exception ex)
             {
@@ -340,7 +340,7 @@ namespace SyriZo
         }
 
         /// <summary>
-        ///  92. Get Complete Info for all Users registered with Client Org under TORRIDOR for Sync Messages.
+        /// Get Complete Info for all Users registered with Client Org under TORRIDOR for Sync Messages.
         /// </summary>
         public async Task<List<AllUsersDetails>> GetAllUserDetails()
         {
@@ -359,19 +359,19 @@ namespace SyriZo
                         {
                             // Match the User
                             // with what we have stored in OFFline DB
-                            var terminalOnline = conn.AllUsersDetails.Where(x => x.UserId == userDetails.UserId).FirstOrDefault();
-                            if (terminalOnline != null)
+                            var storedUser = conn.AllUsersDetails.Where(x => x.UserId == userDetails.UserId).FirstOrDefault();
+                            if (storedUser != null)
                             {
                                 // Found in Offline Db then
-                                terminalOnline.UserId = userDetails.UserId;
-                                terminalOnline.RoleId = userDetails.RoleId;
-                                terminalOnline.FirstName = userDetails.FirstName;
-                                terminalOnline.LastName = userDetails.LastName;
-                                terminalOnline.EmailId = userDetails.EmailId;
-                                terminalOnline.UserName = userDetails.UserName;
-                                terminalOnline.ContactNumber = userDetails.ContactNumber;
-                                terminalOnline.Active = userDetails.Active;
-                                terminalOnline.ReportsToId = userDetails.ReportsToId;
+                                storedUser.UserId = userDetails.UserId;
+                                storedUser.RoleId = userDetails.RoleId;
+                                storedUser.FirstName = userDetails.FirstName;
+                                storedUser.LastName = userDetails.LastName;
+                                storedUser.EmailId = userDetails.EmailId;
+                                storedUser.UserName = userDetails.UserName;
+                                storedUser.ContactNumber = userDetails.ContactNumber;
+                                storedUser.Active = userDetails.Active;
+                                storedUser.ReportsToId = userDetails.ReportsToId;
                             }
                             else
                             {
@@ -421,11 +421,10 @@ namespace SyriZo
 
                 //get JSON result objects into a list
                 JArray results = jsonObj.SelectToken("value").SelectToken("terminology");
-                foreach (JToken result1 in results)
+                foreach (JToken termToken in results)
                 {
-                    JProperty jprop = (JProperty)result1.First;
-                    string keystring = jprop.Name;
-                    string key = keystring.ToString();
+                    JProperty jprop = (JProperty)termToken.First;
+                    string key = jprop.Name;
                     string valstr = jprop.Value.ToString();
 
                     SaveTerminology(key, valstr);
@@ -451,13 +450,13 @@ namespace SyriZo
                 {
                     var result = await ApiReference.GetUserDetails(userDetails.ReportsToId.GetValueOrDefault(), userDetails.Token, ("https://" + userDetails.Origin));
                     var loginDetails = JsonConvert.DeserializeObject<List<UserDetails>>(result);
-                    foreach (var terminalId in loginDetails)
+                    foreach (var reportsToUser in loginDetails)
                     {
                         if (!string.IsNullOrEmpty(ReportsToEmailId))
                         {
                             ReportsToEmailId += ",";
                         }
-                        ReportsToEmailId += terminalId.UserEmail;
+                        ReportsToEmailId += reportsToUser.UserEmail;
                     }
                 }
                 using (var conn = new DataServiceHelper().GetDBConnection())
@@ -550,13 +549,13 @@ namespace SyriZo
         {
             try
             {
-                var EMailAutoSortMatch = conn.EmailClassification.Where(x => x.ConversationId == conversationId
+                var storedClassification = conn.EmailClassification.Where(x => x.ConversationId == conversationId
                             &&
                             x.EmailId == emailId).FirstOrDefault();
-                if (EMailAutoSortMatch != null)
+                if (storedClassification != null)
                 {
-                    EMailAutoSortMatch.TerminalNodeId = terminalNodeId;
-                    EMailAutoSortMatch.UpdatedOn = DateTime.Now;
+                    storedClassification.TerminalNodeId = terminalNodeId;
+                    storedClassification.UpdatedOn = DateTime.Now;
 
                 }
                 else

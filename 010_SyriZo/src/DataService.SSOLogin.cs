@@ -31,9 +31,9 @@ namespace SyriZo
             string os = Constants.GetOSInfo();
             string processorArchitecture = Environment.Is64BitOperatingSystem ? "x64" : "x86";
             string username = Environment.UserName;
-            string origin = "plugin";
+            string process = "plugin";
 
-            var reply = await ApiReference.SSOLogin("https://" + ssoOrigin, ssoUserId, ssoToken, sMacAddress, machine, origin, os, processorArchitecture, username);
+            var reply = await ApiReference.SSOLogin("https://" + ssoOrigin, ssoUserId, ssoToken, sMacAddress, machine, process, os, processorArchitecture, username);
             var loginResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(reply.Value);
             var responseToken = loginResponse.id;
             string email = loginResponse.UserDetails.UserEmail;
@@ -44,7 +44,7 @@ namespace SyriZo
             int lite_version = loginResponse.UserDetails.LiteVersion;
             int timezone_offset = loginResponse.UserDetails.TimezoneOffset;
             int stealth_version = string.IsNullOrEmpty(email) ? 1 : loginResponse.UserDetails.StealthVersion;
-            Constants.useStealthVersion = string.IsNullOrEmpty(email) ? true : false;
+            Constants.useStealthVersion = string.IsNullOrEmpty(email);
             var db = new DataServiceHelper().GetDBConnection();
             using (db)
             {
@@ -200,9 +200,9 @@ namespace SyriZo
             string processorArchitecture = Environment.Is64BitOperatingSystem ? "x64" : "x86";
             string username = Environment.UserName;
             string email = IdentityCertReader.getEmail();
-            string origin = "plugin";
+            string process = "plugin";
 
-            var reply = await ApiReference.SSOLoginWithCert("https://" + ssoOrigin, email, sMacAddress, machine, origin, os, processorArchitecture, username);
+            var reply = await ApiReference.SSOLoginWithCert("https://" + ssoOrigin, email, sMacAddress, machine, process, os, processorArchitecture, username);
             var loginResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<LoginResponse>(reply.Value);
             var responseToken = loginResponse.id;
             string userEmail = loginResponse.UserDetails.UserEmail;

@@ -260,11 +260,11 @@ namespace SyriZo
 
                                 await mSqliteDbContext.SaveChangesAsync();
 
-                                var workedWIthNodesRefId = 0;
-                                var terminalNodesRefId = 0;
-                                var lastInsertedIdl5 = 0;
-                                var lastInsertedIdl4 = 0;
-                                var lastInsertedIdl3 = 0;
+                                var matterLevelIndex = 0;
+                                var levelIndex = 0;
+                                var clientLevelIndex = 0;
+                                var clientNodeId = 0;
+                                var matterNodeId = 0;
                                 var lastInsertID = 0;
 
                                 var pathNodeToAdd = new List<PathNode>();
@@ -273,12 +273,12 @@ namespace SyriZo
 
                                 foreach (var group in groupsClientsMatters.Groups)
                                 {
-                                    terminalNodesRefId = 0;
+                                    levelIndex = 0;
                                     lastInsertID = 0;
                                     lastInsertID =
                                         InsertLevelAndGetIdNew(pathNodeToAdd, new PathNode
                                         {
-                                            LevelIndex = terminalNodesRefId++,
+                                            LevelIndex = levelIndex++,
                                             ParentId = lastInsertID,
                                             LevelText = "velveza"
                                         });
@@ -288,13 +288,13 @@ namespace SyriZo
 
                                     if (pathPrefix != null && pathPrefix.Count() > 0)
                                     {
-                                        for (; terminalNodesRefId <= pathPrefix.Length; terminalNodesRefId++)
+                                        for (; levelIndex <= pathPrefix.Length; levelIndex++)
                                         {
                                             lastInsertID = InsertLevelAndGetIdNew(pathNodeToAdd, new PathNode
                                             {
-                                                LevelIndex = terminalNodesRefId,
+                                                LevelIndex = levelIndex,
                                                 ParentId = lastInsertID,
-                                                LevelText = pathPrefix[terminalNodesRefId - 1].ToLower()
+                                                LevelText = pathPrefix[levelIndex - 1].ToLower()
                                             });
                                         }
                                     }
@@ -302,7 +302,7 @@ namespace SyriZo
                                     lastInsertID =
                                         InsertLevelAndGetIdNew(pathNodeToAdd, new PathNode
                                         {
-                                            LevelIndex = terminalNodesRefId++,
+                                            LevelIndex = levelIndex++,
                                             ParentId = lastInsertID,
                                             LevelText = group.GroupName.ToLower()
                                         });
@@ -310,11 +310,11 @@ namespace SyriZo
                                     foreach (var client in groupsClientsMatters.Clients.Where(x =>
                                         x.GroupId == group.GroupId))
                                     {
-                                        lastInsertedIdl5 = terminalNodesRefId;
-                                        lastInsertedIdl4 =
+                                        clientLevelIndex = levelIndex;
+                                        clientNodeId =
                                             InsertLevelAndGetIdNew(pathNodeToAdd, new PathNode
                                             {
-                                                LevelIndex = lastInsertedIdl5++,
+                                                LevelIndex = clientLevelIndex++,
                                                 ParentId = lastInsertID,
                                                 LevelText = client.ClientName.ToLower()
                                             });
@@ -322,36 +322,36 @@ namespace SyriZo
                                         foreach (var matter in groupsClientsMatters.Matters.Where(x =>
                                             x.ClientId == client.ClientId))
                                         {
-                                            workedWIthNodesRefId = lastInsertedIdl5;
-                                            lastInsertedIdl3 =
+                                            matterLevelIndex = clientLevelIndex;
+                                            matterNodeId =
                                                 InsertLevelAndGetIdNew(pathNodeToAdd, new PathNode
                                                 {
-                                                    LevelIndex = workedWIthNodesRefId,
-                                                    ParentId = lastInsertedIdl4,
+                                                    LevelIndex = matterLevelIndex,
+                                                    ParentId = clientNodeId,
                                                     ServerId = matter.MatterId,
                                                     LevelText = matter.MatterName.ToLower(),
                                                     IsTerminal = true
                                                 });
 
-                                            if (lastInsertedIdl3 == -1)
+                                            if (matterNodeId == -1)
                                             {
-                                                dupNodeStringBuilder.AppendLine(workedWIthNodesRefId + " : " +
-                                                                                lastInsertedIdl4 + " : e: " +
+                                                dupNodeStringBuilder.AppendLine(matterLevelIndex + " : " +
+                                                                                clientNodeId + " : e: " +
                                                                                 matter.MatterId);
                                             }
                                             else
                                             {
                                                 var terminalFullPath = System.IO.Path.Combine(
                                                     Constants.GetSafePath((group.GroupPrefix?.PrefixName
-                                                                           ?.ToString() ?? string.Empty)),
+                                                                           ?? string.Empty)),
                                                     Constants.GetSafePath(group.GroupName),
                                                     Constants.GetSafePath(client.ClientName),
                                                     Constants.GetSafePath(matter.MatterName));
 
                                                 InsertLineageColumnNew(terminalNodeToAdd, new TerminalNode
                                                 {
-                                                    NLevelId = lastInsertedIdl3,
-                                                    LevelIndex = workedWIthNodesRefId,
+                                                    NLevelId = matterNodeId,
+                                                    LevelIndex = matterLevelIndex,
                                                     ServerId = matter.MatterId,
                                                     TerminalFullPath = terminalFullPath.ToLower()
                                                 });
@@ -384,11 +384,11 @@ namespace SyriZo
                         {
                             if (mSqliteDbContext.TORRIDORData.First()?.Data != null)
                             {
-                                var matterIds = JsonConvert.DeserializeObject<GroupsClientsMatters>(
+                                var storedData = JsonConvert.DeserializeObject<GroupsClientsMatters>(
                                     mSqliteDbContext.TORRIDORData.First().Data);
                                 AssignedMattersClass.AssignedMattersList =
-                                    matterIds?.Matters?.Select(x => x.MatterId).ToList();
-                                return matterIds;
+                                    storedData?.Matters?.Select(x => x.MatterId).ToList();
+                                return storedData;
                             }
 
                             AssignedMattersClass.AssignedMattersList = null;

@@ -38,7 +38,7 @@ namespace SyriZo
                     {
                         currentUser = conObj.User.First();
                     }
-                    int TimezoneOffset = currentUser.TimezoneOffset;
+                    int timezoneOffset = currentUser.TimezoneOffset;
 
                     int exceptionCount = 0;
                     /* batching logic
@@ -83,7 +83,7 @@ namespace SyriZo
                             }
 
                             // Update timezone offset before sync 
-                            item.TimezoneOffset = TimezoneOffset;
+                            item.TimezoneOffset = timezoneOffset;
 
                             // Add valid item
                             items.Add(item);
@@ -96,9 +96,7 @@ namespace SyriZo
                         {
                             try
                             {
-                                var ret = await ApiReference.SendtimerLog(new TimeSheetBody { Sessions = items.ToList() });
-
-                                var response = ret;
+                                var response = await ApiReference.SendtimerLog(new TimeSheetBody { Sessions = items.ToList() });
 
                                 if(response.RejectedRecords != null)
                                 {
@@ -370,9 +368,7 @@ namespace SyriZo
             {
                 using (var conObj = new DataServiceHelper().GetDBConnection())
                 {
-                    var itemIdsList = conObj.UnClassifiedEmails.Where(mi => mi.ConversationId == conversationId && mi.EmailId == emailId).ToList();
-
-                    return itemIdsList;
+                    return conObj.UnClassifiedEmails.Where(mi => mi.ConversationId == conversationId && mi.EmailId == emailId).ToList();
                 }
             }
             catch (Exception ex)
@@ -504,9 +500,9 @@ namespace SyriZo
 
         public List<RecentLogItem> RetrieveRecentLogs()
         {
-            using (var que = new DataServiceHelper().GetDBConnection())
+            using (var conn = new DataServiceHelper().GetDBConnection())
             {
-                return que.RecentLogItem.ToList();
+                return conn.RecentLogItem.ToList();
             }
         }
 
@@ -530,9 +526,9 @@ namespace SyriZo
         }
         public List<PluginIntegration> GetPluginStatus()
         {
-            using (var que = new DataServiceHelper().GetDBConnection())
+            using (var conn = new DataServiceHelper().GetDBConnection())
             {
-                return que.PluginIntegration.ToList();
+                return conn.PluginIntegration.ToList();
             }
         }
 

@@ -5,11 +5,6 @@ using Newtonsoft.Json;
 using SyriZo.Helper;
 using SyriZo.Models;
 
-namespace SyriZo.Models.Entity { }
-namespace SyriZo.Models.UserColumnInfo { }
-namespace SyriZo.TempData { }
-namespace SyriZo.Dao { }
-
 namespace SyriZo
 {
     public class TORRIDORAuthenticateRequest

@@ -6,7 +6,6 @@ using System.Net;
 using System.Net.Http;
 using System.Windows.Forms;
 using Bugsnag;
-using SyriZo.Dao;
 using SyriZo.Models;
 using Serilog;
 using static SyriZo.Constants;

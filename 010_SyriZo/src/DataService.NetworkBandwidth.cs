@@ -1,7 +1,6 @@
 using Bugsnag;
 using SyriZo.Helper;
 using SyriZo.Models;
-using SyriZo.TempData;
 using Ionic.Zip;
 using Newtonsoft.Json;
 using System;

@@ -12,11 +12,9 @@ using System.IO;
 using System.Windows.Forms;
 using SyriZo.Helper;
 using SyriZo.Models;
-using Entity = SyriZo.Models.Entity;
 using UserDetails = SyriZo.Models.UserDetails;
 using AllUsersDetails = SyriZo.Models.AllUsersDetails;
 using UserAccessPermissions = SyriZo.Models.UserAccessPermissions;
-using UserColumnInfo = SyriZo.Models.UserColumnInfo;
 using PluginIntegration = SyriZo.Models.PluginIntegration;
 
 namespace SyriZo

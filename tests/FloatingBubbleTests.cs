@@ -102,6 +102,31 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void LabelWithATaskOnANotYetSyncedMatterStoresNothingAndAsksToRetry()
+        {
+            Permit("allowAutoClassify", "allowFetchTaskSubtask");
+            using (var db = new DataServiceHelper().GetDBConnection())
+            {
+                db.L3Path.Remove(db.L3Path.Single(p => p.MatterId == 10));
+                db.SaveChanges();
+            }
+            Start(bubble =>
+            {
+                WhenEditor<ClassificationEditorTS>(editor =>
+                {
+                    Ui.Pick(editor, "MatterDropDown", "Matter");
+                    Ui.Pick(editor, "taskDropDown", "Draft");
+                    Ui.Pick(editor, "subTaskDropDown", "Review");
+                    Ui.Click(editor, "ClassifyButton");
+                });
+                Ui.Raise(Ui.Get<Label>(bubble, "labelMsg"), "OnClick");
+                Assert.Null(Stored());
+                Assert.Equal("Select to Auto-Classify", Label(bubble));
+                Ui.Until(() => Ui.Toasted("Sync in progress, Please retry later"));
+            });
+        }
+
+        [Fact]
         public void ButtonOpensTheTaskEditorWhenAllowedAndStoresTaskAndSubTask()
         {
             Permit("allowAutoClassify", "allowFetchTaskSubtask");

@@ -375,6 +375,7 @@ namespace SyriZo
                 if (xmlOB.TerminalNodeId.HasValue)
                 {
                     string text = dataService.GetClassificationTextFromClassificationIdNew(xmlOB.TerminalNodeId.Value);
+                    bool synced = !string.IsNullOrEmpty(text);
                     if (xmlOB.TaskId > 0)
                     {
                         text += "\n" + dataService.GetTask((int)xmlOB.TaskId)?.MatterTaskName;
@@ -384,7 +385,7 @@ namespace SyriZo
                         text += "\n" + dataService.GetSubTask((int)xmlOB.SubTaskId)?.MatterSubTaskName;
                     }
 
-                    if (!string.IsNullOrEmpty(text))
+                    if (synced)
                     {
                         dataService.UpdateAutoClassifyTORRIDOR(xmlOB.TerminalNodeId, xmlOB.TaskId, xmlOB.SubTaskId);
 

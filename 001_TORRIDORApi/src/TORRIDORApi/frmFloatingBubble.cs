@@ -71,9 +71,12 @@ namespace SyriZo
 
         private void SetRegion()
         {
-            System.Drawing.Drawing2D.GraphicsPath GP = RoundedRect(this.ClientRectangle, 5);
-
-            this.Region = new Region(GP);
+            using (System.Drawing.Drawing2D.GraphicsPath GP = RoundedRect(this.ClientRectangle, 5))
+            {
+                Region oldRegion = this.Region;
+                this.Region = new Region(GP);
+                oldRegion?.Dispose();
+            }
         }
 
         public static System.Drawing.Drawing2D.GraphicsPath RoundedRect(Rectangle bounds, int radius)

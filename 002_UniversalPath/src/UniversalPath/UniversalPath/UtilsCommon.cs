@@ -289,7 +289,7 @@ namespace UniversalPath
                 string name;
                 monikers[0].GetDisplayName(bindCtx, null, out name);
                 const string candidate = @"!VisualStudio.DTE\.[0-9]*\.[0-9]*:";
-                if (Regex.Match(name, candidate + processId).Success)
+                if (Regex.Match(name, candidate + processId + "$").Success)
                 {
                     object instance;
                     runningObjectTable.GetObject(monikers[0], out instance);

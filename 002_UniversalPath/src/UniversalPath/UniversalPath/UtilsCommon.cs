@@ -624,6 +624,7 @@ namespace UniversalPath
 
         private static void GetPathFromJumplistBytes(byte[] rawBytes, int version, ref string Path)
         {
+            Path = string.Empty;
             try
             {
                 if (version > 1)

@@ -124,6 +124,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void FlushAndFetchOfAUserWithNoGroupsSucceeds()
+        {
+            SignIn();
+            var mine = new[] { 100, 101, 200, 201 };
+            try
+            {
+                foreach (var m in mine) server.Admin("assign", new { userId = 1, matterId = m, assigned = false });
+                Assert.True(service.FlushAndFetchGCMTS().Result);
+                Assert.Empty(LocalMatters());
+                Assert.Empty(AssignedMattersClass.AssignedMattersList);
+            }
+            finally
+            {
+                foreach (var m in mine) server.Admin("assign", new { userId = 1, matterId = m, assigned = true });
+            }
+        }
+
+        [Fact]
         public void OlderTreeIsFetchedIntoPathNodes()
         {
             SignIn();

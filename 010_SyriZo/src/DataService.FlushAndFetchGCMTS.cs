@@ -40,9 +40,9 @@ namespace SyriZo
                     do
                     {
                         gcmtsResponse = await ApiReference.WithGCMTSData(maxGroupId);
-                        var l1s = gcmtsResponse.groupData;
+                        var l1s = gcmtsResponse.groupData ?? new List<L1>();
                         sb.AppendLine(string.Format("Request for a: {0} completed at: {1}", maxGroupId, sw.Elapsed.TotalSeconds));
-                        maxGroupId = l1s.Max(l => l.GroupId);
+                        maxGroupId = l1s.Select(l => l.GroupId).DefaultIfEmpty(maxGroupId).Max();
 
                         l1s.ForEach(l1 => 
                         {

@@ -353,7 +353,7 @@ namespace SyriZo
                                 response = await ApiReference.GCMTSData(maxGroupId);
                                 var responseGroups = response.groupData;
 
-                                if (responseGroups != null)
+                                if (responseGroups != null && responseGroups.Count > 0)
                                 {
                                     supplementalStr.AppendLine($"Total L1s: {responseGroups?.Count}, Min L1 a : {responseGroups.First().GroupId}, Max L1 a : {responseGroups.Last().GroupId}");
                                     List<L3Path> l3Pathes = new List<L3Path>();

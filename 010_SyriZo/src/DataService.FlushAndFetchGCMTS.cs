@@ -35,6 +35,7 @@ namespace SyriZo
 
                     sb.AppendLine("Data flushed at: " + sw.Elapsed.TotalSeconds);
 
+                    var syncStartedAt = (long)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
                     var maxGroupId = 0;
                     GCMTSResponse gcmtsResponse = null;
                     do
@@ -109,7 +110,7 @@ namespace SyriZo
 
                     var ud = context.User.First();
 
-                    ud.LastGCMTSSync = (long)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+                    ud.LastGCMTSSync = syncStartedAt;
 
                     await context.SaveChangesAsync();
 

@@ -29,6 +29,7 @@ namespace SyriZo
                     {
                         Stopwatch s = new Stopwatch();
                         s.Start();
+                        Int64 syncStartedAt = (Int64)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
                         GCMTSResponse detailsDownloaded = await ApiReference.WithGCMTSDataModifiedAfter(ConObj.User.First()
                         .LastGCMTSSync);
                         List<L1> gcmtsBatch = detailsDownloaded.groupData;
@@ -338,7 +339,7 @@ namespace SyriZo
                                 ConObj.L3Path.AddRange(l3PathLst);
 
                                 UserDetails userDetails = ConObj.User.First();
-                                userDetails.LastGCMTSSync = (Int64)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+                                userDetails.LastGCMTSSync = syncStartedAt;
                                 await ConObj.SaveChangesAsync();
 
                                 AssignedMattersClass.AssignedMattersList.AddRange(l3PathLst.Select(p => p.MatterId));

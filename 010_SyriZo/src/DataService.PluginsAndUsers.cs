@@ -58,6 +58,7 @@ namespace SyriZo
                                                 if (addInKey != null)
                                                 {
                                                     addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -77,6 +78,7 @@ namespace SyriZo
                                                 {
                                                     //Set the Key value to 0 to Unregister 
                                                     addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -100,6 +102,7 @@ namespace SyriZo
                                                 if (addInKey != null)
                                                 {
                                                     addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -119,6 +122,7 @@ namespace SyriZo
                                                 {
                                                     //Set the Key value to 0 to Unregister 
                                                     addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -141,6 +145,7 @@ namespace SyriZo
                                                 if (addInKey != null)
                                                 {
                                                     addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -160,6 +165,7 @@ namespace SyriZo
                                                 {
                                                     //Set the Key value to 0 to Unregister 
                                                     addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -183,6 +189,7 @@ namespace SyriZo
                                                 if (addInKey != null)
                                                 {
                                                     addInKey.SetValue("LoadBehavior", 3, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }
@@ -202,6 +209,7 @@ namespace SyriZo
                                                 {
                                                     //Set the Key value to 0 to Unregister 
                                                     addInKey.SetValue("LoadBehavior", 0, RegistryValueKind.DWord);
+                                                    addInKey.Close();
                                                 }
                                             }
                                         }

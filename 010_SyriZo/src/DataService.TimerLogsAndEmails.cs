@@ -274,9 +274,9 @@ namespace SyriZo
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Error(ex, $"DataService : {nameof(GetEmailClassification)}");
             }
             return null;
         }
@@ -295,9 +295,9 @@ namespace SyriZo
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Error(ex, $"DataService : {nameof(GetEmailClassificationNew)}");
             }
             return 0;
         }

@@ -511,9 +511,9 @@ namespace SyriZo
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Serilog.Log.Error(ex, "\nException : DataService : GetMeeting");
             }
 
             return null;

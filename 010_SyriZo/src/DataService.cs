@@ -84,7 +84,8 @@ namespace SyriZo
             }
             catch (Exception ex)
             {
-                Log.Error("a",ex);
+                Log.Error(ex, "DataService : SavePathNodeBatch");
+                throw;
             }
         }
 
@@ -103,7 +104,8 @@ namespace SyriZo
             }
             catch (Exception ex)
             {
-                Log.Error("a",ex);
+                Log.Error(ex, "DataService : SaveTerminalNodeBatch");
+                throw;
             }
         }
 

@@ -35,14 +35,15 @@ namespace SyriZo
 
                     sb.AppendLine("Data flushed at: " + sw.Elapsed.TotalSeconds);
 
+                    var syncStartedAt = (long)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
                     var maxGroupId = 0;
                     GCMTSResponse gcmtsResponse = null;
                     do
                     {
                         gcmtsResponse = await ApiReference.WithGCMTSData(maxGroupId);
-                        var l1s = gcmtsResponse.groupData;
+                        var l1s = gcmtsResponse.groupData ?? new List<L1>();
                         sb.AppendLine(string.Format("Request for a: {0} completed at: {1}", maxGroupId, sw.Elapsed.TotalSeconds));
-                        maxGroupId = l1s.Max(l => l.GroupId);
+                        maxGroupId = l1s.Select(l => l.GroupId).DefaultIfEmpty(maxGroupId).Max();
 
                         l1s.ForEach(l1 => 
                         {
@@ -109,7 +110,7 @@ namespace SyriZo
 
                     var ud = context.User.First();
 
-                    ud.LastGCMTSSync = (long)(DateTime.Now.ToUniversalTime().Subtract(new DateTime(1970, 1, 1))).TotalSeconds;
+                    ud.LastGCMTSSync = syncStartedAt;
 
                     await context.SaveChangesAsync();
 

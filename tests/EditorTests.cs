@@ -159,6 +159,21 @@ namespace Backend.Tests
             Assert.Null(editor.ClassificationXMLOB);
         });
 
+        [Theory]
+        [InlineData("WTS")]
+        [InlineData("TS")]
+        [InlineData("Flat")]
+        public void TextMatchingNoItemThenEnterAsksForAllThree(string kind) => Ui.Run(() =>
+        {
+            var editor = Ui.Open(kind == "WTS" ? new ClassificationEditorWTS(null) : kind == "TS" ? (Form)new ClassificationEditorTS(null) : new ClassificationEditor(null));
+            var group = Ui.Get<ComboBox>(editor, "GroupDropDown");
+            group.SelectedIndex = -1;
+            group.Text = "Acm";
+            Ui.Click(editor, "ClassifyButton");
+            Ui.Until(() => Ui.Toasted("Please select all 3 classification."));
+            Assert.Equal(DialogResult.None, editor.DialogResult);
+        });
+
         [Fact]
         public void WTS_OpensOnTheGivenMatterAndDiscards() => Ui.Run(() =>
         {

@@ -136,11 +136,11 @@ namespace SyriZo
 
         private void ClassifyButton_Click(object sender, EventArgs e)
         {
-            var gIdSelected = ((ComboboxItem)GroupDropDown.SelectedItem).Value;
-            var cIdSelected = ((ComboboxItem)ClientDropDown.SelectedItem).Value;
-            var mIdSelected = ((ComboboxItem)MatterDropDown.SelectedItem).Value;
-            int? taskId = ((ComboboxItem)taskDropDown.SelectedItem).Value;
-            int? subTaskId = ((ComboboxItem)subTaskDropDown.SelectedItem).Value;
+            var gIdSelected = ((ComboboxItem)GroupDropDown.SelectedItem)?.Value ?? -1;
+            var cIdSelected = ((ComboboxItem)ClientDropDown.SelectedItem)?.Value ?? -1;
+            var mIdSelected = ((ComboboxItem)MatterDropDown.SelectedItem)?.Value ?? -1;
+            int? taskId = ((ComboboxItem)taskDropDown.SelectedItem)?.Value ?? -1;
+            int? subTaskId = ((ComboboxItem)subTaskDropDown.SelectedItem)?.Value ?? -1;
 
             if (gIdSelected == -1 || cIdSelected == -1 || mIdSelected == -1)
             {

@@ -103,9 +103,9 @@ namespace SyriZo
 
         private void ClassifyButton_Click(object sender, EventArgs e)
         {
-            var groupID = ((ComboboxItem)GroupDropDown.SelectedItem).Value;
-            var clientId = ((ComboboxItem)ClientDropDown.SelectedItem).Value;
-            var matterId = ((ComboboxItem)MatterDropDown.SelectedItem).Value;
+            var groupID = ((ComboboxItem)GroupDropDown.SelectedItem)?.Value ?? -1;
+            var clientId = ((ComboboxItem)ClientDropDown.SelectedItem)?.Value ?? -1;
+            var matterId = ((ComboboxItem)MatterDropDown.SelectedItem)?.Value ?? -1;
             if (groupID == -1 || clientId == -1 || matterId == -1)
             {
                 Constants.ToastNotification("Please select all 3 classification.", 3000);

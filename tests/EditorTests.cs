@@ -258,6 +258,14 @@ namespace Backend.Tests
             Ui.Click(editor, "DiscardButton");
             Assert.Equal(DialogResult.Cancel, editor.DialogResult);
         });
+
+        [Fact]
+        public void Flat_OpensOnAMatterNoLongerAssignedWithAllChoices() => Ui.Run(() =>
+        {
+            var editor = Ui.Open(new ClassificationEditor(new XMLValue(99)));
+            Assert.Equal(new[] { "Select Prefix/L1...", "Select L2...", "Select L3..." }, Picked(editor));
+            Assert.Equal(new[] { "Select L3...", "Matter", "Matter Extra", "Bond" }, Ui.Items(editor, "MatterDropDown"));
+        });
     }
 
     /// <summary>The editors' Re-Sync against the server's stand-in: matters assigned after sign-in appear.</summary>

@@ -226,7 +226,12 @@ namespace SyriZo
 
                         case TORRIDORType.Matter:
                             {
-                                var matterclientid = dto.Matters.FirstOrDefault(x => x.MatterId == value).ClientId;
+                                var matterclientid = dto.Matters.FirstOrDefault(x => x.MatterId == value)?.ClientId;
+                                if (matterclientid == null)
+                                {
+                                    changeType = null;
+                                    break;
+                                }
                                 if (clientSelected != -1)
                                 {
                                     if (!dto.Clients.Any(x => x.ClientId == clientSelected && x.ClientId == matterclientid))

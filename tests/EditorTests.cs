@@ -160,6 +160,23 @@ namespace Backend.Tests
         });
 
         [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SingleChoicesStaySelectedWhenTabbedThroughAndClassify(bool ts) => Ui.Run(() =>
+        {
+            using (var db = new DataServiceHelper().GetDBConnection()) db.Database.ExecuteSqlCommand("DELETE FROM L3 WHERE MatterId IN (10, 11)");
+            var editor = Ui.Open(ts ? (IClassificationEditor)new ClassificationEditorTS(null) : new ClassificationEditorWTS(null));
+            Assert.Equal(new[] { "Beta", "Bravo", "Bond" }, Picked(editor));
+            foreach (var name in new[] { "GroupDropDown", "ClientDropDown", "MatterDropDown", "ClassifyButton" })
+            {
+                Ui.Get<Control>(editor, name).Focus();
+                Application.DoEvents();
+            }
+            Ui.Click(editor, "ClassifyButton");
+            Assert.Equal(new XMLValue(12), editor.ClassificationXMLOB);
+        });
+
+        [Theory]
         [InlineData("WTS")]
         [InlineData("TS")]
         [InlineData("Flat")]

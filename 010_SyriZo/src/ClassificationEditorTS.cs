@@ -346,21 +346,21 @@ namespace SyriZo
                     if (GroupDropDown.Items.Count == 2)
                     {
                         GroupDropDown.SelectedIndex = GroupDropDown.Items.IndexOf(GroupDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
-                        GroupDropDown.Tag = 1;
+                        GroupDropDown.Tag = ((ComboboxItem)GroupDropDown.SelectedItem).Value;
                     }
 
                     ClientDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).Select(l2 => CreateComboboxItem(l2.ClientName, l2.ClientId)).ToArray());
                     if (ClientDropDown.Items.Count == 2)
                     {
                         ClientDropDown.SelectedIndex = ClientDropDown.Items.IndexOf(ClientDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
-                        GroupDropDown.Tag = 1;
+                        ClientDropDown.Tag = ((ComboboxItem)ClientDropDown.SelectedItem).Value;
                     }
 
                     MatterDropDown.Items.AddRange(dto.SelectMany(l1 => l1.L2s).SelectMany(l2 => l2.L3s).Select(l3 => CreateComboboxItem(l3.MatterName, l3.MatterId)).ToArray());
                     if (MatterDropDown.Items.Count == 2)
                     {
                         MatterDropDown.SelectedIndex = MatterDropDown.Items.IndexOf(MatterDropDown.Items.Cast<ComboboxItem>().ElementAt(1)); //index 0 select text
-                        GroupDropDown.Tag = 1;
+                        MatterDropDown.Tag = ((ComboboxItem)MatterDropDown.SelectedItem).Value;
                     }
                 }
 

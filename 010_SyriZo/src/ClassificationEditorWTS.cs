@@ -307,7 +307,7 @@ namespace SyriZo
                         if (GroupDropDown.Items.Count == 2)
                         {
                             GroupDropDown.SelectedIndex = GroupDropDown.Items.IndexOf(GroupDropDown.Items.Cast<ComboboxItem>().ElementAt(1));
-                            GroupDropDown.Tag = 1;
+                            GroupDropDown.Tag = ((ComboboxItem)GroupDropDown.SelectedItem).Value;
                         }
 
                         ClientDropDown.Items.AddRange(
@@ -320,7 +320,7 @@ namespace SyriZo
                         if (ClientDropDown.Items.Count == 2)
                         {
                             ClientDropDown.SelectedIndex = ClientDropDown.Items.IndexOf(ClientDropDown.Items.Cast<ComboboxItem>().ElementAt(1));
-                            ClientDropDown.Tag = 1;
+                            ClientDropDown.Tag = ((ComboboxItem)ClientDropDown.SelectedItem).Value;
                         }
                         MatterDropDown.Items.AddRange(
                             dto
@@ -333,7 +333,7 @@ namespace SyriZo
                         if (MatterDropDown.Items.Count == 2)
                         {
                             MatterDropDown.SelectedIndex = MatterDropDown.Items.IndexOf(MatterDropDown.Items.Cast<ComboboxItem>().ElementAt(1));
-                            GroupDropDown.Tag = 1;
+                            MatterDropDown.Tag = ((ComboboxItem)MatterDropDown.SelectedItem).Value;
                         }
                     }
                 }

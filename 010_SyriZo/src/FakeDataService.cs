@@ -32,7 +32,7 @@ namespace SyriZo
             if (File.Exists(Constants.TORRIDORDataFilePath))
 				return JsonConvert.DeserializeObject<TORRIDORData>(File.ReadAllText(Constants.TORRIDORDataFilePath)).groupsClientsMatters;
 			else
-                return data.groupsClientsMatters;
+                return data?.groupsClientsMatters;
         }
 
         public async Task<List<L1>> GCMTSData(bool sync = false)

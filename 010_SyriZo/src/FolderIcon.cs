@@ -60,7 +60,7 @@ namespace SyriZo
                 {
                     iniFile.Delete();
                     DirectoryInfo parentDir = new DirectoryInfo(folderPath);
-                    parentDir.Attributes |= FileAttributes.System;
+                    parentDir.Attributes &= ~FileAttributes.System;
                     return true;
                 }
 

@@ -31,6 +31,15 @@ namespace SyriZo.Migrations
         
         public override void Down()
         {
+            var userSettings = new UserSettings();
+            if (userSettings.Origin != null && userSettings.Origin.EndsWith(".vendor.example"))
+            {
+                userSettings.Origin = userSettings.Origin.Substring(0, userSettings.Origin.Length - ".vendor.example".Length);
+                userSettings.Save();
+            }
+
+            Sql("UPDATE UserDetails SET Origin = SUBSTRING(Origin, 1, LEN(Origin) - LEN('.vendor.example')) WHERE Origin LIKE '%.vendor.example'");
+
             DropForeignKey("dbo.ChildPermissions", "PermissionId", "dbo.UserPermissions");
             DropIndex("dbo.ChildPermissions", new[] { "PermissionId" });
             DropTable("dbo.ChildPermissions");

@@ -18,7 +18,7 @@ namespace SyriZo {
 
                 MailAddress FromAddr = new MailAddress(smtpSettings.Value.user, smtpSettings.Value.from, System.Text.Encoding.UTF8);
 
-                SmtpClient SmtpServer = new SmtpClient
+                using (SmtpClient SmtpServer = new SmtpClient
                 {
                     Host = smtpSettings.Value.host,
                     Port = 587,
@@ -26,23 +26,23 @@ namespace SyriZo {
                     DeliveryMethod = SmtpDeliveryMethod.Network,
                     UseDefaultCredentials = false,
                     Credentials = new NetworkCredential(smtpSettings.Value.user,smtpSettings.Value.pass)
-                };
-
-
-                MailMessage message = new MailMessage();
-                message.From = FromAddr;
-                message.Subject = Subject;
-                message.Body = Body;
-                message.IsBodyHtml = true;
-                message.BodyEncoding = System.Text.Encoding.UTF8;
-
-                foreach(MailAddress toaddr in ToAddrList)
+                })
+                using (MailMessage message = new MailMessage())
                 {
-                    message.To.Add(toaddr);
+                    message.From = FromAddr;
+                    message.Subject = Subject;
+                    message.Body = Body;
+                    message.IsBodyHtml = true;
+                    message.BodyEncoding = System.Text.Encoding.UTF8;
+
+                    foreach(MailAddress toaddr in ToAddrList)
+                    {
+                        message.To.Add(toaddr);
+                    }
+
+                    SmtpServer.Send(message);
+                    return true;
                 }
-               
-                SmtpServer.Send(message);
-                return true;
             }
             catch (Exception ex)
             {

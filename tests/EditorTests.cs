@@ -159,6 +159,38 @@ namespace Backend.Tests
             Assert.Null(editor.ClassificationXMLOB);
         });
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SingleChoicesStaySelectedWhenTabbedThroughAndClassify(bool ts) => Ui.Run(() =>
+        {
+            using (var db = new DataServiceHelper().GetDBConnection()) db.Database.ExecuteSqlCommand("DELETE FROM L3 WHERE MatterId IN (10, 11)");
+            var editor = Ui.Open(ts ? (IClassificationEditor)new ClassificationEditorTS(null) : new ClassificationEditorWTS(null));
+            Assert.Equal(new[] { "Beta", "Bravo", "Bond" }, Picked(editor));
+            foreach (var name in new[] { "GroupDropDown", "ClientDropDown", "MatterDropDown", "ClassifyButton" })
+            {
+                Ui.Get<Control>(editor, name).Focus();
+                Application.DoEvents();
+            }
+            Ui.Click(editor, "ClassifyButton");
+            Assert.Equal(new XMLValue(12), editor.ClassificationXMLOB);
+        });
+
+        [Theory]
+        [InlineData("WTS")]
+        [InlineData("TS")]
+        [InlineData("Flat")]
+        public void TextMatchingNoItemThenEnterAsksForAllThree(string kind) => Ui.Run(() =>
+        {
+            var editor = Ui.Open(kind == "WTS" ? new ClassificationEditorWTS(null) : kind == "TS" ? (Form)new ClassificationEditorTS(null) : new ClassificationEditor(null));
+            var group = Ui.Get<ComboBox>(editor, "GroupDropDown");
+            group.SelectedIndex = -1;
+            group.Text = "Acm";
+            Ui.Click(editor, "ClassifyButton");
+            Ui.Until(() => Ui.Toasted("Please select all 3 classification."));
+            Assert.Equal(DialogResult.None, editor.DialogResult);
+        });
+
         [Fact]
         public void WTS_OpensOnTheGivenMatterAndDiscards() => Ui.Run(() =>
         {
@@ -242,6 +274,14 @@ namespace Backend.Tests
             Assert.Equal(new[] { "Select Prefix/L1...", "Select L2...", "Select L3..." }, Picked(editor));
             Ui.Click(editor, "DiscardButton");
             Assert.Equal(DialogResult.Cancel, editor.DialogResult);
+        });
+
+        [Fact]
+        public void Flat_OpensOnAMatterNoLongerAssignedWithAllChoices() => Ui.Run(() =>
+        {
+            var editor = Ui.Open(new ClassificationEditor(new XMLValue(99)));
+            Assert.Equal(new[] { "Select Prefix/L1...", "Select L2...", "Select L3..." }, Picked(editor));
+            Assert.Equal(new[] { "Select L3...", "Matter", "Matter Extra", "Bond" }, Ui.Items(editor, "MatterDropDown"));
         });
     }
 

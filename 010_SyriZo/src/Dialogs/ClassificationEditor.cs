@@ -103,9 +103,9 @@ namespace SyriZo
 
         private void ClassifyButton_Click(object sender, EventArgs e)
         {
-            var groupID = ((ComboboxItem)GroupDropDown.SelectedItem).Value;
-            var clientId = ((ComboboxItem)ClientDropDown.SelectedItem).Value;
-            var matterId = ((ComboboxItem)MatterDropDown.SelectedItem).Value;
+            var groupID = ((ComboboxItem)GroupDropDown.SelectedItem)?.Value ?? -1;
+            var clientId = ((ComboboxItem)ClientDropDown.SelectedItem)?.Value ?? -1;
+            var matterId = ((ComboboxItem)MatterDropDown.SelectedItem)?.Value ?? -1;
             if (groupID == -1 || clientId == -1 || matterId == -1)
             {
                 Constants.ToastNotification("Please select all 3 classification.", 3000);
@@ -226,7 +226,12 @@ namespace SyriZo
 
                         case TORRIDORType.Matter:
                             {
-                                var matterclientid = dto.Matters.FirstOrDefault(x => x.MatterId == value).ClientId;
+                                var matterclientid = dto.Matters.FirstOrDefault(x => x.MatterId == value)?.ClientId;
+                                if (matterclientid == null)
+                                {
+                                    changeType = null;
+                                    break;
+                                }
                                 if (clientSelected != -1)
                                 {
                                     if (!dto.Clients.Any(x => x.ClientId == clientSelected && x.ClientId == matterclientid))

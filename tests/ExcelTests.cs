@@ -32,6 +32,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheEditorsTitleNamesAWorkbookOfAnotherFormatAsItIs()
+        {
+            var run = new OfficeRun().Run(AddIn, "open", OfficeRun.Document(Drafts, "book.xlsm"));
+            Assert.StartsWith("editor: book.xlsm - ", run.Shown[0]);
+        }
+
+        [Fact]
         public void OpeningAClassifiedWorkbookOutsideItsMatterOffersToRefileIt()
         {
             var plan = OfficeRun.Document(Drafts, "plan.xlsx", LocalTree.Tax);

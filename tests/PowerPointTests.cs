@@ -140,6 +140,15 @@ namespace Backend.Tests
             Assert.Equal(LocalTree.Audit, OfficeRun.Matter(Path.Combine(Audit, "Budget.pptx")));
         }
 
+        [Theory]
+        [InlineData("deck.pptm")]
+        [InlineData("deck.ppt")]
+        public void TheEditorsTitleNamesAPresentationOfAnotherFormatAsItIs(string name)
+        {
+            var run = new OfficeRun().Run(AddIn, "open", OfficeRun.Document(Drafts, name));
+            Assert.StartsWith($"editor: {name} - ", run.Shown[0]);
+        }
+
         [Fact]
         public void DiscardingANewPresentationsClassificationClosesIt()
         {

@@ -31,6 +31,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheEditorsTitleNamesADocumentOfAnotherFormatAsItIs()
+        {
+            var run = new OfficeRun().Run(AddIn, "open", OfficeRun.Document(Drafts, "memo.docm"));
+            Assert.StartsWith("editor: memo.docm - ", run.Shown[0]);
+        }
+
+        [Fact]
         public void OpeningAClassifiedDocumentOutsideItsMatterOffersToRefileIt()
         {
             var plan = OfficeRun.Document(Drafts, "plan.docx", LocalTree.Tax);

@@ -106,7 +106,7 @@ namespace PowerPointVSTOClassification
                     ce = new ClassificationEditorWTS(XML, false);
                 if (!string.IsNullOrEmpty(ppt.Name))
                 {
-                    ce.Text = ppt.Name + (ppt.Name.Contains(".pptx") ? "" : ".pptx") + " - " + ce.Text;
+                    ce.Text = ppt.Name + (System.IO.Path.HasExtension(ppt.Name) ? "" : ".pptx") + " - " + ce.Text;
                 }
 
                 System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();

@@ -102,7 +102,7 @@ namespace ExcelVSTOClassification
                     ce = new ClassificationEditorWTS(XML, false);
                 if (!string.IsNullOrEmpty(wBook.Name))
                 {
-                    ce.Text = wBook.Name + (wBook.Name.Contains(".xlsx") ? "" : ".xlsx") + " - " + ce.Text;
+                    ce.Text = wBook.Name + (System.IO.Path.HasExtension(wBook.Name) ? "" : ".xlsx") + " - " + ce.Text;
                 }
 
                 System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();

@@ -102,7 +102,7 @@ namespace WordVSTOClassification
                     ce = new ClassificationEditorWTS(XML, false);
                 if (!string.IsNullOrEmpty(doc.Name))
                 {
-                    ce.Text = doc.Name + (doc.Name.Contains(".docx") ? "" : ".docx") + " - " + ce.Text;
+                    ce.Text = doc.Name + (System.IO.Path.HasExtension(doc.Name) ? "" : ".docx") + " - " + ce.Text;
                 }
 
                 System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();

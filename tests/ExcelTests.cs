@@ -39,6 +39,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ANameTypedWithAnUpperCaseExtensionKeepsIt()
+        {
+            new OfficeRun { Matters = { "Audit" }, Names = { "Budget.XLSX" } }.Run(AddIn, "new");
+            Assert.Equal(new[] { "Budget.XLSX" }, Directory.GetFiles(Audit).Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void OpeningAClassifiedWorkbookOutsideItsMatterOffersToRefileIt()
         {
             var plan = OfficeRun.Document(Drafts, "plan.xlsx", LocalTree.Tax);

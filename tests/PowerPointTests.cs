@@ -150,6 +150,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ANameTypedWithAnUpperCaseExtensionKeepsIt()
+        {
+            new OfficeRun { Matters = { "Audit" }, Names = { "Budget.PPTX" } }.Run(AddIn, "new");
+            Assert.Equal(new[] { "Budget.PPTX" }, Directory.GetFiles(Audit).Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void DiscardingANewPresentationsClassificationClosesIt()
         {
             var run = new OfficeRun().Run(AddIn, "new", "ribbon");

@@ -371,7 +371,7 @@ namespace PowerPointVSTOClassification
                     mainWindow.ReleaseHandle();
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (Path.HasExtension(cp.FileName) && supportedFormat.Contains(Path.GetExtension(cp.FileName)))
+                        if (Path.HasExtension(cp.FileName) && supportedFormat.Contains(Path.GetExtension(cp.FileName), StringComparer.OrdinalIgnoreCase))
                         {
                             fileName = Constants.GetSafeFilename(cp.FileName);
                         }
@@ -496,7 +496,7 @@ namespace PowerPointVSTOClassification
                         reName.ChangeTextOfButton();
                         if (reName.ShowDialog() == DialogResult.OK)
                         {
-                            if (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName)))
+                            if (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName), StringComparer.OrdinalIgnoreCase))
                             {
                                 pptName = Constants.GetSafeFilename(reName.FileName);
                             }

@@ -251,7 +251,7 @@ namespace ExcelVSTOClassification
                     win.ReleaseHandle();
                     if (result == DialogResult.OK)
                     {
-                        if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName)))
+                        if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
                         {
                             wBookName = nameDialog.FileName.GetSafeFilename();
                         }
@@ -401,7 +401,7 @@ namespace ExcelVSTOClassification
                             if (UpdateXML(finalXMLValue, wBook))
                             {
                                 wBookPath = Path.Combine(pathFromClassification, wBookName);
-                                if (Path.GetExtension(wBookPath).Equals(".xlsb"))
+                                if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
                                 {
                                     wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
                                 }
@@ -421,7 +421,7 @@ namespace ExcelVSTOClassification
                             nameDialog.ChangeTextOfButton();
                             if (nameDialog.ShowDialog() == DialogResult.OK)
                             {
-                                if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName)))
+                                if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
                                 {
                                     wBookName = nameDialog.FileName.GetSafeFilename();
                                 }
@@ -458,7 +458,7 @@ namespace ExcelVSTOClassification
                                 if (UpdateXML(finalXMLValue, wBook))
                                 {
                                     wBookPath = wBookPathTemp;
-                                    if (Path.GetExtension(wBookPath).Equals(".xlsb"))
+                                    if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
                                     {
                                         wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
                                     }
@@ -478,7 +478,7 @@ namespace ExcelVSTOClassification
                         if (UpdateXML(finalXMLValue, wBook))
                         {
                             wBookPath = Path.Combine(pathFromClassification, wBookName);
-                            if (Path.GetExtension(wBookPath).Equals(".xlsb"))
+                            if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
                             {
                                 wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
                             }

@@ -100,6 +100,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheWorkbookThatIsClosedAfterTheMessageIsTheOneBeingSavedEvenWhenTheUserSwitches()
+        {
+            var first = OfficeRun.Document(Tax, "book.xlsx", LocalTree.Tax);
+            var second = OfficeRun.Document(Drafts, "book.xlsx");
+            var run = new OfficeRun { Matters = { "Audit" } }.Run(AddIn, "open", first, "open", second, "activate", first);
+            var workbooks = ((Microsoft.Office.Interop.Excel.Application)run.App).Workbooks;
+            Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 1, 10000));
+            Assert.Equal(first, workbooks[1].FullName);
+        }
+
+        [Fact]
         public void ANameTakenInTheMattersFolderIsReplacedWhenTheUserSaysSo()
         {
             var taken = OfficeRun.Document(Audit, "book.xlsx");

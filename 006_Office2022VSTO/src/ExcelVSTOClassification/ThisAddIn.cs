@@ -203,11 +203,12 @@ namespace ExcelVSTOClassification
                 {
                     wBook.Activate();
                     SendKeys.Send("{ESC}");
+                    var wBookToClose = Application.ActiveWorkbook;
                     new Thread(() =>
                     {
                         Constants.ToastNotification("Closing Workbook.", 3000);
                         Thread.Sleep(3000);
-                        Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
+                        wBookToClose.Close(missing, missing, missing);
                     }).Start();
 
                     return;
@@ -266,11 +267,12 @@ namespace ExcelVSTOClassification
                         {
                             wBook.Activate();
                             SendKeys.Send("{ESC}");
+                            var wBookToClose = Application.ActiveWorkbook;
                             new Thread(() =>
                             {
                                 Constants.ToastNotification("Closing Workbook.", 3000);
                                 Thread.Sleep(3000);
-                                Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
+                                wBookToClose.Close(missing, missing, missing);
                             }).Start();
                         }
 
@@ -367,11 +369,12 @@ namespace ExcelVSTOClassification
                     {
                         wBook.Activate();
                         SendKeys.Send("{ESC}");
+                        var wBookToClose = Application.ActiveWorkbook;
                         new Thread(() =>
                         {
                             Constants.ToastNotification("Closing Workbook.", 3000);
                             Thread.Sleep(3000);
-                            Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
+                            wBookToClose.Close(missing, missing, missing);
                         }).Start();
                     }
                     return;
@@ -390,12 +393,8 @@ namespace ExcelVSTOClassification
                             {
                                 Application.Workbooks[wBookName].Activate();
                                 SendKeys.Send("{ESC}");
-                                new Thread(() =>
-                                {
-                                    Constants.ToastNotification("Closing Workbook.", 3000);
-                                    Thread.Sleep(3000);
-                                    Globals.ThisAddIn.Application.ActiveWorkbook.Close(missing, missing, missing);
-                                }).Start();
+                                Constants.ToastNotification("Closing Workbook.", 3000);
+                                Application.Workbooks[wBookName].Close(missing, missing, missing);
                             }
 
                             if (UpdateXML(finalXMLValue, wBook))

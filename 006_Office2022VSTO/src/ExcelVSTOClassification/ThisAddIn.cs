@@ -386,77 +386,22 @@ namespace ExcelVSTOClassification
                     {
                         NativeWindow win = new NativeWindow();
                         win.AssignHandle(new IntPtr(wBook.Application.Hwnd));
-                        if (MessageBox.Show(win, "There is already a file with the same name in this location. Do you want to replace it?", "Velveza", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals(DialogResult.Yes))
+                        try
                         {
-                            FileInfo f_info = new FileInfo(Path.Combine(pathFromClassification, wBookName));
-                            if (IsFileInUseWithSamePath(f_info))
+                            if (MessageBox.Show(win, "There is already a file with the same name in this location. Do you want to replace it?", "Velveza", MessageBoxButtons.YesNo, MessageBoxIcon.Question).Equals(DialogResult.Yes))
                             {
-                                Application.Workbooks[wBookName].Activate();
-                                SendKeys.Send("{ESC}");
-                                Constants.ToastNotification("Closing Workbook.", 3000);
-                                Application.Workbooks[wBookName].Close(missing, missing, missing);
-                            }
-
-                            if (UpdateXML(finalXMLValue, wBook))
-                            {
-                                wBookPath = Path.Combine(pathFromClassification, wBookName);
-                                if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
+                                FileInfo f_info = new FileInfo(Path.Combine(pathFromClassification, wBookName));
+                                if (IsFileInUseWithSamePath(f_info))
                                 {
-                                    wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
-                                }
-                                else
-                                {
-                                    wBook.SaveAs(wBookPath, missing, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
-                                }
-                                Application.RecentFiles.Add(wBookPath);
-                                MessageBox.Show(win, "Document is saved as " + wBookPath, "Velveza");
-                            }
-                        }
-                        else
-                        {
-                            NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName);
-                            nameDialog.Text = "Rename File";
-                            nameDialog.TopLevel = true;
-                            nameDialog.ChangeTextOfButton();
-                            if (nameDialog.ShowDialog() == DialogResult.OK)
-                            {
-                                if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
-                                {
-                                    wBookName = nameDialog.FileName.GetSafeFilename();
-                                }
-                                else
-                                {
-                                    wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
-                                }
-                                if (!Application.Ready)
-                                {
-                                    new Thread(() =>
-                                    {
-                                        while (!Application.Ready) { }
-                                        SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
-                                    }).Start();
-                                }
-                                else
-                                {
-                                    SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
-                                }
-                            }
-                            else
-                            {
-                                int i = 1;
-                                string filenameWithoutExtension = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, wBookName));
-                                string extension = Path.GetExtension(Path.Combine(pathFromClassification, wBookName));
-                                string directory = Path.GetDirectoryName(Path.Combine(pathFromClassification, wBookName));
-                                string wBookPathTemp = Path.Combine(pathFromClassification, wBookName);
-                                while (File.Exists(wBookPathTemp))
-                                {
-                                    string tempFileName = string.Format("{0}({1})", filenameWithoutExtension, i++);
-                                    wBookPathTemp = Path.Combine(directory, tempFileName + extension);
+                                    Application.Workbooks[wBookName].Activate();
+                                    SendKeys.Send("{ESC}");
+                                    Constants.ToastNotification("Closing Workbook.", 3000);
+                                    Application.Workbooks[wBookName].Close(missing, missing, missing);
                                 }
 
                                 if (UpdateXML(finalXMLValue, wBook))
                                 {
-                                    wBookPath = wBookPathTemp;
+                                    wBookPath = Path.Combine(pathFromClassification, wBookName);
                                     if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
                                     {
                                         wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
@@ -465,12 +410,73 @@ namespace ExcelVSTOClassification
                                     {
                                         wBook.SaveAs(wBookPath, missing, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
                                     }
-                                    Application.RecentFiles.Add(wBookPathTemp);
-                                    MessageBox.Show(win, "Document is saved as " + wBookPathTemp, "Velveza");
+                                    Application.RecentFiles.Add(wBookPath);
+                                    MessageBox.Show(win, "Document is saved as " + wBookPath, "Velveza");
+                                }
+                            }
+                            else
+                            {
+                                NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName);
+                                nameDialog.Text = "Rename File";
+                                nameDialog.TopLevel = true;
+                                nameDialog.ChangeTextOfButton();
+                                if (nameDialog.ShowDialog() == DialogResult.OK)
+                                {
+                                    if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                                    {
+                                        wBookName = nameDialog.FileName.GetSafeFilename();
+                                    }
+                                    else
+                                    {
+                                        wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
+                                    }
+                                    if (!Application.Ready)
+                                    {
+                                        new Thread(() =>
+                                        {
+                                            while (!Application.Ready) { }
+                                            SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
+                                        }).Start();
+                                    }
+                                    else
+                                    {
+                                        SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
+                                    }
+                                }
+                                else
+                                {
+                                    int i = 1;
+                                    string filenameWithoutExtension = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, wBookName));
+                                    string extension = Path.GetExtension(Path.Combine(pathFromClassification, wBookName));
+                                    string directory = Path.GetDirectoryName(Path.Combine(pathFromClassification, wBookName));
+                                    string wBookPathTemp = Path.Combine(pathFromClassification, wBookName);
+                                    while (File.Exists(wBookPathTemp))
+                                    {
+                                        string tempFileName = string.Format("{0}({1})", filenameWithoutExtension, i++);
+                                        wBookPathTemp = Path.Combine(directory, tempFileName + extension);
+                                    }
+
+                                    if (UpdateXML(finalXMLValue, wBook))
+                                    {
+                                        wBookPath = wBookPathTemp;
+                                        if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
+                                        {
+                                            wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                        }
+                                        else
+                                        {
+                                            wBook.SaveAs(wBookPath, missing, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                        }
+                                        Application.RecentFiles.Add(wBookPathTemp);
+                                        MessageBox.Show(win, "Document is saved as " + wBookPathTemp, "Velveza");
+                                    }
                                 }
                             }
                         }
-                        win.ReleaseHandle();
+                        finally
+                        {
+                            win.ReleaseHandle();
+                        }
                     }
                     else
                     {
@@ -679,47 +685,52 @@ namespace ExcelVSTOClassification
                     NativeWindow win = new NativeWindow();
                     //Attach this object to a new window.
                     win.AssignHandle(new IntPtr(wBook.Application.Hwnd));
-                    var result = MessageBox.Show(win, "Do you wish to save document at " + newWBookPath + "?", "Velveza", MessageBoxButtons.YesNo);
-                    if (result.Equals(DialogResult.No))
+                    try
                     {
-                        var xmlParts = wBook.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
-                        if (xmlParts != null && xmlParts.Count > 0)
+                        var result = MessageBox.Show(win, "Do you wish to save document at " + newWBookPath + "?", "Velveza", MessageBoxButtons.YesNo);
+                        if (result.Equals(DialogResult.No))
                         {
-                            var cnt = xmlParts.Count;
-                            for (int index = 1; index <= cnt; ++index)
+                            var xmlParts = wBook.CustomXMLParts.SelectByNamespace(Constants.XMLNameSpace);
+                            if (xmlParts != null && xmlParts.Count > 0)
                             {
-                                try
+                                var cnt = xmlParts.Count;
+                                for (int index = 1; index <= cnt; ++index)
                                 {
-                                    xmlParts[1].Delete();
+                                    try
+                                    {
+                                        xmlParts[1].Delete();
+                                    }
+                                    catch { }
                                 }
-                                catch { }
                             }
-                        }
 
-                        isSave = true;
-                        wBook.Save();
-                        Globals.Ribbons.Classification.ClassificationText = "";
-                        Globals.Ribbons.Classification.UpdateClassification(false, wBook);
-                    }
-                    else
-                    {
-                        if (!Application.Ready)
-                        {
-                            new Thread(() =>
-                            {
-                                while (!Application.Ready) { }
-                                Application.DisplayAlerts = false;
-                                SaveWorkbook(newWBookPath, wBook.Name, wBook, pathFromWBook);
-                            }).Start();
+                            isSave = true;
+                            wBook.Save();
+                            Globals.Ribbons.Classification.ClassificationText = "";
+                            Globals.Ribbons.Classification.UpdateClassification(false, wBook);
                         }
                         else
                         {
-                            Application.DisplayAlerts = false;
-                            SaveWorkbook(newWBookPath, wBook.Name, wBook, pathFromWBook);
+                            if (!Application.Ready)
+                            {
+                                new Thread(() =>
+                                {
+                                    while (!Application.Ready) { }
+                                    Application.DisplayAlerts = false;
+                                    SaveWorkbook(newWBookPath, wBook.Name, wBook, pathFromWBook);
+                                }).Start();
+                            }
+                            else
+                            {
+                                Application.DisplayAlerts = false;
+                                SaveWorkbook(newWBookPath, wBook.Name, wBook, pathFromWBook);
+                            }
                         }
                     }
-
-                    win.ReleaseHandle();
+                    finally
+                    {
+                        win.ReleaseHandle();
+                    }
                 }
 
                 return true;

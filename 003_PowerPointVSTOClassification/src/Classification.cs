@@ -104,27 +104,36 @@ namespace PowerPointVSTOClassification
                     ce = new ClassificationEditorTS(XML, false);
                 else
                     ce = new ClassificationEditorWTS(XML, false);
-                if (!string.IsNullOrEmpty(ppt.Name))
+                using (ce)
                 {
-                    ce.Text = ppt.Name + (System.IO.Path.HasExtension(ppt.Name) ? "" : ".pptx") + " - " + ce.Text;
-                }
-
-                System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
-
-                window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
-
-                if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
-                {
-                    Globals.ThisAddIn.AfterSave(ppt, ce.ClassificationXMLOB);
-                }
-                else
-                {
-                    if (isNew)
+                    if (!string.IsNullOrEmpty(ppt.Name))
                     {
-                        Globals.ThisAddIn.Application.ActivePresentation.Close();
+                        ce.Text = ppt.Name + (System.IO.Path.HasExtension(ppt.Name) ? "" : ".pptx") + " - " + ce.Text;
+                    }
+
+                    System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
+
+                    window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
+
+                    try
+                    {
+                        if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
+                        {
+                            Globals.ThisAddIn.AfterSave(ppt, ce.ClassificationXMLOB);
+                        }
+                        else
+                        {
+                            if (isNew)
+                            {
+                                Globals.ThisAddIn.Application.ActivePresentation.Close();
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        window.ReleaseHandle();
                     }
                 }
-                window.ReleaseHandle();
 
 
             }
@@ -151,22 +160,25 @@ namespace PowerPointVSTOClassification
                     ce = new ClassificationEditorTS(XMLOld, true, false);
                 else
                     ce = new ClassificationEditorWTS(XMLOld, true, false);
-                ce.Text = ppt.Name + " - " + ce.Text;
-       
-                if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (ce)
                 {
-                    if (XMLOld != null)
+                    ce.Text = ppt.Name + " - " + ce.Text;
+       
+                    if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                        if (XMLOld != null)
                         {
+                            if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                            {
 
+                            }
+                            else
+                                Globals.ThisAddIn.AfterSave(ppt, ce.ClassificationXMLOB);
                         }
                         else
+                        {
                             Globals.ThisAddIn.AfterSave(ppt, ce.ClassificationXMLOB);
-                    }
-                    else
-                    {
-                        Globals.ThisAddIn.AfterSave(ppt, ce.ClassificationXMLOB);
+                        }
                     }
                 }
             }

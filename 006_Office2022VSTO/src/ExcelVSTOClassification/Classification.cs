@@ -100,27 +100,36 @@ namespace ExcelVSTOClassification
                     ce = new ClassificationEditorTS(XML, false);
                 else
                     ce = new ClassificationEditorWTS(XML, false);
-                if (!string.IsNullOrEmpty(wBook.Name))
+                using (ce)
                 {
-                    ce.Text = wBook.Name + (System.IO.Path.HasExtension(wBook.Name) ? "" : ".xlsx") + " - " + ce.Text;
-                }
-
-                System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
-
-                window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
-
-                if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
-                {
-                    Globals.ThisAddIn.AfterSave(wBook, ce.ClassificationXMLOB);
-                }
-                else
-                {
-                    if (isNew)
+                    if (!string.IsNullOrEmpty(wBook.Name))
                     {
-                        Globals.ThisAddIn.Application.ActiveWorkbook.Close();
+                        ce.Text = wBook.Name + (System.IO.Path.HasExtension(wBook.Name) ? "" : ".xlsx") + " - " + ce.Text;
+                    }
+
+                    System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
+
+                    window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
+
+                    try
+                    {
+                        if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
+                        {
+                            Globals.ThisAddIn.AfterSave(wBook, ce.ClassificationXMLOB);
+                        }
+                        else
+                        {
+                            if (isNew)
+                            {
+                                Globals.ThisAddIn.Application.ActiveWorkbook.Close();
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        window.ReleaseHandle();
                     }
                 }
-                window.ReleaseHandle();
 
 
             }
@@ -147,22 +156,25 @@ namespace ExcelVSTOClassification
                     ce = new ClassificationEditorTS(XMLOld, true, false);
                 else
                     ce = new ClassificationEditorWTS(XMLOld, true, false);
-                ce.Text = wBook.Name + " - " + ce.Text;
-       
-                if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (ce)
                 {
-                    if (XMLOld != null)
+                    ce.Text = wBook.Name + " - " + ce.Text;
+       
+                    if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                        if (XMLOld != null)
                         {
+                            if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                            {
 
+                            }
+                            else
+                                Globals.ThisAddIn.AfterSave(wBook, ce.ClassificationXMLOB);
                         }
                         else
+                        {
                             Globals.ThisAddIn.AfterSave(wBook, ce.ClassificationXMLOB);
-                    }
-                    else
-                    {
-                        Globals.ThisAddIn.AfterSave(wBook, ce.ClassificationXMLOB);
+                        }
                     }
                 }
             }

@@ -100,28 +100,37 @@ namespace WordVSTOClassification
                     ce = new ClassificationEditorTS(XML, false);
                 else
                     ce = new ClassificationEditorWTS(XML, false);
-                if (!string.IsNullOrEmpty(doc.Name))
+                using (ce)
                 {
-                    ce.Text = doc.Name + (System.IO.Path.HasExtension(doc.Name) ? "" : ".docx") + " - " + ce.Text;
-                }
-
-                System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
-
-                window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
-
-                if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
-                {
-                    Globals.ThisAddIn.Application_DocumentAfterSave(doc, ce.ClassificationXMLOB);
-                }
-                else
-                {
-                    if (isNew)
+                    if (!string.IsNullOrEmpty(doc.Name))
                     {
-                        object saveOption = WdSaveOptions.wdDoNotSaveChanges, missing = Type.Missing;
-                        Globals.ThisAddIn.Application.ActiveDocument.Close(ref saveOption, ref missing, ref missing);
+                        ce.Text = doc.Name + (System.IO.Path.HasExtension(doc.Name) ? "" : ".docx") + " - " + ce.Text;
+                    }
+
+                    System.Windows.Forms.NativeWindow window = new System.Windows.Forms.NativeWindow();
+
+                    window.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
+
+                    try
+                    {
+                        if (ce.ShowDialog(window) == System.Windows.Forms.DialogResult.OK)
+                        {
+                            Globals.ThisAddIn.Application_DocumentAfterSave(doc, ce.ClassificationXMLOB);
+                        }
+                        else
+                        {
+                            if (isNew)
+                            {
+                                object saveOption = WdSaveOptions.wdDoNotSaveChanges, missing = Type.Missing;
+                                Globals.ThisAddIn.Application.ActiveDocument.Close(ref saveOption, ref missing, ref missing);
+                            }
+                        }
+                    }
+                    finally
+                    {
+                        window.ReleaseHandle();
                     }
                 }
-                window.ReleaseHandle();
 
 
             }
@@ -148,22 +157,25 @@ namespace WordVSTOClassification
                     ce = new ClassificationEditorTS(XMLOld, true, false);
                 else
                     ce = new ClassificationEditorWTS(XMLOld, true, false);
-                ce.Text = doc.Name + " - " + ce.Text;
-       
-                if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (ce)
                 {
-                    if (XMLOld != null)
+                    ce.Text = doc.Name + " - " + ce.Text;
+       
+                    if (ce.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                        if (XMLOld != null)
                         {
+                            if (ce.ClassificationXMLOB?.TerminalNodeId == XMLOld?.TerminalNodeId && ce.ClassificationXMLOB?.TaskId == XMLOld?.TaskId && ce.ClassificationXMLOB?.SubTaskId == XMLOld?.SubTaskId)
+                            {
 
+                            }
+                            else
+                                Globals.ThisAddIn.Application_DocumentAfterSave(doc, ce.ClassificationXMLOB);
                         }
                         else
+                        {
                             Globals.ThisAddIn.Application_DocumentAfterSave(doc, ce.ClassificationXMLOB);
-                    }
-                    else
-                    {
-                        Globals.ThisAddIn.Application_DocumentAfterSave(doc, ce.ClassificationXMLOB);
+                        }
                     }
                 }
             }

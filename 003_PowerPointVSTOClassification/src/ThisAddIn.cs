@@ -363,30 +363,31 @@ namespace PowerPointVSTOClassification
 
                 if (string.IsNullOrEmpty(pathFromPPT) || ClassificationChanged) //==> if user rename file path is empty ==> not open path ==>not update xml
                 {
-                    NewDocumentNameDialog cp = new NewDocumentNameDialog(fileName) {TopLevel = true };
-
-                    NativeWindow mainWindow = new NativeWindow();
-                    mainWindow.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
-                    var result = cp.ShowDialog(mainWindow);
-                    mainWindow.ReleaseHandle();
-                    if (result == System.Windows.Forms.DialogResult.OK)
+                    using (NewDocumentNameDialog cp = new NewDocumentNameDialog(fileName) {TopLevel = true })
                     {
-                        if (Path.HasExtension(cp.FileName) && supportedFormat.Contains(Path.GetExtension(cp.FileName), StringComparer.OrdinalIgnoreCase))
+                        NativeWindow mainWindow = new NativeWindow();
+                        mainWindow.AssignHandle(System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle);
+                        var result = cp.ShowDialog(mainWindow);
+                        mainWindow.ReleaseHandle();
+                        if (result == System.Windows.Forms.DialogResult.OK)
                         {
-                            fileName = Constants.GetSafeFilename(cp.FileName);
+                            if (Path.HasExtension(cp.FileName) && supportedFormat.Contains(Path.GetExtension(cp.FileName), StringComparer.OrdinalIgnoreCase))
+                            {
+                                fileName = Constants.GetSafeFilename(cp.FileName);
+                            }
+                            else
+                            {
+                                fileName =  Constants.GetSafeFilename(cp.FileName)+ ".pptx";
+                            }
                         }
                         else
                         {
-                            fileName =  Constants.GetSafeFilename(cp.FileName)+ ".pptx";
+                            if (!ClassificationChanged && ppt.Saved == MsoTriState.msoTrue)
+                            {
+                                ppt.Close();
+                            }
+                            return;
                         }
-                    }
-                    else
-                    {
-                        if (!ClassificationChanged && ppt.Saved == MsoTriState.msoTrue)
-                        {
-                            ppt.Close();
-                        }
-                        return;
                     }
                 }
 
@@ -492,37 +493,39 @@ namespace PowerPointVSTOClassification
                     }
                     else
                     {
-                        NewDocumentNameDialog reName = new NewDocumentNameDialog(pptName) { Text = "Rename File", TopLevel = true };
-                        reName.ChangeTextOfButton();
-                        if (reName.ShowDialog() == DialogResult.OK)
+                        using (NewDocumentNameDialog reName = new NewDocumentNameDialog(pptName) { Text = "Rename File", TopLevel = true })
                         {
-                            if (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName), StringComparer.OrdinalIgnoreCase))
+                            reName.ChangeTextOfButton();
+                            if (reName.ShowDialog() == DialogResult.OK)
                             {
-                                pptName = Constants.GetSafeFilename(reName.FileName);
+                                if (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName), StringComparer.OrdinalIgnoreCase))
+                                {
+                                    pptName = Constants.GetSafeFilename(reName.FileName);
+                                }
+                                else
+                                {
+                                    pptName = Constants.GetSafeFilename(reName.FileName) + (reName.FileName.Contains(".pptx") ? "" : ".pptx");
+                                }
+                                SavePresentation(pathFromClassification, pptName, ppt, pathFromPPT, finalXMLValue);
                             }
                             else
                             {
-                                pptName = Constants.GetSafeFilename(reName.FileName) + (reName.FileName.Contains(".pptx") ? "" : ".pptx");
-                            }
-                            SavePresentation(pathFromClassification, pptName, ppt, pathFromPPT, finalXMLValue);
-                        }
-                        else
-                        {
-                            int i = 1;
-                            string FileName = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, pptName));
-                            string extension = Path.GetExtension(Path.Combine(pathFromClassification, pptName));
-                            string dir = Path.GetDirectoryName(Path.Combine(pathFromClassification, pptName));
-                            string FullPath = Path.Combine(pathFromClassification, pptName);
-                            while (File.Exists(FullPath))
-                            {
-                                string tempFileName = string.Format("{0}({1})", FileName, i++);
-                                FullPath = Path.Combine(dir, tempFileName + extension);
-                            }
-                            if (UpdateXML(finalXMLValue, ppt))
-                            {
-                                isSave = true;
-                                ppt.SaveAs(FullPath, PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTriStateMixed);
-                                Constants.ToastNotification("Document is saved at classified path successfully.", 3000);
+                                int i = 1;
+                                string FileName = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, pptName));
+                                string extension = Path.GetExtension(Path.Combine(pathFromClassification, pptName));
+                                string dir = Path.GetDirectoryName(Path.Combine(pathFromClassification, pptName));
+                                string FullPath = Path.Combine(pathFromClassification, pptName);
+                                while (File.Exists(FullPath))
+                                {
+                                    string tempFileName = string.Format("{0}({1})", FileName, i++);
+                                    FullPath = Path.Combine(dir, tempFileName + extension);
+                                }
+                                if (UpdateXML(finalXMLValue, ppt))
+                                {
+                                    isSave = true;
+                                    ppt.SaveAs(FullPath, PpSaveAsFileType.ppSaveAsDefault, MsoTriState.msoTriStateMixed);
+                                    Constants.ToastNotification("Document is saved at classified path successfully.", 3000);
+                                }
                             }
                         }
                     }

@@ -243,40 +243,42 @@ namespace ExcelVSTOClassification
                 var pathFromWorkbook = wBook.Path.GetSafePath();
                 if (string.IsNullOrEmpty(pathFromWorkbook) | classificationChanged == true)
                 {
-                    NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName);
-                    nameDialog.TopLevel = true;
-                    NativeWindow win = new NativeWindow();
-                    //Attach this object to a new window.
-                    win.AssignHandle(Process.GetCurrentProcess().MainWindowHandle);
-                    var result = nameDialog.ShowDialog(win);
-                    win.ReleaseHandle();
-                    if (result == DialogResult.OK)
+                    using (NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName))
                     {
-                        if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                        nameDialog.TopLevel = true;
+                        NativeWindow win = new NativeWindow();
+                        //Attach this object to a new window.
+                        win.AssignHandle(Process.GetCurrentProcess().MainWindowHandle);
+                        var result = nameDialog.ShowDialog(win);
+                        win.ReleaseHandle();
+                        if (result == DialogResult.OK)
                         {
-                            wBookName = nameDialog.FileName.GetSafeFilename();
+                            if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                            {
+                                wBookName = nameDialog.FileName.GetSafeFilename();
+                            }
+                            else
+                            {
+                                wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
+                            }
                         }
                         else
                         {
-                            wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
-                        }
-                    }
-                    else
-                    {
-                        if (!classificationChanged && wBook.Saved == true)
-                        {
-                            wBook.Activate();
-                            SendKeys.Send("{ESC}");
-                            var wBookToClose = Application.ActiveWorkbook;
-                            new Thread(() =>
+                            if (!classificationChanged && wBook.Saved == true)
                             {
-                                Constants.ToastNotification("Closing Workbook.", 3000);
-                                Thread.Sleep(3000);
-                                wBookToClose.Close(missing, missing, missing);
-                            }).Start();
-                        }
+                                wBook.Activate();
+                                SendKeys.Send("{ESC}");
+                                var wBookToClose = Application.ActiveWorkbook;
+                                new Thread(() =>
+                                {
+                                    Constants.ToastNotification("Closing Workbook.", 3000);
+                                    Thread.Sleep(3000);
+                                    wBookToClose.Close(missing, missing, missing);
+                                }).Start();
+                            }
 
-                        return;
+                            return;
+                        }
                     }
                 }
 
@@ -416,59 +418,61 @@ namespace ExcelVSTOClassification
                             }
                             else
                             {
-                                NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName);
-                                nameDialog.Text = "Rename File";
-                                nameDialog.TopLevel = true;
-                                nameDialog.ChangeTextOfButton();
-                                if (nameDialog.ShowDialog() == DialogResult.OK)
+                                using (NewDocumentNameDialog nameDialog = new NewDocumentNameDialog(wBookName))
                                 {
-                                    if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                                    nameDialog.Text = "Rename File";
+                                    nameDialog.TopLevel = true;
+                                    nameDialog.ChangeTextOfButton();
+                                    if (nameDialog.ShowDialog() == DialogResult.OK)
                                     {
-                                        wBookName = nameDialog.FileName.GetSafeFilename();
-                                    }
-                                    else
-                                    {
-                                        wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
-                                    }
-                                    if (!Application.Ready)
-                                    {
-                                        new Thread(() =>
+                                        if (Path.HasExtension(nameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(nameDialog.FileName), StringComparer.OrdinalIgnoreCase))
                                         {
-                                            while (!Application.Ready) { }
-                                            SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
-                                        }).Start();
-                                    }
-                                    else
-                                    {
-                                        SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
-                                    }
-                                }
-                                else
-                                {
-                                    int i = 1;
-                                    string filenameWithoutExtension = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, wBookName));
-                                    string extension = Path.GetExtension(Path.Combine(pathFromClassification, wBookName));
-                                    string directory = Path.GetDirectoryName(Path.Combine(pathFromClassification, wBookName));
-                                    string wBookPathTemp = Path.Combine(pathFromClassification, wBookName);
-                                    while (File.Exists(wBookPathTemp))
-                                    {
-                                        string tempFileName = string.Format("{0}({1})", filenameWithoutExtension, i++);
-                                        wBookPathTemp = Path.Combine(directory, tempFileName + extension);
-                                    }
-
-                                    if (UpdateXML(finalXMLValue, wBook))
-                                    {
-                                        wBookPath = wBookPathTemp;
-                                        if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
-                                        {
-                                            wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                            wBookName = nameDialog.FileName.GetSafeFilename();
                                         }
                                         else
                                         {
-                                            wBook.SaveAs(wBookPath, missing, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                            wBookName = $"{nameDialog.FileName.GetSafeFilename()}.xlsx";
                                         }
-                                        Application.RecentFiles.Add(wBookPathTemp);
-                                        MessageBox.Show(win, "Document is saved as " + wBookPathTemp, "Velveza");
+                                        if (!Application.Ready)
+                                        {
+                                            new Thread(() =>
+                                            {
+                                                while (!Application.Ready) { }
+                                                SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
+                                            }).Start();
+                                        }
+                                        else
+                                        {
+                                            SaveWorkbook(pathFromClassification, wBookName, wBook, pathFromWorkbook, finalXMLValue, classificationChanged);
+                                        }
+                                    }
+                                    else
+                                    {
+                                        int i = 1;
+                                        string filenameWithoutExtension = Path.GetFileNameWithoutExtension(Path.Combine(pathFromClassification, wBookName));
+                                        string extension = Path.GetExtension(Path.Combine(pathFromClassification, wBookName));
+                                        string directory = Path.GetDirectoryName(Path.Combine(pathFromClassification, wBookName));
+                                        string wBookPathTemp = Path.Combine(pathFromClassification, wBookName);
+                                        while (File.Exists(wBookPathTemp))
+                                        {
+                                            string tempFileName = string.Format("{0}({1})", filenameWithoutExtension, i++);
+                                            wBookPathTemp = Path.Combine(directory, tempFileName + extension);
+                                        }
+
+                                        if (UpdateXML(finalXMLValue, wBook))
+                                        {
+                                            wBookPath = wBookPathTemp;
+                                            if (Path.GetExtension(wBookPath).Equals(".xlsb", StringComparison.OrdinalIgnoreCase))
+                                            {
+                                                wBook.SaveAs(wBookPath, XlFileFormat.xlExcel12, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                            }
+                                            else
+                                            {
+                                                wBook.SaveAs(wBookPath, missing, missing, missing, missing, missing, XlSaveAsAccessMode.xlNoChange, missing, missing, missing, missing, missing);
+                                            }
+                                            Application.RecentFiles.Add(wBookPathTemp);
+                                            MessageBox.Show(win, "Document is saved as " + wBookPathTemp, "Velveza");
+                                        }
                                     }
                                 }
                             }

@@ -49,13 +49,15 @@ namespace WordVSTOClassification
                     }
                     else
                     {
-                        NewDocumentNameDialog reName = new NewDocumentNameDialog(docName) { Text = "Rename File", TopLevel = true };
-                        reName.ChangeTextOfButton();
-                        if (reName.ShowDialog() == DialogResult.OK)
+                        using (NewDocumentNameDialog reName = new NewDocumentNameDialog(docName) { Text = "Rename File", TopLevel = true })
                         {
-                            docName = GetSafeFilename(reName.FileName) + (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName), StringComparer.OrdinalIgnoreCase) ? "" : ".docx");
-                            SaveDocument(pathFromClassification, docName, Doc, pathFromDocument, finalXMLValue);
-                            return;
+                            reName.ChangeTextOfButton();
+                            if (reName.ShowDialog() == DialogResult.OK)
+                            {
+                                docName = GetSafeFilename(reName.FileName) + (Path.HasExtension(reName.FileName) && supportedFormat.Contains(Path.GetExtension(reName.FileName), StringComparer.OrdinalIgnoreCase) ? "" : ".docx");
+                                SaveDocument(pathFromClassification, docName, Doc, pathFromDocument, finalXMLValue);
+                                return;
+                            }
                         }
                         int i = 1;
                         while (File.Exists(fullPath))

@@ -292,37 +292,39 @@ namespace WordVSTOClassification
                     string pathFromClassification;
                     if (string.IsNullOrEmpty(pathFromDocument) || classificationChanged)
                     {
-                        NewDocumentNameDialog newDocumentNameDialog = new NewDocumentNameDialog(docName) { TopLevel = true };
-                        IntPtr myHandle;
-                        if (officeVersion > 14)
-                            myHandle = new IntPtr(Doc.ActiveWindow.Hwnd);
-                        else
-                            myHandle = Process.GetCurrentProcess().MainWindowHandle;
-                        NativeWindow nw = new NativeWindow();
-                        nw.AssignHandle(myHandle);
-                        DialogResult dialog = newDocumentNameDialog.ShowDialog(nw);
-                        Doc.ActiveWindow.SetFocus();
-                        nw.ReleaseHandle();
-
-                        if (dialog == DialogResult.OK)
+                        using (NewDocumentNameDialog newDocumentNameDialog = new NewDocumentNameDialog(docName) { TopLevel = true })
                         {
-                            if (Path.HasExtension(newDocumentNameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(newDocumentNameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                            IntPtr myHandle;
+                            if (officeVersion > 14)
+                                myHandle = new IntPtr(Doc.ActiveWindow.Hwnd);
+                            else
+                                myHandle = Process.GetCurrentProcess().MainWindowHandle;
+                            NativeWindow nw = new NativeWindow();
+                            nw.AssignHandle(myHandle);
+                            DialogResult dialog = newDocumentNameDialog.ShowDialog(nw);
+                            Doc.ActiveWindow.SetFocus();
+                            nw.ReleaseHandle();
+
+                            if (dialog == DialogResult.OK)
                             {
-                                docName = GetSafeFilename(newDocumentNameDialog.FileName);
+                                if (Path.HasExtension(newDocumentNameDialog.FileName) && supportedFormat.Contains(Path.GetExtension(newDocumentNameDialog.FileName), StringComparer.OrdinalIgnoreCase))
+                                {
+                                    docName = GetSafeFilename(newDocumentNameDialog.FileName);
+                                }
+                                else
+                                {
+                                    docName = GetSafeFilename(newDocumentNameDialog.FileName) + ".docx";
+                                }
                             }
                             else
                             {
-                                docName = GetSafeFilename(newDocumentNameDialog.FileName) + ".docx";
+                                if (!classificationChanged && Doc.Saved)
+                                {
+                                    object saveOption = WdSaveOptions.wdDoNotSaveChanges;
+                                    Doc.Close(ref saveOption, ref missing, ref missing);
+                                }
+                                return;
                             }
-                        }
-                        else
-                        {
-                            if (!classificationChanged && Doc.Saved)
-                            {
-                                object saveOption = WdSaveOptions.wdDoNotSaveChanges;
-                                Doc.Close(ref saveOption, ref missing, ref missing);
-                            }
-                            return;
                         }
                     }
 

@@ -50,7 +50,10 @@ namespace PowerPointVSTOClassification
                 timerForSaveAsPpt.Tick += SaveAsTimerEvent;
                 timerForSavePpt.Tick += SaveTimerEvent;
             }
-            catch { }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "ThisAddIn : ThisAddIn_Startup" + "\nStackTrace : " + ex.StackTrace);
+            }
         }
 
 

@@ -32,6 +32,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheEditorsTitleNamesAWorkbookOfAnotherFormatAsItIs()
+        {
+            var run = new OfficeRun().Run(AddIn, "open", OfficeRun.Document(Drafts, "book.xlsm"));
+            Assert.StartsWith("editor: book.xlsm - ", run.Shown[0]);
+        }
+
+        [Fact]
+        public void ANameTypedWithAnUpperCaseExtensionKeepsIt()
+        {
+            new OfficeRun { Matters = { "Audit" }, Names = { "Budget.XLSX" } }.Run(AddIn, "new");
+            Assert.Equal(new[] { "Budget.XLSX" }, Directory.GetFiles(Audit).Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void OpeningAClassifiedWorkbookOutsideItsMatterOffersToRefileIt()
         {
             var plan = OfficeRun.Document(Drafts, "plan.xlsx", LocalTree.Tax);
@@ -83,6 +97,17 @@ namespace Backend.Tests
             // The add-in closes the workbook 3 s after its message: within this test, not in the next one.
             var workbooks = ((Microsoft.Office.Interop.Excel.Application)run.App).Workbooks;
             Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 0, 10000));
+        }
+
+        [Fact]
+        public void TheWorkbookThatIsClosedAfterTheMessageIsTheOneBeingSavedEvenWhenTheUserSwitches()
+        {
+            var first = OfficeRun.Document(Tax, "book.xlsx", LocalTree.Tax);
+            var second = OfficeRun.Document(Drafts, "book.xlsx");
+            var run = new OfficeRun { Matters = { "Audit" } }.Run(AddIn, "open", first, "open", second, "activate", first);
+            var workbooks = ((Microsoft.Office.Interop.Excel.Application)run.App).Workbooks;
+            Assert.True(SpinWait.SpinUntil(() => workbooks.Count == 1, 10000));
+            Assert.Equal(first, workbooks[1].FullName);
         }
 
         [Fact]

@@ -140,6 +140,22 @@ namespace Backend.Tests
             Assert.Equal(LocalTree.Audit, OfficeRun.Matter(Path.Combine(Audit, "Budget.pptx")));
         }
 
+        [Theory]
+        [InlineData("deck.pptm")]
+        [InlineData("deck.ppt")]
+        public void TheEditorsTitleNamesAPresentationOfAnotherFormatAsItIs(string name)
+        {
+            var run = new OfficeRun().Run(AddIn, "open", OfficeRun.Document(Drafts, name));
+            Assert.StartsWith($"editor: {name} - ", run.Shown[0]);
+        }
+
+        [Fact]
+        public void ANameTypedWithAnUpperCaseExtensionKeepsIt()
+        {
+            new OfficeRun { Matters = { "Audit" }, Names = { "Budget.PPTX" } }.Run(AddIn, "new");
+            Assert.Equal(new[] { "Budget.PPTX" }, Directory.GetFiles(Audit).Select(Path.GetFileName));
+        }
+
         [Fact]
         public void DiscardingANewPresentationsClassificationClosesIt()
         {

@@ -117,6 +117,18 @@ namespace Backend.Tests
             Assert.Equal(NetworkStatus.BAD, record.FinalStatus);
         }
 
+        [Fact]
+        public void AFailedDownloadIsGradedNoDownload()
+        {
+            SignIn();
+            Setting("DownloadTestUrl", "http://127.0.0.1:" + hostsPort + "/refused");
+            Run(program.BandwidthUpdateTimer_Tick, program.BandwidthUpdateTimer);
+            var record = Assert.Single(Program.NetworkBandwidthParameters);
+            Assert.Equal(0, record.DownloadSpeed);
+            Assert.Equal(StatusDescription.NO_DOWNLOAD, record.StatusDescription);
+            Assert.Equal(NetworkStatus.BAD, record.FinalStatus);
+        }
+
         // The health check goes to the settings' origin (a closed port here); the user row still reaches the server for the offset.
         [Fact]
         public void WithoutTheServerTheRecordSaysNoInternetAndStaysLocal()
